@@ -1,0 +1,107 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using SolroNia.Utility;
+using SolroNia.Utility.Hub;
+using SolroNia.Utility.Logs;
+using SolroNia.Views;
+using Microsoft.AppCenter;
+using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter.Crashes;
+using Syncfusion.Licensing;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SolroNia
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Application : Xamarin.Forms.Application
+    {
+        protected bool visibaleAnimatedLoading = false;
+        protected INavigation Navigation;
+
+        public Application()
+        {
+            SyncfusionLicenseProvider.RegisterLicense("YOUR_SYNCFUSION_LICENSE_KEY");
+            var cultureInfo = new System.Globalization.CultureInfo("en-us");
+            // Pattern 1 writes negative amounts with a leading minus, so -5 shows as "-$5.00".
+            cultureInfo.NumberFormat.CurrencyNegativePattern = 1;
+            Thread.CurrentThread.CurrentUICulture = cultureInfo;
+            Thread.CurrentThread.CurrentCulture = cultureInfo;
+            
+            // Styles load after InitializeComponent so they join the resources built from
+            // App.xaml.
+            InitializeComponent();
+            LoadStyles();
+            // Each branch sets MainPage before the constructor returns; only iOS runs
+            // AppSettings.InitApplication here.
+            if(Device.RuntimePlatform == "iOS")
+            {
+                MainPage = new ContentPage();
+                AppSettings.InitApplication();
+            }
+            else
+            {
+                MainPage = new ShowFullAnimatedLoadingView();
+            }
+            
+        }
+
+        protected override void OnStart()
+        {
+            try
+            {
+                // Handle when your app starts
+                AppCenter.Start("ios=YOUR_IOS_APP_SECRET;" +
+                                "android=YOUR_ANDROID_APP_SECRET;",
+                    typeof(Analytics), typeof(Crashes));
+                // Runs on the thread pool so connecting does not block startup on the UI thread.
+                Task.Run(() => { HubClient.InitConnection(); });
+            }
+            catch (Exception e)
+            {
+                MireTraOderLogger.Error("Application", e);
+            }
+        }
+
+        protected override void OnSleep()
+        {
+            // Handle when your app sleeps
+            try
+            {
+                Task.Run(() =>
+                {
+                    // The flag is set before the disconnect begins, in the same task.
+                    Utils.OnSleep = true;
+                    HubClient.DisConnectedTransferMessage();
+                });
+            }
+            catch (Exception e)
+            {
+                MireTraOderLogger.Error("OnSleep On App", e);
+            }
+        }
+
+        protected override void OnResume()
+        {
+            // Handle when your app resumes
+            try
+            {
+                Task.Run(() =>
+                {
+                    HubClient.ConnectedTransferMessage();
+                });
+            }
+            catch (Exception e)
+            {
+                MireTraOderLogger.Error("OnResume On App", e);
+            }
+        }
+
+        private void LoadStyles()
+        {
+            // Adding a ResourceDictionary merges its entries into the application resources.
+            Current.Resources.Add(Styles.GeneralDevicesStyle.SharedInstance);
+        }
+    }
+}

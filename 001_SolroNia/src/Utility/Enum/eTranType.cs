@@ -1,0 +1,19 @@
+using System;
+
+namespace SolroNia.Utility.Enum
+{
+    /// <summary>
+    /// Implicit values 0-6 follow declaration order. BATCHCLOSE is a batch-level operation among
+    /// the card transaction types.
+    /// </summary>
+    public enum eTranType
+    {
+        Sale,
+        Return,
+        VoidSale,
+        BATCHCLOSE,
+        PreAuth,
+        PreAuthCapture,
+        VoidPreAuth
+    }
+}

@@ -1,0 +1,6 @@
+using SolroNia.ViewModels;
+using Xamarin.Forms;
+namespace SolroNia.Views {
+	public partial class SalesView : ContentPage, FormsControls.Base.IAnimationPage {
+	}
+}
