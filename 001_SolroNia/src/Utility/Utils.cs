@@ -15,9 +15,6 @@ using SolroNia.Utility.Const;
 using SignaturePad.Forms;
 using System.IO;
 using FFImageLoading.Forms;
-using FFImageLoading;
-using SolroNia.Services.Interfaces;
-using SolroNia.Bootstrap;
 
 namespace SolroNia.Utility
 {

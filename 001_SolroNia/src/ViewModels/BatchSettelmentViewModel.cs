@@ -3,7 +3,6 @@ using SolroNia.ViewModels.Base;
 using System;
 using System.Collections.Generic;
 using SolroNia.Services.Data;
-using SolroNia.Models.BindingModel;
 using Xamarin.Forms;
 using SolroNia.Model.Class.Payment;
 using SolroNia.Utility;

@@ -1,12 +1,7 @@
-using SolroNia.CustomControl;
 using SolroNia.Model;
-using SolroNia.Model.Common.Modifier;
 using SolroNia.Model.CustomObject;
-using SolroNia.Model.Menu;
-using SolroNia.Model.User;
 using SolroNia.ObjectStatic;
 using SolroNia.Utility;
-using SolroNia.Utility.API;
 using SolroNia.Utility.Const;
 using SolroNia.Utility.Logs;
 using SolroNia.ViewModels.Base;

@@ -1,20 +1,14 @@
-using SolroNia.CustomControl;
 using SolroNia.Models;
-using SolroNia.Models.OtherObject;
-using SolroNia.Models.SendItem;
 using SolroNia.Model;
-using SolroNia.Model.Const;
 using SolroNia.Model.CustomObject;
 using SolroNia.Model.RootObject;
 using SolroNia.Services.Data;
 using SolroNia.Utility;
 using SolroNia.Utility.Const;
 using SolroNia.Utility.Common;
-using SolroNia.Utility.Linq;
 using SolroNia.Utility.Enum;
 using SolroNia.Utility.Logs;
 using SolroNia.ViewModels.Base;
-using SolroNia.Utility.Event_Handler;
 using Prism.Navigation;
 using Syncfusion.SfNumericTextBox.XForms;
 using Syncfusion.SfPullToRefresh.XForms;
@@ -27,11 +21,6 @@ using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
 using System.Threading;
-using Quantity = SolroNia.Model.CustomObject.Quantity;
-using SolroNia.Services.UpdateDataSettings;
-using static SolroNia.Utility.Enum.ManageEnum;
-using SettingsLocalServiceServices = SolroNia.Services.LocalStorage.SettingsService;
-using UserDialogs = SolroNia.Services.Common.UserDialogs;
 namespace SolroNia.ViewModels
 {
     public partial class SalesViewModel : ViewModelBase

@@ -16,8 +16,6 @@ using SolroNia.Contracts.Base;
 using SolroNia.Model.Class;
 using SolroNia.ObjectStatic;
 using SolroNia.Utility.Common;
-using Prism.Common;
-using Syncfusion.Data.Extensions;
 using SolroNia.Utility.Enum;
 
 namespace SolroNia.ViewModels

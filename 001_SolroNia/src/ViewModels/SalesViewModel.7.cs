@@ -24,7 +24,6 @@ using SolroNia.Model.Class.Customer;
 using SolroNia.Model.CustomObject;
 
 using SolroNia.Views;
-using SolroNia.Views.Base;
 using SolroNia.ViewModels.Base;
 
 using SolroNia.Contracts.Base;

@@ -4,30 +4,19 @@ using System.Collections.Generic;
 using Xamarin.Essentials;
 using SolroNia.ViewModels.Base;
 
-using Prism.Services;
 using Prism.Navigation;
-using Acr.UserDialogs;
 
 using SolroNia.Utility;
 using SolroNia.Utility.Enum;
 using SolroNia.Utility.Const;
-using SolroNia.Statics;
 
-using SolroNia.Service.Sales;
-using SolroNia.Service.Setting;
 
 using SolroNia.Model;
 using SolroNia.Model.Class;
-using SolroNia.Service.Connection;
-using SolroNia.Service.Employee;
-using SolroNia.Service.Inventory;
-using SolroNia.Service.Master;
 using SolroNia.Model.RootObject;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.SfDataGrid.XForms;
-using Syncfusion.Data;
-using Syncfusion.Data.Extensions;
 using Newtonsoft.Json;
 
 namespace SolroNia.ViewModels

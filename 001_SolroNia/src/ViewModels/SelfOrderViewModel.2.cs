@@ -1,17 +1,10 @@
 using SolroNia.Model;
 using SolroNia.Model.CustomObject;
-using SolroNia.Model.Response;
 using SolroNia.ObjectStatic;
-using SolroNia.Services.Dialog;
-using SolroNia.Services.ImageService;
 using SolroNia.Utility;
-using SolroNia.Utility.CallWebService;
 using SolroNia.Utility.Const;
-using SolroNia.Utility.Css;
 using SolroNia.Utility.Enum;
 using SolroNia.Utility.Logs;
-using SolroNia.Utility.PickerPopup;
-using SolroNia.Utility.Session;
 using SolroNia.ViewModels.Base;
 using Plugin.Settings;
 using System;

@@ -1,14 +1,9 @@
 using SolroNia.Contracts.Base;
-using SolroNia.Contracts.DB;
-using SolroNia.Contracts.SqliteDataAccess;
-using SolroNia.Contracts.UPOS;
 using SolroNia.Models;
 using SolroNia.Model;
 using SolroNia.Model.Class;
 using SolroNia.Model.RootObject;
 using SolroNia.ObjectStatic;
-using SolroNia.ResxLanguages;
-using SolroNia.Services.Offline;
 using SolroNia.Utility;
 using SolroNia.Utility.Const;
 using SolroNia.Utility.Enum;
@@ -23,9 +18,7 @@ using Newtonsoft.Json.Linq;
 using Xamarin.Forms.PlatformConfiguration;
 using SolroNia.Model.CustomObject;
 using System.Data;
-using SolroNia.Models.ModelOffline;
 using System.Threading;
-using SolroNia.Helper;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
 

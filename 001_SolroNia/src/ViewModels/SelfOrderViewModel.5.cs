@@ -1,10 +1,8 @@
-using SolroNia.Common;
 using SolroNia.Utility;
 using SolroNia.Utility.Const;
 using SolroNia.Models;
 using Prism.Navigation;
 using SolroNia.Views;
-using SolroNia.Utility.ItemUtility;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -12,17 +10,12 @@ using Xamarin.Forms;
 using SolroNia.Model;
 using SolroNia.ObjectStatic;
 using System.Linq;
-using SolroNia.LocalDatabase;
 using SolroNia.Contracts.Base;
 using SolroNia.Model.RootObject;
 using SolroNia.Contracts.Data;
-using SolroNia.Shared.Model;
-using Prism;
 using SolroNia.Model.Class;
-using SolroNia.Shared.Interfaces;
 using Newtonsoft.Json;
 using System.Linq.Expressions;
-using SolroNia.Behaviours;
 using SolroNia.ViewModels.Base;
 
 namespace SolroNia.ViewModels

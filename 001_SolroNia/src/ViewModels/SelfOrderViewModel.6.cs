@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Prism.Commands;
 using Prism.Navigation;
 using Xamarin.Forms;
 using SolroNia.Models;
@@ -15,20 +14,13 @@ using SolroNia.DatasetModels;
 using SolroNia.ObjectStatic;
 using SolroNia.Utility.Common;
 using SolroNia.Services.Data;
-using SolroNia.Utility.Logs.Constants;
-using SolroNia.Utility.Printer;
 using SolroNia.Utility.Enum;
 using SolroNia.Utility.Const;
-using SolroNia.Utility.Scheduler;
 using System.Timers;
-using SolroNia.Utility.Common.Enum;
 using SolroNia.Model.Class;
-using SolroNia.Services.SignalR;
 using System.Threading;
 using static SolroNia.ObjectStatic.QOrderDBStatic;
-using SolroNia.Model.Constants;
 using Syncfusion.SfNumericTextBox.XForms;
-using Prism.AppModel;
 
 namespace SolroNia.ViewModels
 {

@@ -1,4 +1,3 @@
-using Acr.UserDialogs;
 using SolroNia.Model.Class;
 using SolroNia.Model.CustomObject;
 using SolroNia.Utility;
@@ -7,7 +6,6 @@ using SolroNia.ViewModels.Base;
 using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
 using Prism.Navigation;
-using Rg.Plugins.Popup.Extensions;
 using Syncfusion.SfNumericTextBox.XForms;
 using System;
 using Xamarin.Forms;

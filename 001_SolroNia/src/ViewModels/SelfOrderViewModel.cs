@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Prism.Navigation;
-using Prism.Services;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
@@ -12,22 +11,16 @@ using System.Collections.ObjectModel;
 using SolroNia.Utility.Enum;
 using SolroNia.Model.Class;
 using SolroNia.Model;
-using SolroNia.API;
 using SolroNia.Utility.Const;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using SolroNia.Model.BLConstant;
 using System.Globalization;
 using SolroNia.Views;
 using SolroNia.Model.CustomObject;
 using SolroNia.ViewModels.Base;
-using Prism.Commands;
-using SolroNia.Services.Navigation;
 using SolroNia.ObjectStatic;
-using SolroNia.Extention;
 using SolroNia.Utility.Logs;
 using static SolroNia.Model.Item;
-using SignalRClient;
 
 namespace SolroNia.ViewModels
 {

@@ -1,6 +1,5 @@
 using SolroNia.Contracts.General;
 using SolroNia.DatasetModels;
-using SolroNia.FxCommon;
 using SolroNia.Model;
 using SolroNia.Models;
 using SolroNia.Services.Data;
@@ -15,7 +14,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
-using MireTraFxCommon.Enum;
 using SolroNia.Contracts.Data;
 using Xamarin.Essentials;
 
@@ -23,7 +21,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
-using SolroNia.Model.Class.Table;
 using SolroNia.Model.RootObject;
 using SolroNia.Utility.Const;
 using SolroNia.Utility.Logs;
@@ -33,7 +30,6 @@ using SolroNia.Utility.Enum;
 using SolroNia.Utility;
 using SolroNia.Model.Class;
 using SolroNia.Model.Class.Setting;
-using BraroLioOrder.Models;
 
 namespace SolroNia.ViewModels
 {

@@ -1,8 +1,6 @@
-using SolroNia.API;
 using SolroNia.Database;
 using SolroNia.Models;
 using SolroNia.Utility;
-using SolroNia.Utils;
 using Plugin.Settings;
 using Plugin.Settings.Abstractions;
 using Syncfusion.DataSource;
@@ -14,17 +12,14 @@ using Xamarin.Forms.Xaml;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BatchHistoryView : ContentPage, FormsControls.Base.IAnimationPage
     {
         /// <summary>
         /// Page that shows today's transactions in a fixed-column grid. The two search buttons run
         /// the same query and differ only in which handler they call.
         /// </summary>
-        public BatchHistoryView()
+        private void InitTransactionDetailGrid()
         {
-            InitializeComponent();
-
             this.Title = AppResourceQOrder.VENBatchHistoryReceipt;
             // The overlay starts enabled, so the buttons respond as soon as the page appears.
             viewPreventMulitiClick.IsEnabled = true;

@@ -1,6 +1,5 @@
 using SolroNia.ViewModels;
 using FormsControls.Base;
-using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -7,17 +7,6 @@ namespace SolroNia.Views
 {
     public partial class BatchHistoryView : ContentPage, IAnimationPage
     {
-        public BatchHistoryView()
-        {
-            try
-            {
-                InitializeComponent();
-            }
-            catch (Exception)
-            {
-            }
-        }
-
         /// <summary>
         /// Each access creates a new DataTemplate, because expression-bodied properties rerun their
         /// body every time they are read.

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BatchHistoryView : ContentPage, IAnimationPage
     {
         /// <summary>

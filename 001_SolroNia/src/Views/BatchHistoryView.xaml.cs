@@ -1,17 +1,9 @@
+using System;
 using Autofac;
 using FormsControls.Base;
-using SolroNia.Control;
-using SolroNia.Core;
-using SQ.BLogic.Resources.Languages;
-using SQ.Core.Enums;
-using SolroNia.Core.Common;
-using SQ.Core.Standard.Common;
-using SQ.Core.Standard.Enums;
-using SQ.Core.Xamarin.Common;
+using SolroNia.Utility.Logs;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SolroNia.ModelViews;
-using SolroNia.Core.Models;
 using static SolroNia.ModelViews.BatchHistoryViewModel;
 
 namespace SolroNia.Views
@@ -21,7 +13,14 @@ namespace SolroNia.Views
 	{
 		public BatchHistoryView()
 		{
-			InitializeComponent();
+			try
+			{
+				InitializeComponent();
+			}
+			catch (Exception ex)
+			{
+				MireTraOderLogger.Error("Ctor on BatchHistoryView", ex);
+			}
 		}
 
 		protected override void OnAppearing()

@@ -11,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BatchSettelmentView : ContentPage, IAnimationPage
     {
         #region Constructor

@@ -16,7 +16,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EmployeeLoginView : PopupPage
     {
         private static readonly Color DarkBlue = Color.FromHex("#011250");

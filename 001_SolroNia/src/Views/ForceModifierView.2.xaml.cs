@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ForceModifierView : ContentPage, FormsControls.Base.IAnimationPage
     {
         /// <summary>
@@ -37,7 +36,7 @@ namespace SolroNia.Views
             if (frameBoderName.StyleId == null)
                 frameBoderName.StyleId = "frameBoderName";
 
-            modifierGrid.SetValue(Layout.PaddingProperty, new Thickness(5.0));
+            modifierGrid.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(5.0));
             // Column 0 is a fixed 40 units for the single-letter markers; column 1 takes all
             // remaining width.
             firstColumn.SetValue(ColumnDefinition.WidthProperty, new GridLengthTypeConverter().ConvertFromInvariantString("40"));
@@ -86,7 +85,7 @@ namespace SolroNia.Views
 
             // The 1-unit padding over the royal blue background leaves a thin blue border around
             // the inner box.
-            modifierFrame.SetValue(Layout.PaddingProperty, new Thickness(1.0));
+            modifierFrame.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(1.0));
             modifierFrame.SetValue(Grid.RowProperty, 1);
             // The box spans both marker rows, so it sits beside "M" and "S" in the same vertical
             // band.
@@ -102,7 +101,7 @@ namespace SolroNia.Views
             frameBoderName.SetBinding(VisualElement.BackgroundColorProperty, new Binding("BackGroundColor"));
             frameBoderName.SetValue(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);
             frameBoderName.SetValue(View.HorizontalOptionsProperty, LayoutOptions.Fill);
-            frameBoderName.SetValue(Layout.PaddingProperty, new Thickness(5.0));
+            frameBoderName.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(5.0));
 
             modifierLabel.SetValue(Label.FontSizeProperty, Device.GetNamedSize(NamedSize.Medium, typeof(Label)));
             modifierLabel.SetValue(View.VerticalOptionsProperty, LayoutOptions.CenterAndExpand);

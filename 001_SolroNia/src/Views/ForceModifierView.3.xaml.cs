@@ -1,6 +1,3 @@
-using SolroNia.QSLoader.Models.ItemList;
-using SolroNia.QSLoader.Models.MenuList;
-using SolroNia.QSLoader.WCF.QSPOSService;
 using SolroNia.ViewModels;
 using FormsControls.Base;
 using Xamarin.Forms;
@@ -8,17 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ForceModifierView : ContentPage, IAnimationPage
     {
-        #region Constructor
-
-        public ForceModifierView()
-        {
-            InitializeComponent();
-        }
-        #endregion
-
         #region Item Template
 
         /// <summary>

@@ -34,8 +34,15 @@ namespace SolroNia.Views
 
         public ForceModifierView()
         {
-            InitializeComponent();
-            model = BindingContext as ForceModifierViewModel;
+            try
+            {
+                InitializeComponent();
+                model = BindingContext as ForceModifierViewModel;
+            }
+            catch (Exception ex)
+            {
+                MireTraOderLogger.Error("Ctor on ForceModifierView", ex);
+            }
         }
 
         protected override void OnAppearing()

@@ -1,4 +1,3 @@
-using SolroNia.Screens;
 using SolroNia.ViewModels;
 using FormsControls.Base;
 using Syncfusion.ListView.XForms;
@@ -9,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ForceModifier_SOrderView : ContentPage, IAnimationPage
     {
         /// <summary>

@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation (XamlCompilationOptions.Compile)]
     public partial class ForceModifier_SOrderView : ContentPage, IAnimationPage
     {
         private DataTemplate CreateForceModifierItemTemplate()

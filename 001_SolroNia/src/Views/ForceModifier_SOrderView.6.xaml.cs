@@ -1,7 +1,6 @@
 using Autofac;
 using SolroNia.ViewModels;
 using FormsControls.Base;
-using Prism.Mvvm;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,16 +1,12 @@
 using System;
 using System.ComponentModel;
-using SolroNia.Helper;
 using SolroNia.Models;
+using SolroNia.Utility.Logs;
 using SolroNia.ViewModels;
-using DLogicQOrder.Models.Settings;
-using DLogicQOrder.Models.TableDao;
 using Syncfusion.SfNumericTextBox.XForms;
-using Syncfusion.XForms.Buttons.Renderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Internals;
-using SolroNia.ControlUI;
 
 namespace SolroNia.Views
 {
@@ -39,13 +35,21 @@ namespace SolroNia.Views
 		}
 		public ForceModifier_SOrderView()
 		{
-			InitializeComponent();
-			// The view model comes from the BindingContext set in XAML; popup focus handling is
-			// wired only when it is present.
-			this.model = this.BindingContext as ViewModels.ForceModifier_SOrderViewModel;
-			if (model != null)
+			try
 			{
-				model.PropertyChanged += Model_PropertyChanged;
+				// Builds the XAML-defined controls; named elements stay null until this runs.
+				InitializeComponent();
+				// The view model comes from the BindingContext set in XAML; popup focus handling is
+				// wired only when it is present.
+				this.model = this.BindingContext as ViewModels.ForceModifier_SOrderViewModel;
+				if (model != null)
+				{
+					model.PropertyChanged += Model_PropertyChanged;
+				}
+			}
+			catch (Exception ex)
+			{
+				MireTraOderLogger.Error("Ctor on ForceModifier_SOrderView", ex);
 			}
 		}
 		protected override void OnAppearing()

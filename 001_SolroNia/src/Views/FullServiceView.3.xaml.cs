@@ -4,37 +4,23 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Autofac;
-using Acr.UserDialogs;
 using Newtonsoft.Json.Serialization;
 using SolroNia.ViewModels;
 using SolroNia.Utility;
 using SolroNia.Models;
 using SolroNia.Services;
 using System.Globalization;
-using SolroNia.VIPER.Interface.Presenter.View;
 using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
-using Prism.Services;
 using FormsControls.Base;
-using Syncfusion.DataSource.Extensions;
 
 namespace SolroNia.Views
 {
     /// <summary>
     /// Table Service view.
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FullServiceView : ContentPage, IAnimationPage
     {
-        /// <summary>
-        /// Initializes a new instance of the <see cref="T:Views.FullServiceView"/> class.
-        /// </summary>
-        public FullServiceView()
-        {
-            this.InitializeComponent();
-        }
-
-
         #region Show Table List
 
         /// <summary>
@@ -140,8 +126,8 @@ namespace SolroNia.Views
                             FontSize =  Device.GetNamedSize(NamedSize.Large, typeof(Label))
                         };
                         content.ObjectParameter = el.TableID;
-                        content.Tapped += this.TappableLabel_Tapped;
-                        content.TappedHolding += this.TappableLabel_TappedHolding;
+                        content.Tapped += this.TableList_Label_Tapped;
+                        content.TappedHolding += this.TableList_Label_TappedHolding;
                         border.Content = content;
                     }
                     else if (el.Status == 3)
@@ -152,8 +138,8 @@ namespace SolroNia.Views
                         contentLayout.VerticalOptions = LayoutOptions.FillAndExpand;
                         contentLayout.Spacing = 3;
 
-                        contentLayout.TappedHolding += this.WaitingLayout_TappedHolding;
-                        contentLayout.Tapped += this.WaitingLayout_Tapped;
+                        contentLayout.TappedHolding += this.TableList_WaitingLayout_TappedHolding;
+                        contentLayout.Tapped += this.TableList_WaitingLayout_Tapped;
                         contentLayout.ObjectParameter = el.TableID;
 
                         var content = new Label()
@@ -394,8 +380,8 @@ namespace SolroNia.Views
                                 FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label))
                             };
                             content.ObjectParameter = table.TableID;
-                            content.Tapped += this.TappableLabel_Tapped;
-                            content.TappedHolding += this.TappableLabel_TappedHolding;
+                            content.Tapped += this.TableList_Label_Tapped;
+                            content.TappedHolding += this.TableList_Label_TappedHolding;
                             border.Content = content;
                         }
                         else if (table.Status == 3)
@@ -406,8 +392,8 @@ namespace SolroNia.Views
                             contentLayout.VerticalOptions = LayoutOptions.FillAndExpand;
                             contentLayout.Spacing = 3;
 
-                            contentLayout.TappedHolding += this.WaitingLayout_TappedHolding;
-                            contentLayout.Tapped += this.WaitingLayout_Tapped;
+                            contentLayout.TappedHolding += this.TableList_WaitingLayout_TappedHolding;
+                            contentLayout.Tapped += this.TableList_WaitingLayout_Tapped;
                             contentLayout.ObjectParameter = table.TableID;
 
                             var content = new Label()
@@ -641,8 +627,8 @@ namespace SolroNia.Views
                                 FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label))
                             };
                             content.ObjectParameter = table.TableID;
-                            content.Tapped += this.TappableLabel_Tapped;
-                            content.TappedHolding += this.TappableLabel_TappedHolding;
+                            content.Tapped += this.TableList_Label_Tapped;
+                            content.TappedHolding += this.TableList_Label_TappedHolding;
                             border.Content = content;
                         }
                         else if (table.Status == 3)
@@ -653,8 +639,8 @@ namespace SolroNia.Views
                             contentLayout.VerticalOptions = LayoutOptions.FillAndExpand;
                             contentLayout.Spacing = 3;
 
-                            contentLayout.TappedHolding += this.WaitingLayout_TappedHolding;
-                            contentLayout.Tapped += this.WaitingLayout_Tapped;
+                            contentLayout.TappedHolding += this.TableList_WaitingLayout_TappedHolding;
+                            contentLayout.Tapped += this.TableList_WaitingLayout_Tapped;
                             contentLayout.ObjectParameter = table.TableID;
 
                             var content = new Label()
@@ -790,7 +776,7 @@ namespace SolroNia.Views
         /// </summary>
         /// <param name="sender">Sender.</param>
         /// <param name="e">E.</param>
-        private void TappableLabel_TappedHolding(object sender, EventArgs e)
+        private void TableList_Label_TappedHolding(object sender, EventArgs e)
         {
             var tappableLabel = sender as SolroNia.ControlUI.TappableLabel;
             if (tappableLabel == null)
@@ -815,7 +801,7 @@ namespace SolroNia.Views
         /// </summary>
         /// <param name="sender">Sender.</param>
         /// <param name="e">E.</param>
-        private void TappableLabel_Tapped(object sender, EventArgs e)
+        private void TableList_Label_Tapped(object sender, EventArgs e)
         {
             var tappableLabel = sender as SolroNia.ControlUI.TappableLabel;
             if (tappableLabel == null)
@@ -849,7 +835,7 @@ namespace SolroNia.Views
         /// </summary>
         /// <param name="sender">Sender.</param>
         /// <param name="e">E.</param>
-        private void WaitingLayout_TappedHolding(object sender, EventArgs e)
+        private void TableList_WaitingLayout_TappedHolding(object sender, EventArgs e)
         {
             var waitingLayout = sender as SolroNia.ControlUI.StackLayoutCustom;
             if (waitingLayout == null)
@@ -874,7 +860,7 @@ namespace SolroNia.Views
         /// </summary>
         /// <param name="sender">Sender.</param>
         /// <param name="e">E.</param>
-        private void WaitingLayout_Tapped(object sender, EventArgs e)
+        private void TableList_WaitingLayout_Tapped(object sender, EventArgs e)
         {
             var waitingLayout = sender as SolroNia.ControlUI.StackLayoutCustom;
             if (waitingLayout == null)

@@ -6,7 +6,6 @@ using FormsControls.Base;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FullServiceView : ContentPage, IAnimationPage
     {
         DataTemplate LoadDataTemplate()

@@ -7,6 +7,8 @@ using SolroNia.ViewModels;
 using FormsControls.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter.Crashes;
 
 namespace SolroNia.Views
 {
@@ -59,6 +61,7 @@ namespace SolroNia.Views
             catch (Exception ex)
             {
                 MireTraOderLogger.Error("FullServiceView on " + nameof(FullServiceView), ex);
+                System.Diagnostics.Debug.WriteLine("Oops! Something went wrong!" + ex);
             }
           
         }
@@ -222,6 +225,15 @@ namespace SolroNia.Views
 
         protected override void OnAppearing()
         {
+            try
+            {
+                Analytics.TrackEvent(GetType().ToString());
+            }
+            catch (Exception ex)
+            {
+                Analytics.TrackEvent("Error OnAppearing " + GetType().ToString());
+                Crashes.TrackError(ex);
+            }
             base.OnAppearing();
             try
             {
@@ -242,7 +254,15 @@ namespace SolroNia.Views
         }
         protected override void OnDisappearing()
         {
-            base.OnDisappearing();
+            try
+            {
+                base.OnDisappearing();
+            }
+            catch (Exception ex)
+            {
+                Analytics.TrackEvent("Error OnDisappearing " + GetType().ToString());
+                Crashes.TrackError(ex);
+            }
         }
         #endregion
 

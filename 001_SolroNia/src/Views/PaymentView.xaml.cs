@@ -1,6 +1,4 @@
 using FormsControls.Base;
-using Rg.Plugins.Popup.Extensions;
-using SolroNia.Controls;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -4,28 +4,15 @@ using System.IO;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
-using Syncfusion.SfListView.XForms;
 using SolroNia.Utility;
 using SolroNia.ViewModels;
-using SolroNia.Controls;
-using Syncfusion.SfGridControls;
-using SolroNia.Models.Report_Pos;
-using SolroNia.Models.POSOrder;
-using SolroNia.Services.POS;
 using Syncfusion.XForms.Buttons;
 using Newtonsoft.Json;
-using SolroNia.Utility.PrintUtility;
 using System.Threading.Tasks;
 using System.Linq;
-using SolroNia.Models.Report_POS;
-using FormsControls;
 using FormsControls.Base;
 using FFImageLoading.Forms;
-using SolroNia.Models.Common;
 using SignaturePad.Forms;
-using FFImageLoading;
-using SignaturePad;
-using FFImageLoading.Work;
 
 namespace SolroNia.Views
 {

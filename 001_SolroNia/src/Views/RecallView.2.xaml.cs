@@ -6,14 +6,7 @@ using Xamarin.Forms.Xaml;
 
 namespace SolroNia.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class RecallView : ContentPage, IAnimationPage
 	{
-		public RecallView()
-		{
-			// Builds the XAML, including the RecallPage name that row buttons use to reach
-			// RecallCommand.
-			InitializeComponent();
-		}
 	}
 }

@@ -38,7 +38,16 @@ namespace SolroNia.Views
         
         public RecallView()
         {
-            InitializeComponent();
+            try
+            {
+                // Builds the XAML, including the RecallPage name that row buttons use to reach
+                // RecallCommand.
+                InitializeComponent();
+            }
+            catch (Exception ex)
+            {
+                MireTraOderLogger.Error("Ctor on RecallView", ex);
+            }
         }
 
        

@@ -1,13 +1,10 @@
-using SolroNia.ControlUI;
 using SolroNia.Utility;
-using FFImageLoading;
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SalesView : ContentPage, FormsControls.Base.IAnimationPage
     {
         /// <summary>
@@ -15,7 +12,7 @@ namespace SolroNia.Views
         /// with a thin divider row below. Each button's command comes from the page's
         /// BindingContext and receives the whole item.
         /// </summary>
-        public DataTemplate LoadDataTemplate()
+        public DataTemplate CreateHoldSendRowTemplate()
         {
             var template = new DataTemplate(() =>
             {

@@ -1,4 +1,3 @@
-using SolroNia.Service;
 using SolroNia.Utility;
 using SolroNia.ViewModels;
 using FormsControls.Base;
@@ -6,7 +5,6 @@ using Syncfusion.XForms.Border;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 
 namespace SolroNia.Views
 {

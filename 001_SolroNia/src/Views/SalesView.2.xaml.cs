@@ -1,4 +1,3 @@
-using BraroLioLib.Extensions;
 using SolroNia.ControlUI;
 using SolroNia.Database;
 using SolroNia.Model;

@@ -1,10 +1,5 @@
 using System.Threading.Tasks;
-using SolroNia.Comon;
-using SolroNia.Comon.ViewModels;
-using SolroNia.ControlUI;
-using SolroNia.Managers;
 using SolroNia.Model;
-using SolroNia.ModelView;
 using SolroNia.Utility;
 using SolroNia.ViewModels;
 using FormsControls.Base;
@@ -15,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SalesView : ContentPage, IAnimationPage
     {
         #region FIELDS
@@ -23,10 +17,8 @@ namespace SolroNia.Views
 
         #region PROPERTIES  
         #endregion
-        public SalesView()
+        private void AddUnfocusTapGesture()
         {
-            InitializeComponent();
-
             //Unfocus filterItemText when click screen
             var tapGestureRecognizer = new TapGestureRecognizer();
             tapGestureRecognizer.Tapped += (s, e) =>
@@ -55,7 +47,7 @@ namespace SolroNia.Views
         /// <summary>
         /// Header template showing the summed quantity and the name of an item
         /// </summary>
-        private Grid LoadDataTemplate()
+        private Grid CreateItemGroupHeaderView()
         {
             // Column 0 has zero width and column 1 is fixed at 40, so the quantity and the name
             // share the first row while the second row, one unit high, holds the separator.

@@ -11,7 +11,7 @@ namespace SolroNia.Views
         /// badge, row 1 is a 0.5-unit divider, row 2 holds name and price. Every binding except the
         /// tap commands resolves against the item, so the template is reused per item.
         /// </summary>
-        private object LoadDataTemplate()
+        private object CreateMenuItemView()
         {
             var listViewItem = new Grid()
             {

@@ -4,14 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SalesView : ContentPage,IAnimationPage
     {
-        public SalesView()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreateFooterTemplate()
         {
             // The factory builds a new footer view each time the template is used.

@@ -15,19 +15,14 @@ using System.Timers;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SalesView : ContentPage, IAnimationPage
     {
-        public SalesView()
+        private DataTemplate CreateForcedModifierRowTemplate()
         {
-            InitializeComponent();
-
-            // The page hides the navigation bar and supplies its own layout.
-            NavigationPage.SetHasNavigationBar(this, false);
             // The template builds a fresh cell each time the list needs one, so every handler,
             // behavior and converter below exists once per cell, and the cell's BindingContext is
             // the add-on row.
-            listViewObject.ItemTemplate = new DataTemplate(() =>
+            return new DataTemplate(() =>
             {
                 ColumnDefinition colImg = new ColumnDefinition();
                 // Column widths are fixed except the name column, which takes all remaining width.

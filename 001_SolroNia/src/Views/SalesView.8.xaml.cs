@@ -1,25 +1,16 @@
-using SolroNia.Behaviors;
-using SolroNia.ControlUI.Popups;
 using SolroNia.Converters;
-using SolroNia.Helpers;
-using SolroNia.Managers.Interfaces;
 using SolroNia.Models;
-using SolroNia.Services.Interfaces;
-using SolroNia.Utils;
 using SolroNia.Utility;
 using SolroNia.ViewModels;
-using SolroNiaModel.Models;
 using FFImageLoading.Forms;
 using FormsControls.Base;
 using Prism.Navigation;
 using Rg.Plugins.Popup.Contracts;
-using Rg.Plugins.Popup.Models;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.XForms.Buttons;
-using SyncfusionLicense;
 using System.Linq;
 using System.Resources;
 using Xamarin.Forms;
@@ -31,6 +22,8 @@ namespace SolroNia.Views
     {
         private sealed partial class SaleItemTemplate
         {
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one receipt row as a ViewCell; the item itself is the binding context, so
             /// every "." binding and command parameter below is the row's item.

@@ -2,7 +2,6 @@ using SolroNia.Model;
 using SolroNia.Model.Class;
 using SolroNia.Utility;
 using SolroNia.Utility.Logs;
-using SolroNia.Utility.Message;
 using SolroNia.ViewModels;
 using Syncfusion.ListView.XForms;
 using Syncfusion.ListView.XForms.Control.Helpers;
@@ -64,6 +63,11 @@ namespace SolroNia.Views
             try
             {
                 InitializeComponent();
+
+                // The page hides the navigation bar and supplies its own layout.
+                NavigationPage.SetHasNavigationBar(this, false);
+                listViewObject.ItemTemplate = CreateForcedModifierRowTemplate();
+
                 model = BindingContext as SalesViewModel;
                 visualContainer = ListViewItem.GetVisualContainer();
                 visualContainer.ScrollRows.Changed -= ScrollRows_Changed;
@@ -85,6 +89,8 @@ namespace SolroNia.Views
                 }
                 listViewSaleReceiptDetail.DataSource.SourceCollectionChanged -= DataSource_SourceCollectionChanged;
                 listViewSaleReceiptDetail.DataSource.SourceCollectionChanged += DataSource_SourceCollectionChanged;
+
+                AddUnfocusTapGesture();
             }
             catch (Exception ex)
             {

@@ -1,17 +1,12 @@
 using SolroNia.Services;
 using SolroNia.ViewModels;
-using SolroNia.Views.Popups;
 using SolroNia.Models;
-using Prism.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Syncfusion.XForms.BadgeView;
-using Syncfusion.SfBusyIndicator.XForms;
 using SolroNia.Utility;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SelfOrderView : ContentPage, FormsControls.Base.IAnimationPage
     {
         /// <summary>

@@ -1,19 +1,17 @@
 using Microsoft.AppCenter.Crashes;
-using Syncfusion.DataSource.Extensions;
 using Syncfusion.Licensing;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SelfOrderView : ContentPage, FormsControls.Base.IAnimationPage
     {
          /// <summary>
          /// Builds one category row for the list: a 2-row by 3-column grid. Row 0 holds the content
          /// and row 1 a thin divider. Returns object so it can serve as a data template factory.
          /// </summary>
-         object LoadDataTemplate()
+         object CreateCategoryRowView()
         {
             var refvisitor0 = new global::Xamarin.Forms.Grid
             {

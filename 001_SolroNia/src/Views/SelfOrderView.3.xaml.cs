@@ -11,7 +11,7 @@ namespace SolroNia.Views
         /// Builds the load-more footer: a caption and a spinner stacked in one grid cell, both
         /// bound to IsBusy of the element named "ListViewItem", so only one shows at a time.
         /// </summary>
-        private object LoadDataTemplate()
+        private object CreateLoadMoreView()
         {
             // If no element carries that name, the bindings get a null source.
             var listViewItem = this.FindByName<object>("ListViewItem");

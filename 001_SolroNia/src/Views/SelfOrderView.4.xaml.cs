@@ -11,14 +11,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SelfOrderView : ContentPage, IAnimationPage
     {
-        public SelfOrderView()
-        {
-            InitializeComponent();
-            NavigationPage.SetHasNavigationBar(this, false);
-        }
         public async Task StartPageAnimation()
         {
             ItemCollectionListView.IsVisible = false;
@@ -28,16 +22,6 @@ namespace SolroNia.Views
             ItemCollectionListView.TranslationY = 0;
             ItemCollectionListView.IsVisible = true;
         }
-        protected override void OnDisappearing()
-        {
-            base.OnDisappearing();
-        }
-
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
-        }
-        
         private void SelectedItem(object sender, Xamarin.Forms.ItemTappedEventArgs e)
         {
         }

@@ -1,4 +1,3 @@
-using SolroNia.Resources;
 using SolroNia.ViewModels;
 using SolroNia.Views.Popups;
 using Rg.Plugins.Popup.Services;
@@ -13,7 +12,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SelfOrderView
     {
         ViewModels.SelfOrderViewModel _viewModel;
@@ -80,12 +78,6 @@ namespace SolroNia.Views
 
             StackLayoutContent.Opacity = 1;
             clearNChatValues();
-        }
-        protected override bool OnBackButtonPressed()
-        {
-            // Returning true swallows the hardware back button. The page can then leave only
-            // through in-app navigation, which is what raises the Popped completion above.
-            return true;
         }
         private void LeftMenu_Clicked(object sender, EventArgs e)
         {

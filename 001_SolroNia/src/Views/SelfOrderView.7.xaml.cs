@@ -3,7 +3,6 @@ using SolroNia.Converters;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FormsControls.Base;
-using Rg.Plugins.Popup.Extensions;
 
 namespace SolroNia.Views
 {

@@ -1,15 +1,9 @@
 using SolroNia.Converters;
-using SolroNia.Models.QOrder;
-using SolroNia.Validations.QOrder;
-using SolroNia.ViewModels.QOrder;
 using FFImageLoading.Forms;
 using FormsControls.Base;
-using Prism.Common;
 using Prism.Navigation;
 using Syncfusion.ListView.XForms;
-using Acr.UserDialogs;
 using SolroNia.ViewModels;
-using SolroNia.WsMemberLoyalty;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -17,14 +11,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SelfOrderView : ContentPage, IAnimationPage
     {
-        public SelfOrderView()
-        {
-            this.InitializeComponent();
-        }
-
         /// <summary>
         /// Builds one order-line cell for the receipt list. The returned ViewCell is used as an
         /// item template, so each row gets its own grid, labels and converter instances.

@@ -18,7 +18,6 @@ using Xamarin.Forms;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SelfOrderView : ContentPage, IAnimationPage
     {
         VisualContainer visualContainer;
@@ -58,6 +57,7 @@ namespace SolroNia.Views
             try
             {
                 InitializeComponent();
+                NavigationPage.SetHasNavigationBar(this, false);
                 model = BindingContext as SelfOrderViewModel;
                 visualContainer = SfListViewHelper.GetVisualContainer(ListViewItem);
                 // The handler is removed before it is added so that building the page again cannot
@@ -92,10 +92,6 @@ namespace SolroNia.Views
                 MireTraOderLogger.Error("SelfOrderView() ", ex);
             }
 
-        }
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
         }
         protected override void OnDisappearing()
         {

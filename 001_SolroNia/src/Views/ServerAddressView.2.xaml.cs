@@ -4,31 +4,24 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Rg.Plugins.Popup.Services;
 using FormsControls.Base;
-using SolroNia.Controls;
 using SolroNia.Converters;
-using SolroNia.Dependencies;
 using SolroNia.Models;
 using SolroNia.Utility;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ServerAddressView : ContentPage, IAnimationPage
     {
         #region INSTANCE VARIABLES -------------------------------------------------------------------
 
         TryAgainAlertPopup tryPopup;
         ServerAddress _oSelectedServer = null;
+        Syncfusion.ListView.XForms.SfListView listView;
 
         #endregion INSTANCE VARIABLES ----------------------------------------------------------------------
 
 
         #region CONSTRUCTORS -------------------------------------------------------------------
-
-        public ServerAddressView()
-        {
-            InitializeComponent();
-        }
 
         #endregion CONSTRUCTORS ----------------------------------------------------------------------
 
@@ -239,8 +232,8 @@ namespace SolroNia.Views
             listView.SetBinding(Syncfusion.ListView.XForms.SfListView.IsBusyProperty, "IsBusy");
             listView.IsStickyHeader = true;
             listView.ItemSize = 70;
-            listView.HeaderTemplate = new DataTemplate(CreateHeaderTemplateView);
-            listView.ItemTemplate = new DataTemplate(CreateItemTemplateView);
+            listView.HeaderTemplate = CreateServerHeaderTemplate();
+            listView.ItemTemplate = new DataTemplate(new dn { parentValues = new object[] { this } }.LoadDataTemplate);
             mainGrid.Children.Add(listView, 0, 2);
 
             // Network status and actions

@@ -9,6 +9,8 @@ namespace SolroNia.Views
   {
     private sealed partial class dn
     {
+      internal object[] parentValues;
+
       /// <summary>
       /// Builds one list cell: three equal columns for the address, the connect hint and the
       /// connected note, with a separator row below.

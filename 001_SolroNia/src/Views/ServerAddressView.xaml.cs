@@ -1,6 +1,7 @@
 using FormsControls.Base;
 using System;
 using System.Diagnostics;
+using SolroNia.Utility.Logs;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -33,21 +34,10 @@ namespace SolroNia.Views
             {
                 InitializeComponent();               
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // A failed XAML load only pauses an attached debugger; without one, the exception
-                // is swallowed and the page opens with no content.
-                Debugger.Break();
+                MireTraOderLogger.Error("Ctor on ServerAddressView", ex);
             }           
-        }
-
-        /// <summary>
-        /// Returning true marks the back press as handled, so the hardware back button never leaves
-        /// this page; the user can only move on through the page's own controls.
-        /// </summary>
-        protected override bool OnBackButtonPressed()
-        {
-            return true;
         }
     }
 }

@@ -1,13 +1,9 @@
 using System.Windows.Input;
-using SolroNia.Behaviors;
-using SolroNia.Common;
 using SolroNia.Model;
 using SolroNia.Services;
-using SolroNia.Stream;
 using SolroNia.Utility;
 using SolroNia.ViewModels;
 using FormsControls.Base;
-using Prism.Services.Dialogs;
 using Syncfusion.SfDataGrid.XForms;
 
 using Xamarin.Forms;
@@ -18,11 +14,6 @@ namespace SolroNia.Views
 {
     public partial class SettingView : ContentPage, IAnimationPage
     {
-		public SettingView ()
-		{
-			InitializeComponent ();	
-		}
-
 		private DataTemplate CreateGroupHeaderTemplate ()
 		{
 			// The factory runs once per header, so each group gets its own label and layout.

@@ -7,14 +7,13 @@ using Xamarin.Forms.Xaml.Internals;
 namespace SolroNia.Views
 {
     [XamlFilePath("Views\\SettingView.xaml")]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SettingView : ContentPage, IAnimationPage
     {
         /// <summary>
         /// Builds the list cell for one setting entry in code, so each call returns a fresh cell
         /// with its own grid and label.
         /// </summary>
-        private sealed class SettingItemTemplate
+        private sealed class SettingLabelItemTemplate
         {
             internal object[] parentValues;
             internal SettingView root;

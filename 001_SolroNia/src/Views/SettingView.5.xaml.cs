@@ -17,6 +17,8 @@ namespace SolroNia.Views{
 
 		private sealed partial class PrinterItemTemplate
 		{
+			internal object[] parentValues;
+
 			/// <summary>
 			/// Builds one printer row per item: a tappable two-row grid holding the radio button, a
 			/// spacer box, the conditional Print Test button and a 1-unit separator. Every row gets

@@ -6,55 +6,9 @@ using Xamarin.Forms.Xaml;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SettingView : ContentPage, IAnimationPage
     {
-        #region Constructor
-
-        /// <summary>
-        /// Page for choosing a table. It exposes itself through SettingPage so that cells built
-        /// from the table template can reach its view model.
-        /// </summary>
-        public SettingView()
-        {
-            InitializeComponent();
-            BindingContext = new SettingViewModel(Navigation);
-            // This must be set before the table template's factory runs. Binding sources are read
-            // when each cell is created, so a null SettingPage would leave the button without a
-            // command.
-            SettingPage = this;
-        }
-        #endregion
-
         #region Templates
-
-        private DataTemplate CreateGroupHeaderTemplate()
-        {
-            return new DataTemplate(() =>
-            {
-                var keyLabel = new Label
-                {
-                    FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
-                    TextColor = Color.Black,
-                    FontAttributes = FontAttributes.Bold,
-                    VerticalOptions = LayoutOptions.Center,
-                    HorizontalOptions = LayoutOptions.Start,
-                    Margin = new Thickness(5, 0, 0, 0)
-                };
-                // The header binds to the group's Key, which is the group name shown on the grey
-                // bar.
-                keyLabel.SetBinding(Label.TextProperty, "Key");
-
-                var headerLayout = new StackLayout
-                {
-                    Orientation = StackOrientation.Horizontal,
-                    BackgroundColor = Color.FromRgb(218, 218, 223)
-                };
-                headerLayout.Children.Add(keyLabel);
-
-                return new ViewCell { View = headerLayout };
-            });
-        }
 
         private DataTemplate CreateTableTemplate()
         {

@@ -1,6 +1,4 @@
-using SolroNia.Services.TerminalServices;
 using SolroNia.ViewModels;
-using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.ListView.XForms;
@@ -11,14 +9,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SettingView : ContentPage, FormsControls.Base.IAnimationPage
     {
-        public SettingView()
-        {
-            InitializeComponent();
-        }
-
         // Row layout of the terminal list.
         private DataTemplate CreateTerminalItemTemplate()
         {

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 
 namespace SolroNia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SettingView : ContentPage, IAnimationPage
     {
         /// <summary>

@@ -1,6 +1,6 @@
 using System;
-using SolroNia.ControlUI;
 using SolroNia.Models;
+using SolroNia.Utility;
 using FormsControls.Base;
 using SolroNia.Utility.Logs;
 using SolroNia.ViewModels;
@@ -38,6 +38,16 @@ namespace SolroNia.Views
             try
             {
                 InitializeComponent();
+                // When the XAML sets no view model (no AutoWire on its root), it is resolved from
+                // the container here.
+                if (BindingContext == null)
+                {
+                    ViewModelLocator.SetAutoWireViewModel(this, true);
+                }
+                // This must be set before the table template's factory runs. Binding sources are read
+                // when each cell is created, so a null SettingPage would leave the button without a
+                // command.
+                SettingPage = this;
                 // Stays null if the XAML sets no SettingViewModel, which disables the focus
                 // handling below.
                 settingViewModel = BindingContext as SettingViewModel;

@@ -1,6 +1,5 @@
 using SolroNia.ViewModels;
 using FormsControls.Base;
-using Syncfusion.SfPicker.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

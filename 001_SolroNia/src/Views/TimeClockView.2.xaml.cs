@@ -1,32 +1,20 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using XF;
 using System.Security.Cryptography;
 using Syncfusion.XForms.Buttons;
 using Newtonsoft.Json;
-using SolroNia.Behaviors;
 using FormsControls.Base;
-using SolroNia.Helper;
-using SolroNia.ModelClasses;
-using SolroNia.ModelView;
 using SolroNia.Services;
-using SolroNia.Services.APIs;
-using SolroNia.Services.DataBase;
-using SolroNia.Services.Navigation;
 using SolroNia.Utility;
 using ErrorMessage = SolroNia.Resources.ErrorMessage;
 namespace SolroNia.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class TimeClockView : ContentPage
 	{
-		public TimeClockView ()
-		{
-			InitializeComponent ();
-		}
-
 		private sealed partial class RoleButtonTemplate
 		{
+			internal object[] parentValues;
+
 			internal object LoadDataTemplate()
 			{
 				var roleLabel = new Label

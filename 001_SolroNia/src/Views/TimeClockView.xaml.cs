@@ -1,3 +1,5 @@
+using System;
+using SolroNia.Utility.Logs;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Syncfusion.XForms.Border;
@@ -10,7 +12,14 @@ namespace SolroNia.Views
 	{
 		public TimeClockView()
 		{
-			InitializeComponent ();
+			try
+			{
+				InitializeComponent ();
+			}
+			catch (Exception ex)
+			{
+				MireTraOderLogger.Error("Ctor on TimeClockView", ex);
+			}
 		}
 
 		public TimeClockView(Prism.Navigation.INavigationService _navigationService)

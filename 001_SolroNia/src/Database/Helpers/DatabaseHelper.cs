@@ -1,7 +1,6 @@
 using SolroNia.Model.CustomObject;
 using SolroNia.ObjectStatic;
 using SolroNia.Utility;
-using SolroNia.Utility.Functions;
 using SolroNia.Utility.Logs;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using SolroNia.Contracts.Base;
 using SolroNia.Model.Class;
 using SolroNia.Utility;
 using SolroNia.Utility.Logs;

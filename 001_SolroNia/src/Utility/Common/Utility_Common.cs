@@ -5,27 +5,18 @@ using Xamarin.Forms;
 using System.Data;
 using System.Collections.ObjectModel;
 using FFImageLoading.Forms;
-using SolroNia.Services.XPay.Requests;
-using SolroNia.Infractstructure;
 using Newtonsoft.Json;
-using SolroNia.Model.UIModel;
 using SolroNia.Models;
 using SolroNia.Model;
-using SolroNia.Models.XPayModel;
 using SolroNia.ViewModels;
-using SolroNia.Infractstructure.Localize;
 using Xamarin.Essentials;
-using Prism.Services;
 using SolroNia.Utility.Logs;
 using SolroNia.Model.Class;
-using SolroNia.Model.Class.Utilities;
 using SolroNia.Model.CustomObject;
 using SolroNia.Model.RootObject;
 using SolroNia.ObjectStatic;
 using SolroNia.Utility.Const;
 using SolroNia.Utility.Enum;
-using static SolroNia.Renderers.CustomCheckBox;
-using SolroNia.Services.Peripherals.Entities;
 
 namespace SolroNia.Utility.Common
 {

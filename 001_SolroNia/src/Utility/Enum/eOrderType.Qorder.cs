@@ -19,6 +19,7 @@ namespace SolroNia.Utility.Enum
         Bento,
         Tock,
         Tuango,
-        Walkin
+        Walkin,
+        GoTo
     }
 }

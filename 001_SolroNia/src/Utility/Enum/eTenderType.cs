@@ -3,10 +3,11 @@ using System;
 namespace SolroNia.Utility.Enum
 {
     /// <summary>
-    /// CreditCard is the only member, so its value is 0.
+    /// CreditCard is 0. CREDIT is sent by name as the terminal's tender type.
     /// </summary>
     public enum eTenderType
     {
-        CreditCard
+        CreditCard,
+        CREDIT
     }
 }

@@ -3,7 +3,7 @@ using System;
 namespace SolroNia.Utility.Enum
 {
     /// <summary>
-    /// Implicit values 0-6 follow declaration order. BATCHCLOSE is a batch-level operation among
+    /// Implicit values 0-7 follow declaration order. BATCHCLOSE is a batch-level operation among
     /// the card transaction types.
     /// </summary>
     public enum eTranType
@@ -14,6 +14,7 @@ namespace SolroNia.Utility.Enum
         BATCHCLOSE,
         PreAuth,
         PreAuthCapture,
-        VoidPreAuth
+        VoidPreAuth,
+        ADJUST
     }
 }

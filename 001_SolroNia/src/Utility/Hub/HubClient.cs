@@ -1,5 +1,4 @@
 using SolroNia.Model.Class.HubConnection;
-using SolroNia.Model.Class.MsStoreResult;
 using SolroNia.Utility.Const;
 using SolroNia.Utility.Logs;
 using Microsoft.AspNet.SignalR.Client;

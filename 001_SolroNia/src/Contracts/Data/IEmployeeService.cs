@@ -1,0 +1,6 @@
+namespace SolroNia.Contracts.Data
+{
+    public interface IEmployeeService
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace SolroNia.Model.Class.TimeClock
+{
+    /// <summary>
+    /// A row of RootResultTimeClock.StartEndTime; no field of it is read.
+    /// </summary>
+    public class ClsStartEndTime
+    {
+    }
+}

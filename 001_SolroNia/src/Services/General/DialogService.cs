@@ -1,0 +1,107 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using SolroNia.Contracts.General;
+using SolroNia.Utility.Enum;
+using SolroNia.ViewModels;
+using SolroNia.Bootstrap;
+using Xamarin.Forms;
+
+namespace SolroNia.Services.General
+{
+    /// <summary>
+    /// Shows the app's messages with the page alerts of Xamarin.Forms, always on the main thread
+    /// because the view models call it from worker threads.
+    /// </summary>
+    public class DialogService : IDialogService
+    {
+        public Task ShowDialog(string message, string title, string buttonLabel, eMessage type = eMessage.None)
+        {
+            return ShowAlertAsync(message, title, buttonLabel);
+        }
+
+        public async Task ShowDialog(string message, string title, string buttonLabel, bool backServerAddress, eMessage type = eMessage.None)
+        {
+            await ShowAlertAsync(message, title, buttonLabel);
+            if (backServerAddress)
+            {
+                await AppContainer.Resolve<INavigationService>().NavigateToAsync<ServerAddressViewModel>();
+            }
+        }
+
+        public void ShowToast(string message)
+        {
+            ShowToast(message, 5000);
+        }
+
+        public void ShowToast(string message, int duration = 5000)
+        {
+            ShowAlertAsync(message, string.Empty, "OK");
+        }
+
+        public Task ShowAlertAsync(string message, string title, string buttonLabel)
+        {
+            return OnMainThread(() => CurrentPage.DisplayAlert(title, message, buttonLabel).ContinueWith(t => true));
+        }
+
+        public Task<string> ShowActionSheet(string title, string cancel, string destructive, CancellationToken? cancelToken = null, params string[] buttons)
+        {
+            return OnMainThread(() => CurrentPage.DisplayActionSheet(title, cancel, destructive, buttons));
+        }
+
+        public Task<bool> ShowConfirmOnlyOKAsync(string message, string title, string okLabel, eMessage info = eMessage.None, bool onlyOK = false)
+        {
+            if (onlyOK)
+            {
+                return OnMainThread(() => CurrentPage.DisplayAlert(title, message, okLabel).ContinueWith(t => true));
+            }
+            return ShowConfirmAsync(message, title, okLabel, "Cancel", info);
+        }
+
+        public Task<bool> ShowConfirmAsync(string message, string title, string okLabel, string cancelLabel, eMessage info = eMessage.None)
+        {
+            return OnMainThread(() => CurrentPage.DisplayAlert(title, message, okLabel, cancelLabel));
+        }
+
+        public Task<string> SelectActionAsync(string message, string title, IEnumerable<string> options)
+        {
+            return SelectActionAsync(message, title, "Cancel", options);
+        }
+
+        public Task<string> SelectActionAsync(string message, string title, string cancelLabel, IEnumerable<string> options)
+        {
+            return OnMainThread(() => CurrentPage.DisplayActionSheet(title ?? message, cancelLabel, null, options.ToArray()));
+        }
+
+        private static Page CurrentPage
+        {
+            get
+            {
+                Page page = Application.Current.MainPage;
+                while (page?.Navigation.ModalStack.Count > 0)
+                {
+                    page = page.Navigation.ModalStack.Last();
+                }
+                return (page as NavigationPage)?.CurrentPage ?? page;
+            }
+        }
+
+        private static Task<T> OnMainThread<T>(System.Func<Task<T>> show)
+        {
+            var completion = new TaskCompletionSource<T>();
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                try
+                {
+                    completion.SetResult(await show());
+                }
+                catch (System.Exception ex)
+                {
+                    completion.SetException(ex);
+                }
+            });
+            return completion.Task;
+        }
+    }
+}
