@@ -20,6 +20,11 @@ namespace SolroNia
         protected bool visibaleAnimatedLoading = false;
         protected INavigation Navigation;
 
+        /// <summary>
+        /// The alert popup a page shows over itself, if any; pages remove it when they close.
+        /// </summary>
+        public static Rg.Plugins.Popup.Pages.PopupPage AlertPage { get; set; }
+
         public Application()
         {
             SyncfusionLicenseProvider.RegisterLicense("YOUR_SYNCFUSION_LICENSE_KEY");

@@ -1,3 +1,4 @@
+using SolroNia.Bootstrap;
 using System;
 using System.Data;
 using System.Threading.Tasks;
@@ -89,6 +90,13 @@ namespace SolroNia.ViewModels
         #endregion
 
         #region Constructor
+        /// <summary>
+        /// The login popup builds its own view model, with the app's services.
+        /// </summary>
+        public EmployeeLoginViewModel() : this(AppContainer.Resolve<INavigationService>(), AppContainer.Resolve<IDialogService>())
+        {
+        }
+
         public EmployeeLoginViewModel(INavigationService navigationService,IDialogService dialogService)
             : base(navigationService, dialogService)
         {

@@ -16,7 +16,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using static SolroNia.Utility.Enum;
+using SolroNia.Utility.Enum;
 
 namespace SolroNia.ViewModels
 {

@@ -58,14 +58,14 @@ namespace SolroNia.Views
         }
 
         /// <summary>
-        /// When eOverride is not Yes, model stays null and no panel flags are set.
+        /// When eOverride is not PermissionLogin, model stays null and no panel flags are set.
         /// </summary>
         public EmployeeLoginView(Utility.Enum.eOverridePermission eOverride, Utility.Enum.ePermission permission)
         {
             InitializeComponent();
             BindingContext = new EmployeeLoginViewModel();
 
-            if (eOverride == Utility.Enum.eOverridePermission.Yes)
+            if (eOverride == Utility.Enum.eOverridePermission.PermissionLogin)
             {
                 model = BindingContext as EmployeeLoginViewModel;
                 if (model != null)

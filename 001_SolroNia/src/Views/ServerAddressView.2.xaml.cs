@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Rg.Plugins.Popup.Services;
 using FormsControls.Base;
 using SolroNia.Converters;
@@ -47,7 +46,7 @@ namespace SolroNia.Views
             // instance.
             Singleton<AppData>.Instance.ShowPaymentAmount = false;
 
-            PopupNavigation.Instance.RemovePageAsync(App.AlertPage);
+            PopupNavigation.Instance.RemovePageAsync(Application.AlertPage);
 
             base.OnDisappearing();
         }
@@ -67,7 +66,7 @@ namespace SolroNia.Views
                 {
                     // Open popups get the back press as a message so they can close themselves;
                     // this page does not pop them directly.
-                    MessagingCenter.Send(App.Current, "BackButtonPressed");
+                    MessagingCenter.Send(Application.Current, "BackButtonPressed");
                     return false;
                 }
             }

@@ -8,6 +8,20 @@ namespace SolroNia.Utility.Const
         public static readonly string SmallMoreIcon = "ic_smallmore";
         public static readonly string TapConnectIPAddress = "TapConnect";
         public static readonly string ConnectedIPAddress = "Connected";
+        // Sale-receipt types of the sale channels, as numbered by eSaleReceiptType.
+        public static readonly int QuickSaleValue = (int)Enum.eSaleReceiptType.QuickSale;
+        public static readonly int DINein = (int)Enum.eSaleReceiptType.FullService;
+        public static readonly int DoorDashValue = (int)Enum.eSaleReceiptType.DoorDash;
+        public static readonly int GrubHubValue = (int)Enum.eSaleReceiptType.GrubHub;
+        public static readonly int UberEatValue = (int)Enum.eSaleReceiptType.UberEats;
+        public static readonly int DeliveryValue = (int)Enum.eSaleReceiptType.Delivery;
+        public static readonly int PostmatesValue = (int)Enum.eSaleReceiptType.Postmates;
+        public static readonly int BentoBoxValue = (int)Enum.eSaleReceiptType.Bento;
+        public static readonly int BentCartValue = (int)Enum.eSaleReceiptType.Bentocart;
+        public static readonly int FuanTuanValue = (int)Enum.eSaleReceiptType.FuanTuan;
+        public static readonly int TockValue = (int)Enum.eSaleReceiptType.Tock;
+        public static readonly int TuangoValue = (int)Enum.eSaleReceiptType.Tuango;
+        public static readonly int WalkinValue = (int)Enum.eSaleReceiptType.Walkin;
         public static readonly string QuickServiceIcon = "Dark_Sales.png";
         public static readonly string FullServiceIcon = "Dark_DineIn.png";
         public static readonly string SelfOrderIcon = "Dark_SelfOrder.png";

@@ -30,7 +30,7 @@ namespace SolroNia.Utility.Logs
                     LineEnding = LineEndingMode.CRLF,
                     ArchiveAboveSize = 10 * 1024
                 };
-                fileTarget.Layout = Layout.FromString("${longdate} ${logger} ${message}${exception:format=ToString}");
+                fileTarget.Layout = NLog.Layouts.Layout.FromString("${longdate} ${logger} ${message}${exception:format=ToString}");
                 config.AddRule(LogLevel.Debug, LogLevel.Error, fileTarget, "*");
                 if (LogManager.Configuration == null)
                 {

@@ -12,7 +12,7 @@ namespace SolroNia.ViewModels.Base
         internal readonly IDialogService _dialogService;
         private bool _isBusy;
         private string _BackIcon;
-        private Application CurrentApplication => Application.Current;
+        private Xamarin.Forms.Application CurrentApplication => Application.Current;
 
 
         public ViewModelBase(INavigationService navigationService, IDialogService dialogService)
