@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using SolroNia.Utility;
@@ -107,6 +108,14 @@ namespace SolroNia
         {
             // Adding a ResourceDictionary merges its entries into the application resources.
             Current.Resources.Add(Styles.GeneralDevicesStyle.SharedInstance);
+            // The font names in App.xaml are per platform; the pages read them as plain strings.
+            foreach (string key in Current.Resources.Keys.ToList())
+            {
+                if (Current.Resources[key] is OnPlatform<string> font)
+                {
+                    Current.Resources[key] = (string)font;
+                }
+            }
         }
     }
 }

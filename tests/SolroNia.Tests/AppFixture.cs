@@ -1,0 +1,77 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using FormsHost;
+using Microsoft.AspNetCore.Builder;
+using SolroNia.Utility;
+using Xamarin.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SolroNia.Tests
+{
+    /// <summary>
+    /// Helpers shared by the tests: a fresh data folder per test, the in-process POS server, the
+    /// app started as FormsHost starts it, and bounded waits.
+    /// </summary>
+    public static class AppFixture
+    {
+        /// <summary>
+        /// Points the app's files (settings, SQLite cache, logs) at a new empty folder.
+        /// </summary>
+        public static void FreshData()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "solronia-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Environment.SetEnvironmentVariable("SOLRONIA_DATA", folder);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
+            Database.Helpers.DatabaseHelper.sqliteconnection = null;
+        }
+
+        public static async Task<WebApplication> StartServerAsync()
+        {
+            WebApplication server = await PosServer.Server.StartAsync();
+            return server;
+        }
+
+        public static string AddressOf(WebApplication server)
+        {
+            return new Uri(server.Urls.First()).Authority;
+        }
+
+        public static void StartApp()
+        {
+            Host.Start();
+        }
+
+        /// <summary>
+        /// Waits (at most 20 s) until the condition holds, letting the app's own work run.
+        /// </summary>
+        public static T WaitFor<T>(Func<T> probe, Func<T, bool> done, string what)
+        {
+            var clock = Stopwatch.StartNew();
+            T value = probe();
+            while (!done(value))
+            {
+                if (clock.Elapsed > TimeSpan.FromSeconds(20))
+                {
+                    throw new TimeoutException("Timed out waiting for " + what + "\n" + Host.Screen());
+                }
+                Thread.Sleep(100);
+                Host.WaitIdle();
+                value = probe();
+            }
+            return value;
+        }
+
+        public static Page WaitForPage<TPage>() where TPage : Page
+        {
+            return WaitFor(() => Host.CurrentPage, page => page is TPage, typeof(TPage).Name);
+        }
+    }
+}
