@@ -243,9 +243,10 @@ namespace FormsHost
                 return "! a dialog is open: answer it first";
             }
 
-            int space = rest.IndexOf(' ');
-            string key = space < 0 ? rest : rest.Substring(0, space);
-            string text = space < 0 ? string.Empty : rest.Substring(space + 1);
+            // The name may be quoted when it has spaces: type "Employee ID" 1234.
+            int space = rest.StartsWith("\"", StringComparison.Ordinal) ? rest.IndexOf('"', 1) + 1 : rest.IndexOf(' ');
+            string key = (space <= 0 ? rest : rest.Substring(0, space)).Trim('"');
+            string text = space <= 0 || space >= rest.Length ? string.Empty : rest.Substring(space + 1);
             if (key.Length == 0)
             {
                 return "! usage: type <name> <text>";
@@ -278,7 +279,24 @@ namespace FormsHost
                 }
 
                 System.Type valueType = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                object value = text.Length == 0 && valueType != typeof(object) ? null : valueType == typeof(object) ? (object)text : Convert.ChangeType(text, valueType, CultureInfo.InvariantCulture);
+                object value = text;
+                if (valueType != typeof(object) && text.Length == 0)
+                {
+                    // Cleared: null, or zero for a plain number.
+                    value = valueType == property.PropertyType && valueType.IsValueType ? Activator.CreateInstance(valueType) : null;
+                }
+                else if (valueType != typeof(object))
+                {
+                    try
+                    {
+                        value = Convert.ChangeType(text, valueType, CultureInfo.InvariantCulture);
+                    }
+                    catch (FormatException)
+                    {
+                        return "! " + Screen.Describe(node) + " takes a " + valueType.Name + ", not " + Screen.Quote(text);
+                    }
+                }
+
                 property.SetValue(element, value);
             }
             else

@@ -115,6 +115,10 @@ namespace FormsHost
                     return;
                 }
 
+                // Android gives every app its files folders; .NET reports a folder that does not
+                // exist yet as "" (e.g. ~/.local/share on a fresh machine), so make them.
+                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
+                Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create);
                 ui = new UiThread(ReportError, Refresh);
                 Device.PlatformServices = new ConsolePlatformServices(ui, typeof(SolroNia.Application).Assembly);
                 Device.Info = new ConsoleDeviceInfo();
@@ -189,8 +193,9 @@ namespace FormsHost
         }
 
         /// <summary>
-        /// Runs one command (show, tap, type, select, answer, back, wait, quit) as the user
-        /// would, lets the main thread settle, and returns what happened and the screen.
+        /// Runs one command as the user would (show, tap, type, select, answer, back, swipe,
+        /// sign, wait, quit), lets the main thread settle, and returns what happened and the
+        /// screen.
         /// </summary>
         public static string Run(string command)
         {
@@ -206,6 +211,8 @@ namespace FormsHost
             }
             catch (Exception ex)
             {
+                // Thrown by the app while it handled the input: a crash on Android.
+                ReportError(ex);
                 result = "! " + verb + " failed: " + ex.Message;
             }
 
