@@ -92,7 +92,8 @@ namespace FormsHost
                 string done = TapOne(n);
                 if (done != null)
                 {
-                    return done;
+                    // Say where the touch landed when a container took it.
+                    return n == node || done.StartsWith("!", StringComparison.Ordinal) ? done : done + " (at " + What(node) + ")";
                 }
             }
 

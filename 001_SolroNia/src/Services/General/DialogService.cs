@@ -79,10 +79,7 @@ namespace SolroNia.Services.General
             get
             {
                 Page page = Application.Current.MainPage;
-                while (page?.Navigation.ModalStack.Count > 0)
-                {
-                    page = page.Navigation.ModalStack.Last();
-                }
+                page = page?.Navigation.ModalStack.LastOrDefault() ?? page;
                 return (page as NavigationPage)?.CurrentPage ?? page;
             }
         }
