@@ -74,14 +74,23 @@ namespace SolroNia.Utility
                     if (await viewModel._dialogService.ShowConfirmAsync(constMessage.Show_Permission_Message_Confirm, "Warning", "Overwrite", "OK", eMessage.Warning))
                     {
                         EmployeeLoginView popup = new EmployeeLoginView(eOverridePermission.PermissionLogin, permission);
-                        await PopupNavigation.PushAsync(popup);
-                        MessagingCenter.Subscribe<object>(viewModel, "OverridePermission", async (value) =>
+                        // The popup sends its answer (OverridePermission) just after it has closed,
+                        // so the close alone can resume this method before the answer is in: wait
+                        // for the answer too (briefly, should the popup close without one).
+                        TaskCompletionSource<bool> answer = new TaskCompletionSource<bool>();
+                        MessagingCenter.Subscribe<object>(viewModel, "OverridePermission", (value) =>
                         {
-                            CheckPermission = Convert.ToBoolean(value);
-                            IsOverwirtePermission = CheckPermission;
                             MessagingCenter.Unsubscribe<object>(viewModel, "OverridePermission");
+                            answer.TrySetResult(Convert.ToBoolean(value));
                         });
+                        await PopupNavigation.PushAsync(popup);
                         await popup.PopupClosedTask;
+                        if (await Task.WhenAny(answer.Task, Task.Delay(1000)) == answer.Task)
+                        {
+                            CheckPermission = answer.Task.Result;
+                        }
+                        MessagingCenter.Unsubscribe<object>(viewModel, "OverridePermission");
+                        IsOverwirtePermission = CheckPermission;
                     }
                     else { CheckPermission = false; }
                 }

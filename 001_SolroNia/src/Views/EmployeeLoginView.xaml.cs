@@ -112,8 +112,10 @@ namespace SolroNia.Views
 
         protected override bool OnBackgroundClicked()
         {
+            // CloseAsync closes the popup itself; letting the base close it as well would remove
+            // it a second time.
             (BindingContext as EmployeeLoginViewModel).CloseAsync(false);
-            return base.OnBackgroundClicked();
+            return false;
         }
         protected override bool OnBackButtonPressed()
         {

@@ -46,6 +46,8 @@ namespace SolroNia.Views
 
                 InitializeComponent();
                 Init_Image();
+                // The feature tiles are built by the template in MainView.2.
+                BindableLayout.SetItemTemplate(FeatureTiles, CreateMenuItemTemplate());
             }
             catch(Exception ex)
             {
