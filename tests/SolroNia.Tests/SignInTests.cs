@@ -2,7 +2,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using FormsHost;
 using Rg.Plugins.Popup.Services;
+using SolroNia.Bootstrap;
 using SolroNia.Utility;
+using SolroNia.Utility.Enum;
+using SolroNia.ViewModels;
 using SolroNia.Views;
 using Xunit;
 
@@ -49,6 +52,21 @@ namespace SolroNia.Tests
             AppFixture.WaitFor(() => Host.Screen(), screen => screen.Contains("Invalid employee ID"), "the refusal");
             Assert.Null(AppSettings.Employee);
             Assert.IsType<EmployeeLoginView>(PopupNavigation.Instance.PopupStack.Last());
+        }
+    
+        [Fact]
+        public async Task AUserWithoutTheRightIsRefusedWhenNoManagerOverrides()
+        {
+            await using var server = await StartAtMainMenuAsync();
+            Host.Run("type inputPassword 2222");
+            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.Count, count => count == 0, "the sign-in");
+            var viewModel = AppContainer.Resolve<MainViewModel>();
+
+            Task<bool> granted = Task.Run(() => Utils.CheckPermissionEmployeeAsync(viewModel, 2, ePermission.PAYMENT_BILL));
+            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("sufficient permission"), "the permission warning");
+            Host.Run("answer OK");
+
+            Assert.False(await granted.WaitAsync(System.TimeSpan.FromSeconds(20)));
         }
     }
 }
