@@ -2,6 +2,7 @@
 // (server address, store, display options, licence delay date) persist in a JSON file, as they
 // persist in the platform's preferences on a device. Folder: $SOLRONIA_DATA if set, otherwise
 // <LocalApplicationData>/SolroNia; file: settings.json.
+using Stubs.Shared;
 using System;
 using System.Globalization;
 using Newtonsoft.Json.Linq;

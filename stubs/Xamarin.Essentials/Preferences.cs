@@ -2,6 +2,7 @@
 // here): Preferences persist in a JSON file, as they persist in the platform's shared
 // preferences on a device. Folder: $SOLRONIA_DATA if set, otherwise
 // <LocalApplicationData>/SolroNia; file: preferences.json. The app stores strings only.
+using Stubs.Shared;
 using System;
 using Newtonsoft.Json.Linq;
 

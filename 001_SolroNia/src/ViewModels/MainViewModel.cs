@@ -221,33 +221,13 @@ namespace SolroNia.ViewModels
         }
 
         /// <summary>
-        /// Security/logout with SessionID, WorkstationID, Emplyees (sic) and Store, as the shift
-        /// service sends it. Returns the raw reply.
+        /// Security/logout through the shift service, which builds its request. Returns the raw reply.
         /// </summary>
         private string SendLogout()
         {
             try
             {
-                DataSet dataSet = new DataSet();
-
-                DataTable paramTable = ConvertObjectVsDataTable.ObjectToDataTable<SessionModel>(AppSettings.GetSession());
-                paramTable.TableName = "SessionID";
-                dataSet.Tables.Add(paramTable);
-
-                paramTable = new DataTable("WorkstationID");
-                paramTable.Columns.Add("WorkstationID");
-                paramTable.Rows.Add(AppSettings.WorkStation?.WorkstationID);
-                dataSet.Tables.Add(paramTable);
-
-                paramTable = ConvertObjectVsDataTable.ObjectToDataTable<EmployeeModel>(AppSettings.Employee);
-                paramTable.TableName = "Emplyees";
-                dataSet.Tables.Add(paramTable);
-
-                paramTable = ConvertObjectVsDataTable.ObjectToDataTable<StoreModel>(AppSettings.StoreCurrent);
-                paramTable.TableName = "Store";
-                dataSet.Tables.Add(paramTable);
-
-                return DependencyService.Get<IRequestService>().NewProcessRequest("Security", "logout", JsonConvert.SerializeObject(dataSet)).Result;
+                return new Start_EndShiftService().Logout();
             }
             catch (Exception ex)
             {
@@ -480,13 +460,6 @@ namespace SolroNia.ViewModels
             DataSet dataSet = new DataSet();
             IDeviceService device = DependencyService.Get<IDeviceService>();
 
-            Workstation ws = new Workstation
-            {
-                WorkstationID = AppSettings.WorkStation?.WorkstationID,
-                IsSaleReceiptFromOrder = false,
-                StoreID = AppSettings.StoreCurrent?.StoreID,
-                IsRemoteStore = "2"
-            };
             LicenseDataTable license = new LicenseDataTable
             {
                 DeviceID = device == null ? string.Empty : device.GetDeviceID(),
@@ -499,7 +472,7 @@ namespace SolroNia.ViewModels
             table.TableName = "Session";
             dataSet.Tables.Add(table);
 
-            table = ws.ObjectToDataTable<Workstation>();
+            table = AppSettings.GetWorkstation().ObjectToDataTable<Workstation>();
             table.TableName = "Workstation";
             dataSet.Tables.Add(table);
 

@@ -67,6 +67,14 @@ namespace SolroNia.Services.Data
 		/// openAmount, closeAmount and logout differ only in the action name they send to the
 		/// "Security" facade.
 		/// </summary>
+        /// <summary>
+        /// Signs the current employee out (Security/logout) and returns the raw reply.
+        /// </summary>
+        public string Logout()
+        {
+            return this.logout(InitDatasetFor_Logout()).Result;
+        }
+
 		private async Task<string> openAmount(DataSet dataSet)
 		{
 			string dsParams = JsonConvert.SerializeObject(dataSet);

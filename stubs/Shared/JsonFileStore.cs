@@ -1,15 +1,15 @@
-// Stand-in for Xamarin.Essentials (its netstandard build throws here): the file behind Preferences.
+// Shared by the Plugin.Settings and Xamarin.Essentials stand-ins: the file behind CrossSettings
+// and Preferences (linked into both projects).
 // One JSON object per file, read on every access and rewritten on every change (through a
 // temporary file), so a value set by one part of the app, or by an earlier run, is seen by the
 // next read. The folder is $SOLRONIA_DATA when set (tests point it at their own folder),
-// otherwise <LocalApplicationData>/SolroNia; the Plugin.Settings stand-in uses the
-// same rule.
+// otherwise <LocalApplicationData>/SolroNia.
 using System;
 using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-namespace Xamarin.Essentials
+namespace Stubs.Shared
 {
     internal sealed class JsonFileStore
     {
