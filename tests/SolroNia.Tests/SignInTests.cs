@@ -55,6 +55,27 @@ namespace SolroNia.Tests
         }
     
         [Fact]
+        public async Task AManagerOverrideGrantsTheRightAndKeepsTheSignedInUser()
+        {
+            await using var server = await StartAtMainMenuAsync();
+            Host.Run("type inputPassword 2222");
+            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.Count, count => count == 0, "the sign-in");
+            var viewModel = AppContainer.Resolve<MainViewModel>();
+
+            Task<bool> granted = Task.Run(() => Utils.CheckPermissionEmployeeAsync(viewModel, 2, ePermission.PAYMENT_BILL));
+            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("sufficient permission"), "the permission warning");
+            Host.Run("answer Overwrite");
+            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the override popup");
+            // Sign-in ignores a second entry within 500 ms (the app's double-tap guard), as a user's pause would.
+            Host.Run("wait 1");
+            Host.Run("type inputPassword 1111");
+
+            Assert.True(granted.Wait(System.TimeSpan.FromSeconds(20)), "the override did not finish\n" + Host.Screen());
+            Assert.True(granted.Result);
+            Assert.Equal(2, AppSettings.Employee.EmployeeID);
+        }
+
+        [Fact]
         public async Task AUserWithoutTheRightIsRefusedWhenNoManagerOverrides()
         {
             await using var server = await StartAtMainMenuAsync();
