@@ -83,6 +83,14 @@ namespace PosServer.Data
         public HashSet<string> OpenShiftWorkstations { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         public List<LicenceRequest> LicenceRequests { get; } = new List<LicenceRequest>();
 
+        /// <summary>Raised (table ID, sale receipt ID) after a ticket is created, updated, paid or moves table.</summary>
+        public event Action<string, string>? ReceiptChanged;
+        /// <summary>Raised (from, message) after the menu changes.</summary>
+        public event Action<string, string>? MenuChanged;
+
+        public void RaiseReceiptChanged(string tableId, string saleReceiptId) => ReceiptChanged?.Invoke(tableId, saleReceiptId);
+        public void RaiseMenuChanged(string from, string message) => MenuChanged?.Invoke(from, message);
+
         #region Store
 
         /// <summary>
