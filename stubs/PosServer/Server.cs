@@ -92,6 +92,8 @@ namespace PosServer
             GlobalFacade.Register(dispatcher);
             LicenseFacade.Register(dispatcher);
             PhoneRequests.Register(dispatcher);
+            ReceiptFacade.Register(dispatcher);
+            PrinterFacade.Register(dispatcher);
             return dispatcher;
         }
 

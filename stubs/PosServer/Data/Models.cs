@@ -301,6 +301,13 @@ namespace PosServer.Data
         public string? Picture { get; set; }
         public int Status { get; set; }
         public string? Description { get; set; }
+        /// <summary>Live fields of the table replies (Models.TableModel), set by PosStore.LiveTable.</summary>
+        public string? CustomerID { get; set; }
+        public string? NumberOfGuest { get; set; }
+        public string? EmployeeFirstName { get; set; }
+        public string? DurationTime { get; set; }
+        public decimal TotalAmount { get; set; }
+        public string? SaleReceiptID { get; set; }
 
         public Table Copy()
         {

@@ -82,6 +82,14 @@ namespace PosServer.Data
         /// <summary>Workstations with an open shift (opened by later facades; read by logout).</summary>
         public HashSet<string> OpenShiftWorkstations { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         public List<LicenceRequest> LicenceRequests { get; } = new List<LicenceRequest>();
+        /// <summary>Tickets (Receipt/newReceipt ...), in the order they were created.</summary>
+        public List<Ticket> Tickets { get; } = new List<Ticket>();
+        /// <summary>Every text the printer calls printed (PrinterService/Printer_...), oldest first.</summary>
+        public List<string> PrintedTexts { get; } = new List<string>();
+        /// <summary>Customers with the cards linked to them (phone InsertCustomerAndCard).</summary>
+        public List<Customer> Customers { get; } = new List<Customer>();
+        /// <summary>The last SaleReceiptNumber given (newReceipt numbers tickets 1, 2, ...).</summary>
+        public int LastReceiptNumber { get; set; }
 
         /// <summary>Raised (table ID, sale receipt ID) after a ticket is created, updated, paid or moves table.</summary>
         public event Action<string, string>? ReceiptChanged;
@@ -366,6 +374,41 @@ namespace PosServer.Data
             return Areas.Where(a => string.IsNullOrEmpty(a.StoreID) || SameId(a.StoreID, store.StoreID))
                 .OrderBy(a => a.AreaOrder)
                 .ToList();
+        }
+
+        #endregion
+
+        #region Tickets and live table status
+
+        public Ticket? FindTicket(string? saleReceiptId)
+        {
+            return string.IsNullOrEmpty(saleReceiptId) ? null : Tickets.FirstOrDefault(t => SameId(t.Id, saleReceiptId));
+        }
+
+        /// <summary>
+        /// The table as the floor plan reads it (Models.TableModel): the status set by
+        /// setTableStatus (2 printed, 3 waiting for server), else 1 while an open ticket is on it,
+        /// else 0 vacant; guests, customer, server, time and amount from its open ticket (or the
+        /// "CustomerID;NumberOfGuest" description of a held table).
+        /// </summary>
+        public Table LiveTable(Table table)
+        {
+            var reply = table.Copy();
+            var ticket = Tickets.LastOrDefault(t => t.IsOpenTicket && SameId(t.TableID, table.TableID));
+            reply.Status = table.Status != 0 ? table.Status : ticket != null ? 1 : 0;
+            var parts = (table.Description ?? string.Empty).Split(';');
+            reply.CustomerID = ticket?.Text("CustomerID") ?? (parts[0].Length > 0 ? parts[0] : null);
+            reply.NumberOfGuest = ticket != null ? ticket.Text("GuestsNum") : parts.Length > 1 ? parts[1] : null;
+            reply.SaleReceiptID = ticket?.Id;
+            reply.TotalAmount = ticket?.TotalAmount ?? 0m;
+            if (ticket != null)
+            {
+                var cashier = Cell.Int(ticket.Header, "CashierID");
+                reply.EmployeeFirstName = Employees.FirstOrDefault(e => e.EmployeeID == cashier)?.EmployeeFirstName;
+                var time = DateTime.Now - ticket.Created;
+                reply.DurationTime = $"{(int)time.TotalHours}:{time.Minutes:00}";
+            }
+            return reply;
         }
 
         #endregion

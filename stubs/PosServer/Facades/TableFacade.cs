@@ -1,6 +1,6 @@
 // Part of the stand-in for the POS back-end (which can't be had here): the "Table" facade
 // (Services/Data/TableService.cs, FullService.FindTableByAreaId): the tables of the dining
-// areas with their live status.
+// areas with their live status (PosStore.LiveTable; setTableStatus is in ReceiptFacade.cs).
 using PosServer.Data;
 using PosServer.Wire;
 
@@ -21,7 +21,7 @@ namespace PosServer.Facades
         {
             return StoreScope.Reply(request, new[] { "Tables" }, (data, store) => new Dictionary<string, object?>
             {
-                ["Tables"] = data.TablesOfStore(store),
+                ["Tables"] = data.TablesOfStore(store).Select(data.LiveTable).ToList(),
             });
         }
 
@@ -39,7 +39,7 @@ namespace PosServer.Facades
                 {
                     ["Tables"] = area == null
                         ? new List<Table>()
-                        : data.TablesOfStore(store).Where(t => PosStore.SameId(t.AreaID, area.AreaID)).ToList(),
+                        : data.TablesOfStore(store).Where(t => PosStore.SameId(t.AreaID, area.AreaID)).Select(data.LiveTable).ToList(),
                 };
                 if (area == null)
                 {
