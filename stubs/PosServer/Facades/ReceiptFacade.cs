@@ -154,9 +154,9 @@ namespace PosServer.Facades
                 }
                 if (!payment || ticket.Status == "FIN")
                 {
-                    // A sent order or a paid ticket ends a printed / waiting mark on its table.
-                    var table = data.Tables.FirstOrDefault(t => PosStore.SameId(t.TableID, ticket.TableID));
-                    if (table != null)
+                    // A sent order or a paid ticket ends a printed / waiting mark on its table, a
+                    // move the one on the table it left.
+                    foreach (var table in data.Tables.Where(t => PosStore.SameId(t.TableID, ticket.TableID) || PosStore.SameId(t.TableID, oldTableId)))
                     {
                         table.Status = 0;
                         table.Description = string.Empty;
