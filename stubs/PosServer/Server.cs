@@ -94,6 +94,7 @@ namespace PosServer
             PhoneRequests.Register(dispatcher);
             ReceiptFacade.Register(dispatcher);
             PrinterFacade.Register(dispatcher);
+            MailFacade.Register(dispatcher);
             return dispatcher;
         }
 

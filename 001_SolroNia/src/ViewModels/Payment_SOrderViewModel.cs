@@ -139,12 +139,11 @@ namespace SolroNia.ViewModels
             INavigationService navigationService, IDialogService dialogService)
             : base(navigationService, dialogService)
         {
-            // The setup runs on a worker thread, so the commands and labels may still be null or
-            // empty for a moment after the view model is built; InitCommand only fills commands
-            // that are still null.
+            // The commands are made before the page binds them; the labels are filled on a worker
+            // thread and may be empty for a moment.
+            InitCommand();
             Task.Run(() =>
             {
-                InitCommand();
                 _LoginName = AppSettings.Employee?.EmployeeFirstName;
                 AutoGratuityLabel = AppSettings.AutoGratuityName;
                 PartyGratuityLable = AppSettings.ServiceChargeName;
@@ -3318,6 +3317,7 @@ namespace SolroNia.ViewModels
                 return _DisplayFullScreenAlertVisible;
             }
         }
+        private Color _BgHeaderAlertView;
         public Color BgHeaderAlertView
         {
             set

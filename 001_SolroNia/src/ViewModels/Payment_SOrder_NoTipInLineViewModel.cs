@@ -58,9 +58,9 @@ namespace SolroNia.ViewModels
 
         public Payment_SOrder_NoTipInLineViewModel(INavigationService navigationService, IDialogService dialogService) : base(navigationService, dialogService)
 {
+            InitCommand();
             Task.Run(() =>
             {
-                InitCommand();
                 _LoginName = AppSettings.Employee?.EmployeeFirstName;
                 AutoGratuityLabel = AppSettings.AutoGratuityName;
                 PartyGratuityLable = AppSettings.ServiceChargeName;

@@ -278,7 +278,7 @@ namespace SolroNia.ViewModels
                 {
                     return false;
                 }
-                body = UtilityEmail.AddEmailTemplate(rootCurrent);
+                body = GetBodySaleReceipt();
                 // The JSON property names come from the member names: Email, Subject and Body.
                 var objectSendmail = new { Email, Subject = subject, Body = body.ToString() };
                 bool result = false;

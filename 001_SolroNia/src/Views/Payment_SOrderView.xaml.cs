@@ -116,7 +116,7 @@ namespace SolroNia.Views
 			catch (Exception ex)
 			{
                 model.IsBusy = false;
-                Logs.MireTraOderLogger.Error($"GetSignaturePad on PaymentViewView", ex);
+                Utility.Logs.MireTraOderLogger.Error($"GetSignaturePad on PaymentViewView", ex);
 			}
 		}
 

@@ -413,4 +413,12 @@ namespace PosServer.Data
         public string TableName { get; set; } = string.Empty;
         public long Version { get; set; }
     }
+
+    /// <summary>An e-mail the mail server sent.</summary>
+    public sealed class Mail
+    {
+        public string To { get; set; } = string.Empty;
+        public string Subject { get; set; } = string.Empty;
+        public string Body { get; set; } = string.Empty;
+    }
 }

@@ -88,6 +88,8 @@ namespace PosServer.Data
         public List<string> PrintedTexts { get; } = new List<string>();
         /// <summary>Customers with the cards linked to them (phone InsertCustomerAndCard).</summary>
         public List<Customer> Customers { get; } = new List<Customer>();
+        /// <summary>Every e-mail sent (phone SendMailSaleReceipt), oldest first.</summary>
+        public List<Mail> Mails { get; } = new List<Mail>();
         /// <summary>The last SaleReceiptNumber given (newReceipt numbers tickets 1, 2, ...).</summary>
         public int LastReceiptNumber { get; set; }
 
