@@ -2,9 +2,15 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
+using SolroNia.Model.Class.HubConnection;
+using SolroNia.Model.RootObject;
+using SolroNia.Services.Data;
 using SolroNia.Utility;
+using SolroNia.Utility.Common;
 using SolroNia.Utility.Hub;
 using SolroNia.Utility.Logs;
+using SolroNia.ViewModels;
 using SolroNia.Views;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
@@ -61,6 +67,7 @@ namespace SolroNia
                 AppCenter.Start("ios=YOUR_IOS_APP_SECRET;" +
                                 "android=YOUR_ANDROID_APP_SECRET;",
                     typeof(Analytics), typeof(Crashes));
+                MessagingCenter.Subscribe<ClsOnBroadCast>(this, "OnBroadCastMessageForGetMenu", OnBroadCastMessageForGetMenu);
                 // Runs on the thread pool so connecting does not block startup on the UI thread.
                 Task.Run(() => { HubClient.InitConnection(); });
             }
@@ -102,6 +109,38 @@ namespace SolroNia
             {
                 MireTraOderLogger.Error("OnResume On App", e);
             }
+        }
+
+        /// <summary>
+        /// The server says the menu changed: when its table versions differ from the downloaded
+        /// ones, the menu must be fetched again (the main menu's notice, the Send check).
+        /// </summary>
+        private void OnBroadCastMessageForGetMenu(ClsOnBroadCast broadCast)
+        {
+            Task.Run(() =>
+            {
+                try
+                {
+                    var versions = JsonConvert.DeserializeObject<RootResultAutoSendMesssage>(new AutoSendMesssageService().findAutoSendMesssageAll());
+                    if (versions?.AutoSendMesssage == null || !Utility_Common.CheckIsAutoGetMenu(versions.AutoSendMesssage))
+                    {
+                        return;
+                    }
+                    AppSettings.IsAutoGetMenu = true;
+                    AppSettings.IsNotifyGetMenu = true;
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        if (MainPage?.Navigation.NavigationStack.LastOrDefault()?.BindingContext is MainViewModel model)
+                        {
+                            model.VisibleNotify = AppSettings.IsNotifyGetMenu;
+                        }
+                    });
+                }
+                catch (Exception ex)
+                {
+                    MireTraOderLogger.Error("OnBroadCastMessageForGetMenu On App", ex);
+                }
+            });
         }
 
         private void LoadStyles()

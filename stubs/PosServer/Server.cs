@@ -92,6 +92,7 @@ namespace PosServer
             GlobalFacade.Register(dispatcher);
             LicenseFacade.Register(dispatcher);
             PhoneRequests.Register(dispatcher);
+            AdminFacade.Register(dispatcher);
             return dispatcher;
         }
 
@@ -113,6 +114,7 @@ namespace PosServer
             app.MapPost(ConnectorService + "/NewProcessPhoneRequest", context => Process(context, "NewProcessPhoneRequest", phone: true));
             app.MapPost(PosService + "/NewProcessRequestServer", context => Process(context, "NewProcessRequestServer", phone: false));
             app.MapPost(PaymentService + "/ProcessRequestForQOrder", context => Process(context, "ProcessRequestForQOrder", phone: false));
+            ChatHub.Map(app);
 
             // Item images (AppSettings.Path_Folder_ItemImages, spelled BrarolioService there;
             // routes match case-insensitively) and sale-type icons (Path_Folder_SaleTypeIcon).

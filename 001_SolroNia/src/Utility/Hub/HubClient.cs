@@ -59,6 +59,7 @@ namespace SolroNia.Utility.Hub
                 Connection.StateChanged += Connection_StateChanged;
                 IsDisConnected = false;
                 AppSettings.IsConnectedTransferMessage = true;
+                MireTraOderLogger.Info("InitConnection On HubClient: {0}", Connection.State.ToString());
             }
             catch (Exception ex)
             {

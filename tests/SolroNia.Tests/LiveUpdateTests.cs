@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using FormsHost;
+using Microsoft.Extensions.DependencyInjection;
+using PosServer.Data;
+using Rg.Plugins.Popup.Services;
+using SolroNia.Model.Class.HubConnection;
+using SolroNia.ObjectStatic;
+using SolroNia.Utility;
+using SolroNia.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace SolroNia.Tests
+{
+    public class LiveUpdateTests
+    {
+        private static async Task<Microsoft.AspNetCore.Builder.WebApplication> StartConnectedAsync()
+        {
+            AppFixture.FreshData();
+            var server = await AppFixture.StartServerAsync();
+            AppSettings.QOrderServiceAddress = AppFixture.AddressOf(server);
+            AppSettings.Employee = null;
+            AppSettings.IsConnectedTransferMessage = false;
+            AppSettings.IsNotifyGetMenu = false;
+            AppFixture.StartApp();
+            AppFixture.WaitFor(() => AppSettings.IsConnectedTransferMessage, connected => connected, "the hub connection");
+            return server;
+        }
+
+        [Fact]
+        public async Task AMenuChangeOnTheServerShowsTheGetMenuNoticeOnTheMainMenu()
+        {
+            await using var server = await StartConnectedAsync();
+            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
+            Host.Run("type inputPassword 2222");
+            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.Count, count => count == 0, "the sign-in");
+            // Taps within 500 ms of the sign-in are ignored (the app's double-tap guard), as a user's pause would be.
+            Host.Run("wait 1");
+            Host.Run("tap GetMenu");
+            AppFixture.WaitForPage<GetMenuView>();
+            Host.Run("tap btnGetMenu_Get");
+            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("reload data"), "the confirmation");
+            Host.Run("answer OK");
+            AppFixture.WaitFor(() => QOrderDBStatic.ListAutoSendMesssage, versions => versions != null && versions.Count > 0, "the downloaded menu");
+            Host.Run("tap btnGetMenu_Home");
+            // Back on the main menu, which signs out (Remember Me is off) and asks for an ID.
+            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the main menu");
+            Assert.DoesNotContain("The menu has changed", Host.Screen());
+
+            using (var http = new HttpClient())
+            {
+                var reply = await http.PostAsync($"http://{AppFixture.AddressOf(server)}/QOrderConnectorService/Service.asmx/NewProcessRequest",
+                    new FormUrlEncodedContent(new Dictionary<string, string>
+                    {
+                        ["sTargetFacade"] = "Admin",
+                        ["sTargetAction"] = "changeItemPrice",
+                        ["dsParams"] = "{\"Item\":[{\"ItemID\":\"17E00000-0000-4000-8000-000000000101\",\"RegularPrice\":11.25}]}",
+                    }));
+                Assert.Contains("\"Version\":2", await reply.Content.ReadAsStringAsync());
+            }
+
+            AppFixture.WaitFor(() => Host.Screen(), screen => screen.Contains("The menu has changed"), "the get-menu notice");
+            Assert.True(AppSettings.IsNotifyGetMenu);
+        }
+
+        [Fact]
+        public async Task AChangedTicketReachesTheAppAsTheSaleReceiptsMessage()
+        {
+            await using var server = await StartConnectedAsync();
+            ClsOnBroadCast received = null;
+            var subscriber = new object();
+            MessagingCenter.Subscribe<ClsOnBroadCast>(subscriber, "OnBroadCastMessageForSaleReceipts",
+                message => received = new ClsOnBroadCast { TableID = message.TableID, SaleReceiptID = message.SaleReceiptID });
+
+            server.Services.GetRequiredService<PosStore>().RaiseReceiptChanged("T-7", "6C1E2D3F-AAAA-4BBB-8CCC-000000000123");
+
+            AppFixture.WaitFor(() => received, message => message != null, "the broadcast");
+            MessagingCenter.Unsubscribe<ClsOnBroadCast>(subscriber, "OnBroadCastMessageForSaleReceipts");
+            Assert.Equal("T-7", received.TableID);
+            Assert.Equal("6C1E2D3F-AAAA-4BBB-8CCC-000000000123", received.SaleReceiptID);
+        }
+    }
+}
