@@ -94,6 +94,7 @@ namespace PosServer
             PhoneRequests.Register(dispatcher);
             ReceiptFacade.Register(dispatcher);
             PrinterFacade.Register(dispatcher);
+            AdminFacade.Register(dispatcher);
             return dispatcher;
         }
 
@@ -115,6 +116,7 @@ namespace PosServer
             app.MapPost(ConnectorService + "/NewProcessPhoneRequest", context => Process(context, "NewProcessPhoneRequest", phone: true));
             app.MapPost(PosService + "/NewProcessRequestServer", context => Process(context, "NewProcessRequestServer", phone: false));
             app.MapPost(PaymentService + "/ProcessRequestForQOrder", context => Process(context, "ProcessRequestForQOrder", phone: false));
+            ChatHub.Map(app);
 
             // Item images (AppSettings.Path_Folder_ItemImages, spelled BrarolioService there;
             // routes match case-insensitively) and sale-type icons (Path_Folder_SaleTypeIcon).
