@@ -92,6 +92,8 @@ namespace PosServer
             GlobalFacade.Register(dispatcher);
             LicenseFacade.Register(dispatcher);
             PhoneRequests.Register(dispatcher);
+            CardTerminalFacade.Register(dispatcher);
+            MerchantFacade.Register(dispatcher);
             return dispatcher;
         }
 

@@ -406,4 +406,36 @@ namespace PosServer.Data
         public string TableName { get; set; } = string.Empty;
         public long Version { get; set; }
     }
+
+    /// <summary>
+    /// A card the simulated card terminal reads (seed "Cards"; the terminal reads the first one).
+    /// A sale is approved up to its AvailableAmount (a partial approval above it), which each
+    /// approval lowers and a void gives back.
+    /// </summary>
+    public sealed class CardSeed
+    {
+        public string CardNumber { get; set; } = string.Empty;
+        public string? CardType { get; set; }
+        public string? CustomerName { get; set; }
+        public decimal AvailableAmount { get; set; }
+    }
+
+    /// <summary>An approval the simulated terminal holds in its open batch until BATCHCLOSE.</summary>
+    public sealed class TerminalApproval
+    {
+        public string TerminalDetailID { get; set; } = string.Empty;
+        public string RefNo { get; set; } = string.Empty;
+        public string? InvNum { get; set; }
+        public string OrderID { get; set; } = string.Empty;
+        public string BankTransactionID { get; set; } = string.Empty;
+        public string AuthCode { get; set; } = string.Empty;
+        public CardSeed Card { get; set; } = new CardSeed();
+        public decimal Amount { get; set; }
+        public decimal Gratuity { get; set; }
+        /// <summary>What the sale approved (amount and the tip sent with it).</summary>
+        public decimal AuthorizeAmount { get; set; }
+        public bool Voided { get; set; }
+        /// <summary>The terminal's batch number once BATCHCLOSE closed it; null while open.</summary>
+        public string? BatchNum { get; set; }
+    }
 }

@@ -2,6 +2,7 @@
 // memory (seeded from seed.json) and the rules that turn it into what the client reads.
 // One instance per running app; handlers lock Sync while they read or change it.
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using PosServer.Wire;
 
 namespace PosServer.Data
@@ -52,6 +53,7 @@ namespace PosServer.Data
             SaleTypes = seed.SaleTypes;
             TimeCategories = seed.TimeCategoryAndDetail;
             TableVersions = seed.AutoSendMesssage;
+            Cards = seed.Cards;
         }
 
         public object Sync { get; } = new object();
@@ -82,6 +84,22 @@ namespace PosServer.Data
         /// <summary>Workstations with an open shift (opened by later facades; read by logout).</summary>
         public HashSet<string> OpenShiftWorkstations { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         public List<LicenceRequest> LicenceRequests { get; } = new List<LicenceRequest>();
+
+        /// <summary>Cards the simulated terminal reads (seed).</summary>
+        public List<CardSeed> Cards { get; }
+        /// <summary>Approvals of the simulated terminals (PAX), open until BATCHCLOSE.</summary>
+        public List<TerminalApproval> TerminalApprovals { get; } = new List<TerminalApproval>();
+        /// <summary>Last batch number each terminal (TerminalDetailID) closed.</summary>
+        public Dictionary<string, int> TerminalBatchNumbers { get; } = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+        /// <summary>Card transaction records (Merchant/AddTransactionDetail rows, as sent, with Number and batch fields).</summary>
+        public List<JsonObject> CardTransactions { get; } = new List<JsonObject>();
+        /// <summary>Settled batches (Merchant/AddBatchSettelment rows, as sent).</summary>
+        public List<JsonObject> Batches { get; } = new List<JsonObject>();
+        /// <summary>Signature images (Merchant/SaveSignaturePad) by ID "{terminal serial}_{transaction ID}".</summary>
+        public Dictionary<string, string> Signatures { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        /// <summary>Signature IDs archived per batch folder (Receipt/OnCloseBatchImages).</summary>
+        public Dictionary<string, List<string>> ArchivedSignatures { get; } = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
+        public int LastTransactionNumber { get; set; } = 1000;
 
         /// <summary>Raised (table ID, sale receipt ID) after a ticket is created, updated, paid or moves table.</summary>
         public event Action<string, string>? ReceiptChanged;
