@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using SolroNia.Model.Class.Payment;
 using SolroNia.Utility;
 using SolroNia.Model.RootObject.Payment;
+using SolroNia.Model.RootObject;
 using SolroNia.Contracts.Base;
 using System.Threading.Tasks;
 using System.Data;

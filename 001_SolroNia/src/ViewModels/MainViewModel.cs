@@ -45,8 +45,8 @@ namespace SolroNia.ViewModels
         public ICommand SelfOrderCommand => new Command(async () => await ShowNotAvailableAsync("Self Order"));
         public ICommand TimeClockCommand => new Command(async () => await ShowNotAvailableAsync("Time Clock"));
         public ICommand ShiftCommand => new Command(async () => await ShowNotAvailableAsync(ShiftTitle));
-        public ICommand BatchSettelmentCommand => new Command(async () => await ShowNotAvailableAsync("Batch Settlement"));
-        public ICommand BatchHistoryCommand => new Command(async () => await ShowNotAvailableAsync("Batch History"));
+        public ICommand BatchSettelmentCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<BatchSettelmentViewModel>(); });
+        public ICommand BatchHistoryCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<BatchHistoryViewModel>(); });
         public ICommand SettingsCommand => new Command(async () => await ShowNotAvailableAsync("Settings"));
         public ICommand GetMenuCommand => new Command(async () => await NavigateGetMenuAsync());
         public ICommand NavigateSaleCommand => new Command(async (id) => await NavigateSaleAsync(id));
