@@ -95,6 +95,8 @@ namespace PosServer
             ReceiptFacade.Register(dispatcher);
             PrinterFacade.Register(dispatcher);
             AdminFacade.Register(dispatcher);
+            CardTerminalFacade.Register(dispatcher);
+            MerchantFacade.Register(dispatcher);
             return dispatcher;
         }
 
