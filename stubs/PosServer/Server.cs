@@ -92,6 +92,8 @@ namespace PosServer
             GlobalFacade.Register(dispatcher);
             LicenseFacade.Register(dispatcher);
             PhoneRequests.Register(dispatcher);
+            TimeClockFacade.Register(dispatcher);
+            ShiftFacade.Register(dispatcher);
             return dispatcher;
         }
 

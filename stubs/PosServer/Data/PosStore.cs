@@ -82,6 +82,14 @@ namespace PosServer.Data
         /// <summary>Workstations with an open shift (opened by later facades; read by logout).</summary>
         public HashSet<string> OpenShiftWorkstations { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         public List<LicenceRequest> LicenceRequests { get; } = new List<LicenceRequest>();
+        /// <summary>The server's clock (server time, time-clock and shift stamps).</summary>
+        public Func<DateTime> Now { get; set; } = () => DateTime.Now;
+        /// <summary>Roles employees clock in under (seed EmployeeRoles).</summary>
+        public List<EmployeeRoleSeed> EmployeeRoles => Seed.EmployeeRoles;
+        public List<TimeClockRecord> TimeClocks { get; } = new List<TimeClockRecord>();
+        public List<ShiftRecord> Shifts { get; } = new List<ShiftRecord>();
+        /// <summary>Time-clock reports as printed (also written to the console).</summary>
+        public List<string> TimeClockReports { get; } = new List<string>();
 
         /// <summary>Raised (table ID, sale receipt ID) after a ticket is created, updated, paid or moves table.</summary>
         public event Action<string, string>? ReceiptChanged;
