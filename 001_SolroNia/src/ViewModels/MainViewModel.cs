@@ -43,8 +43,8 @@ namespace SolroNia.ViewModels
         public ICommand FullServiceCommand => new Command(async () => await ShowNotAvailableAsync("Dine In"));
         public ICommand RecallCommand => new Command(async () => await ShowNotAvailableAsync("Recall"));
         public ICommand SelfOrderCommand => new Command(async () => await ShowNotAvailableAsync("Self Order"));
-        public ICommand TimeClockCommand => new Command(async () => await ShowNotAvailableAsync("Time Clock"));
-        public ICommand ShiftCommand => new Command(async () => await ShowNotAvailableAsync(ShiftTitle));
+        public ICommand TimeClockCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<TimeClockViewModel>(); });
+        public ICommand ShiftCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<Start_EndOfShiftViewModel>(); });
         public ICommand BatchSettelmentCommand => new Command(async () => await ShowNotAvailableAsync("Batch Settlement"));
         public ICommand BatchHistoryCommand => new Command(async () => await ShowNotAvailableAsync("Batch History"));
         public ICommand SettingsCommand => new Command(async () => await ShowNotAvailableAsync("Settings"));
@@ -101,6 +101,8 @@ namespace SolroNia.ViewModels
         {
             securityService = new SecurityService();
             SetPageButton();
+            // The time clock's "Go to Recall" (clock-out refused while tickets are open).
+            MessagingCenter.Subscribe<object>(this, "NavigateRecall", obj => RecallCommand.Execute(null));
         }
 
         #endregion

@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using FormsControls.Base;
 using SolroNia.Services;
 using SolroNia.Utility;
-using ErrorMessage = SolroNia.Resources.ErrorMessage;
 namespace SolroNia.Views
 {
 	public partial class TimeClockView : ContentPage

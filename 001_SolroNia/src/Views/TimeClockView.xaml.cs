@@ -15,6 +15,7 @@ namespace SolroNia.Views
 			try
 			{
 				InitializeComponent ();
+				listEmployeeRoles.ItemTemplate = button_DataTemplate();
 			}
 			catch (Exception ex)
 			{

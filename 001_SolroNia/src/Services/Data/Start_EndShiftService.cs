@@ -19,8 +19,7 @@ namespace SolroNia.Services.Data
     public class Start_EndShiftService
     {
         /// <summary>
-        /// _Amount is accepted here but never passed on. InitDatasetFor_OpenCloseAmount is called
-        /// without it, so the amount it sends is always 0.
+        /// _Amount is the opening (or, with _close, closing) cash amount sent with the shift.
         /// </summary>
         public bool Start_EndShift(bool _close=false,decimal _Amount=0)
         {
@@ -35,13 +34,13 @@ namespace SolroNia.Services.Data
                 {
                     // The close or open result is overwritten by the logout call, so only the
                     // logout response decides success.
-                    result = this.closeAmount(InitDatasetFor_OpenCloseAmount(true)).Result;
+                    result = this.closeAmount(InitDatasetFor_OpenCloseAmount(true, _Amount)).Result;
                     result = this.logout(InitDatasetFor_Logout()).Result;
                    
                 }
                 else
                 {
-                    result = this.openAmount(InitDatasetFor_OpenCloseAmount()).Result;
+                    result = this.openAmount(InitDatasetFor_OpenCloseAmount(false, _Amount)).Result;
                     result = this.logout(InitDatasetFor_Logout()).Result;
 
                 }
