@@ -1,0 +1,125 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using FormsHost;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using PosServer.Data;
+using Rg.Plugins.Popup.Services;
+using SolroNia.Utility;
+using SolroNia.Views;
+using Xunit;
+
+namespace SolroNia.Tests
+{
+    public class TimeClockTests
+    {
+        private static async Task<WebApplication> StartSignedInAsync()
+        {
+            AppFixture.FreshData();
+            var server = await AppFixture.StartServerAsync();
+            AppSettings.QOrderServiceAddress = AppFixture.AddressOf(server);
+            AppSettings.Employee = null;
+            AppSettings.IsOpenShift = false;
+            AppFixture.StartApp();
+            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
+            Host.Run("tap checkboxKeepMe");
+            Host.Run("type inputPassword 1111");
+            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.Count, count => count == 0, "the sign-in");
+            AppFixture.WaitFor(() => AppSettings.WorkStation, workstation => workstation != null, "the workstation");
+            return server;
+        }
+
+        /// <summary>A tap a user makes after a pause (the app ignores a second tap within 500 ms).</summary>
+        private static void Tap(string what)
+        {
+            AppSettings._IsOpened_DoubleClick = false;
+            string reply = Host.Run("tap " + what);
+            Assert.False(reply.StartsWith("!"), reply + "\n" + Host.Screen());
+        }
+
+        private static void WaitForButton(string text)
+        {
+            AppFixture.WaitFor(() => Host.Screen(), screen => screen.Contains("\"" + text + "\""), "the button " + text);
+        }
+
+        /// <summary>Opens the time clock from the main menu and signs in with the ID.</summary>
+        private static void OpenTimeClock(string employeeId, string expectedButton)
+        {
+            AppFixture.WaitForPage<MainView>();
+            Tap("TimeClock");
+            AppFixture.WaitForPage<TimeClockView>();
+            Host.Run("type inputEmployeeID " + employeeId);
+            Tap("Sign in");
+            WaitForButton(expectedButton);
+        }
+
+        [Fact]
+        public async Task ABreakIsLeftOutOfTheClockedTimeAndTheReportIsPrinted()
+        {
+            await using var server = await StartSignedInAsync();
+            var store = server.Services.GetRequiredService<PosStore>();
+            var now = new DateTime(2026, 12, 14, 9, 0, 0);
+            store.Now = () => now;
+
+            OpenTimeClock("1111", "Clock In");
+            Tap("Clock In");
+            Tap("Server");
+            Tap("OK");
+            AppFixture.WaitForPage<MainView>();
+            var record = Assert.Single(store.TimeClocks);
+            Assert.Equal(("Server", now), (record.RolesName, record.In));
+
+            now = now.AddHours(3);
+            OpenTimeClock("1111", "Clock Out");
+            Tap("Meal break");
+            AppFixture.WaitForPage<MainView>();
+            now = now.AddMinutes(30);
+            OpenTimeClock("1111", "Back from Meal");
+            Tap("Back from Meal");
+            AppFixture.WaitForPage<MainView>();
+
+            now = now.AddHours(4).AddMinutes(30);
+            OpenTimeClock("1111", "Clock Out");
+            Tap("Clock Out");
+            WaitForButton("Print Time Clock Report");
+            Assert.Equal(now, record.Out);
+            Assert.Equal(TimeSpan.FromHours(7.5), record.Worked(now));
+
+            Tap("Print Time Clock Report");
+            AppFixture.WaitForPage<MainView>();
+            Assert.Contains("TOTAL WORKED 07:30:00", Assert.Single(store.TimeClockReports));
+        }
+
+        [Fact]
+        public async Task AShiftStartsWithTheTypedAmountAndEndsWithTheClosingAmount()
+        {
+            await using var server = await StartSignedInAsync();
+            var store = server.Services.GetRequiredService<PosStore>();
+
+            Tap("Shift");
+            AppFixture.WaitForPage<Start_EndOfShiftView>();
+            foreach (string key in new[] { "1", "0", "0", "00" })
+            {
+                Tap(key);
+            }
+            Tap("START");
+            AppFixture.WaitForPage<MainView>();
+            var shift = Assert.Single(store.Shifts);
+            Assert.Equal((100.00m, (DateTime?)null), (shift.OpeningAmount, shift.CloseTime));
+            Assert.True(AppSettings.IsOpenShift);
+
+            Tap("Shift");
+            AppFixture.WaitForPage<Start_EndOfShiftView>();
+            foreach (string key in new[] { "2", "5", "0", "00" })
+            {
+                Tap(key);
+            }
+            Tap("End Of Shift                                     Now");
+            AppFixture.WaitForPage<MainView>();
+            Assert.Equal(250.00m, shift.ClosingAmount);
+            Assert.NotNull(shift.CloseTime);
+            Assert.False(AppSettings.IsOpenShift);
+        }
+    }
+}
