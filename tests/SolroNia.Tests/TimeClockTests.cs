@@ -88,7 +88,7 @@ namespace SolroNia.Tests
 
             Tap("Print Time Clock Report");
             AppFixture.WaitForPage<MainView>();
-            Assert.Contains("TOTAL WORKED 07:30:00", Assert.Single(store.TimeClockReports));
+            Assert.Contains("TOTAL WORKED 07:30:00", Assert.Single(store.PrintedTexts));
         }
 
         [Fact]

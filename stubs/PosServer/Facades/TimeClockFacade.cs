@@ -254,8 +254,8 @@ namespace PosServer.Facades
 
         /// <summary>
         /// dtEmployeeReport (EmployeeID, EmployeeName, StartDate, EndDate, StoreID), Store. Prints
-        /// the employee's clock records that began in the range: in, out, breaks, time worked,
-        /// and the total.
+        /// (console and PrintedTexts) the employee's clock records that began in the range: in,
+        /// out, breaks, time worked, and the total.
         /// </summary>
         private static object Report(PosRequest request)
         {
@@ -283,8 +283,9 @@ namespace PosServer.Facades
                 }
                 var total = records.Aggregate(TimeSpan.Zero, (sum, r) => sum + r.Worked(now));
                 text.AppendLine($"TOTAL WORKED {ClockText.Span(total)}");
-                data.TimeClockReports.Add(text.ToString());
-                Console.WriteLine("[PosServer] printer:\n" + text);
+                var output = $"[Printer] Time clock report{Environment.NewLine}{text}";
+                data.PrintedTexts.Add(output);
+                Console.WriteLine(output);
                 return Reply();
             }
         }
