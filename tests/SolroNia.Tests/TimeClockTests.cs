@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using FormsHost;
 using Microsoft.AspNetCore.Builder;
@@ -89,6 +90,25 @@ namespace SolroNia.Tests
             Tap("Print Time Clock Report");
             AppFixture.WaitForPage<MainView>();
             Assert.Contains("TOTAL WORKED 07:30:00", Assert.Single(store.PrintedTexts));
+        }
+
+        [Fact]
+        public async Task ClockOutIsRefusedWhileTicketsAreOpenForAnEmployeeWithTheFlag()
+        {
+            await using var server = await StartSignedInAsync();
+            var store = server.Services.GetRequiredService<PosStore>();
+            store.Employees.Single(e => e.EmployeeID == 2).DoNotAllowUserToClockOutBeforeCloseAllTickets = true;
+            store.Tickets.Add(new Ticket(new JsonObject { ["SaleReceiptID"] = "T-1", ["TransactionStatusID"] = "OPER" }));
+
+            OpenTimeClock("2222", "Clock In");
+            Tap("Clock In");
+            AppFixture.WaitForPage<MainView>();
+            OpenTimeClock("2222", "Clock Out");
+            Tap("Clock Out");
+
+            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("there is 1 ticket still open"), "the refusal");
+            Host.Run("answer Close");
+            Assert.Null(Assert.Single(store.TimeClocks).Out);
         }
 
         [Fact]
