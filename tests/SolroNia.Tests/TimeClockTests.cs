@@ -93,6 +93,14 @@ namespace SolroNia.Tests
         }
 
         [Fact]
+        public async Task AWrongIdIsRefusedOnTheTimeClock()
+        {
+            await using var server = await StartSignedInAsync();
+
+            OpenTimeClock("9001", "Invalid employee ID");
+        }
+
+        [Fact]
         public async Task ClockOutIsRefusedWhileTicketsAreOpenForAnEmployeeWithTheFlag()
         {
             await using var server = await StartSignedInAsync();
