@@ -39,20 +39,20 @@ namespace SolroNia.Tests
             Assert.False(reply.StartsWith("!"), reply + "\n" + Host.Screen());
         }
 
-        private static void WaitForButton(string text)
+        private static void WaitForText(string text)
         {
             AppFixture.WaitFor(() => Host.Screen(), screen => screen.Contains("\"" + text + "\""), "the button " + text);
         }
 
         /// <summary>Opens the time clock from the main menu and signs in with the ID.</summary>
-        private static void OpenTimeClock(string employeeId, string expectedButton)
+        private static void OpenTimeClock(string employeeId, string expected)
         {
             AppFixture.WaitForPage<MainView>();
             Tap("TimeClock");
             AppFixture.WaitForPage<TimeClockView>();
             Host.Run("type inputEmployeeID " + employeeId);
             Tap("Sign in");
-            WaitForButton(expectedButton);
+            WaitForText(expected);
         }
 
         [Fact]
@@ -83,7 +83,7 @@ namespace SolroNia.Tests
             now = now.AddHours(4).AddMinutes(30);
             OpenTimeClock("1111", "Clock Out");
             Tap("Clock Out");
-            WaitForButton("Print Time Clock Report");
+            WaitForText("Print Time Clock Report");
             Assert.Equal(now, record.Out);
             Assert.Equal(TimeSpan.FromHours(7.5), record.Worked(now));
 
@@ -135,7 +135,7 @@ namespace SolroNia.Tests
             AppFixture.WaitForPage<MainView>();
             var shift = Assert.Single(store.Shifts);
             Assert.Equal((100.00m, (DateTime?)null), (shift.OpeningAmount, shift.CloseTime));
-            Assert.True(AppSettings.IsOpenShift);
+            WaitForText("End of Shift");
 
             Tap("Shift");
             AppFixture.WaitForPage<Start_EndOfShiftView>();
@@ -147,7 +147,7 @@ namespace SolroNia.Tests
             AppFixture.WaitForPage<MainView>();
             Assert.Equal(250.00m, shift.ClosingAmount);
             Assert.NotNull(shift.CloseTime);
-            Assert.False(AppSettings.IsOpenShift);
+            WaitForText("Start of Shift");
         }
     }
 }
