@@ -97,6 +97,8 @@ namespace PosServer
             AdminFacade.Register(dispatcher);
             CardTerminalFacade.Register(dispatcher);
             MerchantFacade.Register(dispatcher);
+            TimeClockFacade.Register(dispatcher);
+            ShiftFacade.Register(dispatcher);
             return dispatcher;
         }
 

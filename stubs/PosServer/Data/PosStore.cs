@@ -92,6 +92,12 @@ namespace PosServer.Data
         public List<Customer> Customers { get; } = new List<Customer>();
         /// <summary>The last SaleReceiptNumber given (newReceipt numbers tickets 1, 2, ...).</summary>
         public int LastReceiptNumber { get; set; }
+        /// <summary>The server's clock (server time, time-clock and shift stamps).</summary>
+        public Func<DateTime> Now { get; set; } = () => DateTime.Now;
+        /// <summary>Roles employees clock in under (seed EmployeeRoles).</summary>
+        public List<EmployeeRoleSeed> EmployeeRoles => Seed.EmployeeRoles;
+        public List<TimeClockRecord> TimeClocks { get; } = new List<TimeClockRecord>();
+        public List<ShiftRecord> Shifts { get; } = new List<ShiftRecord>();
 
         /// <summary>Cards the simulated terminal reads (seed).</summary>
         public List<CardSeed> Cards { get; }

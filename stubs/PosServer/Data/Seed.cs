@@ -89,6 +89,7 @@ namespace PosServer.Data
         public List<TimeCategoryAndDetail> TimeCategoryAndDetail { get; set; } = new List<TimeCategoryAndDetail>();
         public List<AutoSendMesssage> AutoSendMesssage { get; set; } = new List<AutoSendMesssage>();
         public List<CardSeed> Cards { get; set; } = new List<CardSeed>();
+        public List<EmployeeRoleSeed> EmployeeRoles { get; set; } = new List<EmployeeRoleSeed>();
 
         public const string FileName = "seed.json";
 
