@@ -94,6 +94,11 @@ namespace PosServer
             PhoneRequests.Register(dispatcher);
             ReceiptFacade.Register(dispatcher);
             PrinterFacade.Register(dispatcher);
+            AdminFacade.Register(dispatcher);
+            CardTerminalFacade.Register(dispatcher);
+            MerchantFacade.Register(dispatcher);
+            TimeClockFacade.Register(dispatcher);
+            ShiftFacade.Register(dispatcher);
             MailFacade.Register(dispatcher);
             return dispatcher;
         }
@@ -116,6 +121,7 @@ namespace PosServer
             app.MapPost(ConnectorService + "/NewProcessPhoneRequest", context => Process(context, "NewProcessPhoneRequest", phone: true));
             app.MapPost(PosService + "/NewProcessRequestServer", context => Process(context, "NewProcessRequestServer", phone: false));
             app.MapPost(PaymentService + "/ProcessRequestForQOrder", context => Process(context, "ProcessRequestForQOrder", phone: false));
+            ChatHub.Map(app);
 
             // Item images (AppSettings.Path_Folder_ItemImages, spelled BrarolioService there;
             // routes match case-insensitively) and sale-type icons (Path_Folder_SaleTypeIcon).
