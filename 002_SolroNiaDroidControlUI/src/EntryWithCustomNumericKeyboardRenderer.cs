@@ -17,6 +17,7 @@ using Xamarin.Forms.Platform.Android;
 using static Android.InputMethodServices.KeyboardView;
 using Exception = Java.Lang.Exception;
 
+[assembly: ExportRenderer(typeof(SolroNia.ControlUI.EntryWithCustomNumericKeyboard), typeof(EntryWithCustomNumericKeyboardRenderer))]
 namespace SolroNia.Droid.ControlUI
 {
     /// <summary>

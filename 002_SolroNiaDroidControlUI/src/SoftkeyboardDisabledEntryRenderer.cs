@@ -5,6 +5,7 @@ using SolroNia.Droid.ControlUI;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(SolroNia.ControlUI.SoftkeyboardDisabledEntry), typeof(SoftkeyboardDisabledEntryRenderer))]
 namespace SolroNia.Droid.ControlUI
 {
     /// <summary>
@@ -13,6 +14,19 @@ namespace SolroNia.Droid.ControlUI
     /// </summary>
     public class SoftkeyboardDisabledEntryRenderer : EntryRenderer
     {
+        protected override void OnElementChanged(ElementChangedEventArgs<Entry> e)
+        {
+            base.OnElementChanged(e);
+            if (e.OldElement != null)
+            {
+                e.OldElement.PropertyChanging -= OnPropertyChanging;
+            }
+            if (e.NewElement != null)
+            {
+                e.NewElement.PropertyChanging += OnPropertyChanging;
+            }
+        }
+
         private void OnPropertyChanging(object sender, PropertyChangingEventArgs propertyChangingEventArgs)
         {
             try
