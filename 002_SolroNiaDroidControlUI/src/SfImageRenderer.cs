@@ -15,6 +15,7 @@ using static Android.Widget.ImageView;
 using Color = Android.Graphics.Color;
 using View = Android.Views.View;
 
+
 [assembly: ExportRenderer(typeof(SolroNia.ControlUI.SfImage), typeof(SolroNia.Droid.ControlUI.SfImageRenderer))]
 namespace SolroNia.Droid.ControlUI
 {
