@@ -103,6 +103,14 @@ namespace FormsHost
         /// <summary>
         /// What a touch on this node does, or null to let its parent take the touch.
         /// </summary>
+        /// <summary>
+        /// A tap on a button of the message popup (the answer command).
+        /// </summary>
+        internal static string Press(Node node)
+        {
+            return TapOne(node);
+        }
+
         private static string TapOne(Node node)
         {
             if (node.Element == null)
@@ -617,7 +625,18 @@ namespace FormsHost
         private static readonly object gate = new object();
         private static readonly List<Dialog> open = new List<Dialog>();
 
+        /// <summary>
+        /// The open alert, action sheet or prompt, else the app's message popup.
+        /// </summary>
         public static Dialog Top
+        {
+            get
+            {
+                return Alert ?? MessagePopup();
+            }
+        }
+
+        private static Dialog Alert
         {
             get
             {
@@ -626,6 +645,55 @@ namespace FormsHost
                     return open.LastOrDefault();
                 }
             }
+        }
+
+        /// <summary>
+        /// The app's message popup (PopupShowDialogView, which DialogService.ShowDialog opens) when
+        /// it is the top popup, read and answered like an alert: its title, message and buttons.
+        /// </summary>
+        public static bool IsMessagePopup(Page page)
+        {
+            return page is SolroNia.Views.PopupShowDialogView;
+        }
+
+        private static bool IsInside(Node node, Node ancestor)
+        {
+            for (Node n = node.Parent; n != null; n = n.Parent)
+            {
+                if (n == ancestor)
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        private static Dialog MessagePopup()
+        {
+            return Host.Invoke(() =>
+            {
+                PopupPage popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
+                if (!IsMessagePopup(popup))
+                {
+                    return null;
+                }
+
+                List<Node> nodes = Screen.Walk(popup);
+                Func<Node, bool> isButton = n => n.Element != null && Screen.Read(n.Element, "Command") is ICommand;
+                List<Node> buttons = nodes.Where(isButton).ToList();
+                // The labels outside the buttons: the title, then the message.
+                List<string> texts = nodes.Where(n => n.Element is Label && !buttons.Any(b => IsInside(n, b)))
+                    .Select(n => Screen.TextOf(n.Element)).ToList();
+                var dialog = new Dialog { Kind = "message popup", Title = texts.FirstOrDefault(), Message = texts.ElementAtOrDefault(1) };
+                dialog.Buttons.AddRange(buttons.Select(n => Screen.TextOf(n.Element)));
+                dialog.Answer = button =>
+                {
+                    Node pressed = buttons.FirstOrDefault(n => Same(button, Screen.TextOf(n.Element)));
+                    return pressed == null ? null : Commands.Press(pressed) + " in message popup " + Screen.Quote(dialog.Title);
+                };
+                return dialog;
+            });
         }
 
         public static void Subscribe()
@@ -706,7 +774,7 @@ namespace FormsHost
         public static void CancelAll()
         {
             Dialog dialog;
-            while ((dialog = Top) != null)
+            while ((dialog = Alert) != null)
             {
                 dialog.Cancel();
             }

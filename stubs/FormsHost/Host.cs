@@ -63,8 +63,8 @@ namespace FormsHost
         }
 
         /// <summary>
-        /// The page the user sees: the top popup, else the top of the navigation stack of the
-        /// top modal or of MainPage.
+        /// The page the user sees: the top popup (other than the app's message popup), else the top
+        /// of the navigation stack of the top modal or of MainPage.
         /// </summary>
         public static Page CurrentPage
         {
@@ -73,7 +73,8 @@ namespace FormsHost
                 Setup();
                 return ui.Invoke(() =>
                 {
-                    PopupPage popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
+                    // The app's message popup counts as a dialog (Dialog), not as a page.
+                    PopupPage popup = PopupNavigation.Instance.PopupStack.LastOrDefault(p => !Dialogs.IsMessagePopup(p));
                     return popup ?? ShownPages(false).LastOrDefault();
                 });
             }
@@ -95,7 +96,7 @@ namespace FormsHost
         }
 
         /// <summary>
-        /// The open alert, action sheet or prompt as printed, or null when none is open.
+        /// The open alert, action sheet, prompt or message popup as printed, or null when none is open.
         /// </summary>
         public static string Dialog
         {

@@ -92,6 +92,7 @@ namespace PosServer
             GlobalFacade.Register(dispatcher);
             LicenseFacade.Register(dispatcher);
             PhoneRequests.Register(dispatcher);
+            SettingsRequests.Register(dispatcher);
             return dispatcher;
         }
 

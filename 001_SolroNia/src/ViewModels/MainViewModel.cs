@@ -47,7 +47,7 @@ namespace SolroNia.ViewModels
         public ICommand ShiftCommand => new Command(async () => await ShowNotAvailableAsync(ShiftTitle));
         public ICommand BatchSettelmentCommand => new Command(async () => await ShowNotAvailableAsync("Batch Settlement"));
         public ICommand BatchHistoryCommand => new Command(async () => await ShowNotAvailableAsync("Batch History"));
-        public ICommand SettingsCommand => new Command(async () => await ShowNotAvailableAsync("Settings"));
+        public ICommand SettingsCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<SettingViewModel>(); });
         public ICommand GetMenuCommand => new Command(async () => await NavigateGetMenuAsync());
         public ICommand NavigateSaleCommand => new Command(async (id) => await NavigateSaleAsync(id));
         public ICommand LogoutCommand => new Command(async (obj) => await Logout(obj));

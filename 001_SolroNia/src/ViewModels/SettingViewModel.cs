@@ -40,6 +40,9 @@ namespace SolroNia.ViewModels
         List<SettingModel> SettingsCopy;
         bool isForced;
         ConfigurationService configurationService;
+        // Colours of the selected table.
+        Color _BackgroundColor;
+        Color _TextColor;
 
         string _LoginName;		
 		public string LoginName
@@ -446,7 +449,7 @@ namespace SolroNia.ViewModels
                 }).ToList();
                 // Tables are sorted once here, and selection state is kept in each table's
                 // colours.
-                Tables = Tables.SortTableViewModel();
+                Tables = Utility_Common.SortTableViewModel(Tables);
              
                 InitSettings();
 

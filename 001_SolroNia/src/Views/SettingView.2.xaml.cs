@@ -8,7 +8,6 @@ using Syncfusion.SfDataGrid.XForms;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static SolroNia.Common.Constant;
 
 namespace SolroNia.Views
 {

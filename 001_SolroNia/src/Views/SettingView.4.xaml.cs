@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml.Internals;
 
 namespace SolroNia.Views
 {
-    [XamlFilePath("Views\\SettingView.xaml")]
     public partial class SettingView : ContentPage, IAnimationPage
     {
         /// <summary>

@@ -48,6 +48,13 @@ namespace SolroNia.Views
                 // when each cell is created, so a null SettingPage would leave the button without a
                 // command.
                 SettingPage = this;
+                // The lists of the panels take the templates written in code.
+                listViewDropdown.ItemTemplate = new DataTemplate(() => new SettingLabelItemTemplate { root = this, parentValues = new object[] { this } }.LoadDataTemplate());
+                listViewPrinters.ItemTemplate = new DataTemplate(() => new PrinterItemTemplate { parentValues = new object[] { listViewPrinters, this } }.LoadDataTemplate());
+                listViewTables.ItemTemplate = CreateTableTemplate();
+                listViewTerminals.HeaderTemplate = new DataTemplate(LoadDataTemplate);
+                listViewTerminals.ItemTemplate = CreateTerminalItemTemplate();
+                listViewDetailTerminal.ItemTemplate = new DataTemplate(() => new SettingItemTemplate { root = this, parentValues = new object[] { this } }.LoadDataTemplate());
                 // Stays null if the XAML sets no SettingViewModel, which disables the focus
                 // handling below.
                 settingViewModel = BindingContext as SettingViewModel;

@@ -378,6 +378,12 @@ namespace PosServer.Data
         }
     }
 
+    /// <summary>DatasetModels.PrinterModel: a printer the workstations can print to (Security/loadPrinterList).</summary>
+    public sealed class PrinterModel
+    {
+        public string printerName { get; set; } = string.Empty;
+    }
+
     /// <summary>Model.TimeCategoryAndDetail: an enabled row hides DepartmentID during its window.</summary>
     public sealed class TimeCategoryAndDetail
     {

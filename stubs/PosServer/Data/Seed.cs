@@ -88,6 +88,7 @@ namespace PosServer.Data
         public List<SaleTypeSeed> SaleTypes { get; set; } = new List<SaleTypeSeed>();
         public List<TimeCategoryAndDetail> TimeCategoryAndDetail { get; set; } = new List<TimeCategoryAndDetail>();
         public List<AutoSendMesssage> AutoSendMesssage { get; set; } = new List<AutoSendMesssage>();
+        public List<PrinterModel> Printers { get; set; } = new List<PrinterModel>();
 
         public const string FileName = "seed.json";
 

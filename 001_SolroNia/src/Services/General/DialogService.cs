@@ -4,30 +4,27 @@ using System.Threading;
 using System.Threading.Tasks;
 using SolroNia.Contracts.General;
 using SolroNia.Utility.Enum;
-using SolroNia.ViewModels;
-using SolroNia.Bootstrap;
+using SolroNia.Views;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace SolroNia.Services.General
 {
     /// <summary>
-    /// Shows the app's messages with the page alerts of Xamarin.Forms, always on the main thread
-    /// because the view models call it from worker threads.
+    /// Shows the app's messages (ShowDialog in its message popup, the rest with the page alerts of
+    /// Xamarin.Forms), always on the main thread because the view models call it from worker threads.
     /// </summary>
     public class DialogService : IDialogService
     {
         public Task ShowDialog(string message, string title, string buttonLabel, eMessage type = eMessage.None)
         {
-            return ShowAlertAsync(message, title, buttonLabel);
+            return ShowPopupAsync(() => new PopupShowDialogView(message, title, buttonLabel, type));
         }
 
-        public async Task ShowDialog(string message, string title, string buttonLabel, bool backServerAddress, eMessage type = eMessage.None)
+        public Task ShowDialog(string message, string title, string buttonLabel, bool backServerAddress, eMessage type = eMessage.None)
         {
-            await ShowAlertAsync(message, title, buttonLabel);
-            if (backServerAddress)
-            {
-                await AppContainer.Resolve<INavigationService>().NavigateToAsync<ServerAddressViewModel>();
-            }
+            // After OK the popup's view model opens the server address page.
+            return ShowPopupAsync(() => new PopupShowDialogView(message, title, buttonLabel, backServerAddress, type));
         }
 
         public void ShowToast(string message)
@@ -72,6 +69,20 @@ namespace SolroNia.Services.General
         public Task<string> SelectActionAsync(string message, string title, string cancelLabel, IEnumerable<string> options)
         {
             return OnMainThread(() => CurrentPage.DisplayActionSheet(title ?? message, cancelLabel, null, options.ToArray()));
+        }
+
+        /// <summary>
+        /// Shows the message popup and completes when it has closed.
+        /// </summary>
+        private static Task<bool> ShowPopupAsync(System.Func<PopupShowDialogView> create)
+        {
+            return OnMainThread(async () =>
+            {
+                PopupShowDialogView popup = create();
+                await PopupNavigation.Instance.PushAsync(popup);
+                await popup.PopupClosedTask;
+                return true;
+            });
         }
 
         private static Page CurrentPage
