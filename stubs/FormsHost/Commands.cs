@@ -648,8 +648,8 @@ namespace FormsHost
         }
 
         /// <summary>
-        /// The app's message popup (PopupShowDialogView, which DialogService.ShowDialog opens) when
-        /// it is the top popup, read and answered like an alert: its title, message and buttons.
+        /// The app's message popup (PopupShowDialogView, which DialogService.ShowDialog opens) is
+        /// read and answered like an alert.
         /// </summary>
         public static bool IsMessagePopup(Page page)
         {
@@ -669,16 +669,19 @@ namespace FormsHost
             return false;
         }
 
+        /// <summary>
+        /// The message popup when it is the top popup, as a dialog: title, message and buttons.
+        /// </summary>
         private static Dialog MessagePopup()
         {
+            PopupPage popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
+            if (!IsMessagePopup(popup))
+            {
+                return null;
+            }
+
             return Host.Invoke(() =>
             {
-                PopupPage popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
-                if (!IsMessagePopup(popup))
-                {
-                    return null;
-                }
-
                 List<Node> nodes = Screen.Walk(popup);
                 Func<Node, bool> isButton = n => n.Element != null && Screen.Read(n.Element, "Command") is ICommand;
                 List<Node> buttons = nodes.Where(isButton).ToList();
