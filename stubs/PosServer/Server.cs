@@ -99,6 +99,7 @@ namespace PosServer
             MerchantFacade.Register(dispatcher);
             TimeClockFacade.Register(dispatcher);
             ShiftFacade.Register(dispatcher);
+            SettingsRequests.Register(dispatcher);
             return dispatcher;
         }
 

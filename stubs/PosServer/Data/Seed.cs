@@ -90,6 +90,7 @@ namespace PosServer.Data
         public List<AutoSendMesssage> AutoSendMesssage { get; set; } = new List<AutoSendMesssage>();
         public List<CardSeed> Cards { get; set; } = new List<CardSeed>();
         public List<EmployeeRoleSeed> EmployeeRoles { get; set; } = new List<EmployeeRoleSeed>();
+        public List<PrinterModel> Printers { get; set; } = new List<PrinterModel>();
 
         public const string FileName = "seed.json";
 
