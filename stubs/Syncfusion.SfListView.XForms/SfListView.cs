@@ -78,6 +78,30 @@ namespace Syncfusion.ListView.XForms
 
         public event EventHandler<ItemTappedEventArgs> ItemTapped;
 
+        // A left swipe on a row (AllowSwipe) raises SwipeStarted; unless cancelled, the row shows
+        // RightSwipeTemplate (bound to the item) beside its content. The console has no drag, so
+        // ScrollStateChanged is never raised.
+        public event EventHandler<SwipeStartedEventArgs> SwipeStarted;
+
+        public event EventHandler<ScrollStateChangedEventArgs> ScrollStateChanged;
+
+        public bool AllowSwipe { get; set; }
+
+        public DataTemplate RightSwipeTemplate { get; set; }
+
+        private void OnItemSwiped(ContentView row, object item)
+        {
+            var args = new SwipeStartedEventArgs(item);
+            SwipeStarted?.Invoke(this, args);
+            if (args.Cancel || RightSwipeTemplate == null || row.Content is StackLayout)
+            {
+                return;
+            }
+            View content = row.Content;
+            View swipeView = CreateView(RightSwipeTemplate, item);
+            row.Content = new StackLayout { Orientation = StackOrientation.Horizontal, Spacing = 0, Children = { content, swipeView } };
+        }
+
         public event EventHandler<ItemSelectionChangingEventArgs> SelectionChanging;
 
         public event EventHandler<ItemSelectionChangedEventArgs> SelectionChanged;
@@ -426,6 +450,12 @@ namespace Syncfusion.ListView.XForms
             var tap = new TapGestureRecognizer();
             tap.Tapped += (sender, e) => OnItemTapped(item);
             row.GestureRecognizers.Add(tap);
+            if (AllowSwipe)
+            {
+                var swipe = new SwipeGestureRecognizer { Direction = SwipeDirection.Left };
+                swipe.Swiped += (sender, e) => OnItemSwiped(row, item);
+                row.GestureRecognizers.Add(swipe);
+            }
             return row;
         }
 

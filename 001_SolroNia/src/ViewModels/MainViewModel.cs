@@ -39,7 +39,7 @@ namespace SolroNia.ViewModels
 
         #region Command
 
-        public ICommand SalesCommand => new Command(async () => await ShowNotAvailableAsync("Sales"));
+        public ICommand SalesCommand => new Command(async () => await NavigateSaleAsync(null));
         public ICommand FullServiceCommand => new Command(async () => await ShowNotAvailableAsync("Dine In"));
         public ICommand RecallCommand => new Command(async () => await ShowNotAvailableAsync("Recall"));
         public ICommand SelfOrderCommand => new Command(async () => await ShowNotAvailableAsync("Self Order"));
@@ -128,14 +128,20 @@ namespace SolroNia.ViewModels
         }
 
         /// <summary>
-        /// A feature tile (DoorDash, GrubHub, …) opens Sales for its sale type (the tile's ID).
+        /// The Sales tile (id null: a quick-service ticket) and a feature tile (DoorDash, GrubHub, …;
+        /// id = its sale type) open Sales.
         /// </summary>
         private async Task NavigateSaleAsync(object id)
         {
             try
             {
+                if (AppSettings.CheckIsOpened_DoubleClick())
+                    return;
+                if (!await EnsureSignedInAsync())
+                    return;
+
                 var feature = listFeatures?.FirstOrDefault(f => f.ID == id?.ToString());
-                await ShowNotAvailableAsync(feature?.Name ?? "Sales");
+                await _navigationService.NavigateToAsync<SalesViewModel>(feature);
             }
             catch (Exception ex)
             {

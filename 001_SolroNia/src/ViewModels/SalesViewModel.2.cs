@@ -99,7 +99,7 @@ namespace SolroNia.ViewModels
                         }
                         else
                         {
-                            detail.TotalSaleDiscountAmount = detail.RegularPriceModify * detail.Quantity * (detail.TotalSaleDiscountPercent / 100);
+                            detail.TotalSaleDiscountAmount = detail.RegularPriceModify * detail.Quantity * (detail.TotalSaleDiscountPercent / 100m);
                         }
 
                         detail.TotalAmount = detail.RegularPriceModify * detail.Quantity - detail.SumDiscountAmount;

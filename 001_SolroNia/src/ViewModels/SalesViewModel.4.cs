@@ -441,7 +441,9 @@ namespace SolroNia.ViewModels
                         NumberOfGuestsString = NumberOfGuestsValue = number;
                     }
 
+#if ISSUE12
                     UpdateTaxFullService();
+#endif
                     #region Submit Sale Receipt change location
                     // A recalled receipt is resubmitted at once so it is saved under the new
                     // table. The double-click guard is cleared first so the submit is not blocked.
@@ -492,7 +494,9 @@ namespace SolroNia.ViewModels
             queryData.NumberOfGuests = NumberOfGuestsValue;
             if (TableCurrent != null)
                 queryData.TableID = TableCurrent.TableID;
+#if ISSUE12
             await _navigationService.NavigateToAsync<FullServiceViewModel>(queryData);
+#endif
         }
         #endregion
 

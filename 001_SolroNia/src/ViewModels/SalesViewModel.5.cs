@@ -21,6 +21,7 @@ using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
 using System.Threading;
+using Const = SolroNia.Utility.Const;
 namespace SolroNia.ViewModels
 {
     public partial class SalesViewModel : ViewModelBase
@@ -370,7 +371,9 @@ namespace SolroNia.ViewModels
                         Device.BeginInvokeOnMainThread(async () =>
                         {
                             await _dialogService.ShowDialog("This ticket has been changed from other workstation. It will be refreshed now. Please check all the items and try again.", "Warning", "OK", eMessage.Warning);
+#if ISSUE11
                             GetAgainTableID(TableCurrent.TableID);
+#endif
                             IsBusy = false;
                             return;
                         });

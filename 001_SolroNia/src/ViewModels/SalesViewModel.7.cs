@@ -149,7 +149,7 @@ namespace SolroNia.ViewModels
                         // "OverridePermission" message, whether or not the override succeeded.
                         // Payment then continues only when the override token and employee are
                         // both set.
-                        MessagingCenter.Subscribe<dynamic>(this, "OverridePermission", async value1 =>
+                        MessagingCenter.Subscribe<object>(this, "OverridePermission", async value1 =>
                         {
                             if (value1 != null && Convert.ToBoolean(value1) && !string.IsNullOrEmpty(AppSettings.OAuth_TokenOverride) && AppSettings.EmployeeOverride != null)
                             {
@@ -288,11 +288,15 @@ namespace SolroNia.ViewModels
             // The tip-in-line setting selects which payment page receives the same payload.
             if (AppSettings.UsingTipInLine)
             {
+#if ISSUE13
                 await _navigationService.PushAsync<Payment_SOrderViewModel>(InitDataForPayment());
+#endif
             }
             else
             {
+#if ISSUE13
                 await _navigationService.PushAsync<Payment_SOrder_NoTipInLineViewModel>(InitDataForPayment());
+#endif
             }
         }
 

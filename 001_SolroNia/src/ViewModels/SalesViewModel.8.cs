@@ -48,7 +48,9 @@ namespace SolroNia.ViewModels
                     if (TableCurrent != null && !string.IsNullOrEmpty(TableCurrent.TableID))
                         Device.BeginInvokeOnMainThread(() =>
                         {
+#if ISSUE18
                             GetAgainTableID(TableCurrent.TableID);
+#endif
                         });
                     else
                         _error = true;
@@ -59,7 +61,9 @@ namespace SolroNia.ViewModels
                     // being bound directly.
                     Device.BeginInvokeOnMainThread(() =>
                     {
+#if ISSUE18
                         GetSaleReceiptByRefSaleReceiptID(resultReceipt.SaleReceipts[0].SaleReceiptID);
+#endif
                     });
                 }
                 else

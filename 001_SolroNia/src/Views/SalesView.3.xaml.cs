@@ -82,14 +82,14 @@ namespace SolroNia.Views
             // "1,234.5" and 3 as "3".
             lbl_SumQtyItems.SetBinding(Label.TextProperty, new Binding
             {
-                Path = nameof(ItemViewModel.SumQtyItem),
+                Path = nameof(Model.CustomObject.CategoryViewModel.SumQtyItem),
                 StringFormat = "{0:#,##0.##}"
             });
             // The quantity label is shown only when the item's Visible_SumQtyItem is true; the
             // name label in column 2 stays visible either way.
             lbl_SumQtyItems.SetBinding(Label.IsVisibleProperty, new Binding
             {
-                Path = nameof(ItemViewModel.Visible_SumQtyItem)
+                Path = nameof(Model.CustomObject.CategoryViewModel.Visible_SumQtyItem)
             });
             gridHeader.Children.Add(lbl_SumQtyItems);
             Label lbl_ItemName = new Label
@@ -106,7 +106,7 @@ namespace SolroNia.Views
             Grid.SetColumn(lbl_ItemName, 2);
             lbl_ItemName.SetBinding(Label.TextProperty, new Binding
             {
-                Path = nameof(ItemViewModel.name)
+                Path = nameof(Model.CustomObject.CategoryViewModel.name)
             });
             gridHeader.Children.Add(lbl_ItemName);
             // Despite its name, this frame is a thin gray separator line, half a unit high and 30

@@ -59,7 +59,7 @@ namespace SolroNia.Views
                 ErrorPlaceholder = "ic_no_image.png",
             };
             Grid.SetColumn(itemImage, 0);
-            itemImage.SetBinding(FFImageLoading.Forms.CachedImage.SourceProperty, new Binding("UrlItemImage"));
+            itemImage.SetBinding(FFImageLoading.Forms.CachedImage.SourceProperty, new Binding("UrlImage"));
             itemImage.SetBinding(VisualElement.IsVisibleProperty, new Binding("VisibleItemImage"));
 
             // The image carries its own tap recognizer bound to the same command as the tile's, so
@@ -82,10 +82,10 @@ namespace SolroNia.Views
                 MaxLines = 4,
             };
             Grid.SetColumn(nameInImageLabel, 0);
-            nameInImageLabel.SetBinding(Label.TextProperty, new Binding("NameInMenu"));
+            nameInImageLabel.SetBinding(Label.TextProperty, new Binding("ItemName"));
             // Bound to the inverse flag, so the name fills the picture area only when no image is
             // shown; with an image, nameLabel in row 2 shows it instead.
-            nameInImageLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("UnVisibleItemImage"));
+            nameInImageLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("VisibleItemImage", converter: new Converters.CheckBoolNoVisibleConverter()));
             imageGrid.Children.Add(nameInImageLabel);
 
             var quantityButton = new SfButton()
@@ -137,7 +137,7 @@ namespace SolroNia.Views
             };
             Grid.SetRow(nameLabel, 2);
             Grid.SetColumn(nameLabel, 0);
-            nameLabel.SetBinding(Label.TextProperty, new Binding("NameInMenu"));
+            nameLabel.SetBinding(Label.TextProperty, new Binding("ItemName"));
             nameLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("VisibleItemImage"));
             listViewItem.Children.Add(nameLabel);
 

@@ -8,9 +8,7 @@ using System;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SolroNia.Forms;
 using Syncfusion.ListView.XForms;
-using SolroNia.Common;
 using System.Timers;
 
 namespace SolroNia.Views

@@ -100,7 +100,7 @@ namespace SolroNia.Views
                 itemNameLabel.SetBinding(Label.FontSizeProperty, new Binding(".", BindingMode.Default, new SubItemToFontSizeConverter()));
                 itemNameLabel.SetBinding(Label.FontAttributesProperty, new Binding(".", BindingMode.Default, new SubItemToFontAttributesConverter()));
                 itemNameLabel.SetBinding(Label.TextColorProperty, new Binding(".", BindingMode.Default, new SubItemTextColorConverter()));
-                itemNameLabel.SetBinding(Label.TextProperty, new Binding("ItemNameModifyView"));
+                itemNameLabel.SetBinding(Label.TextProperty, new Binding("ItemNameModify"));
                 grid.Children.Add(itemNameLabel);
 
                 var totalAmountLabel = new Label

@@ -67,6 +67,11 @@ namespace SolroNia.Views
                 // The page hides the navigation bar and supplies its own layout.
                 NavigationPage.SetHasNavigationBar(this, false);
                 listViewObject.ItemTemplate = CreateForcedModifierRowTemplate();
+                ListViewItem.ItemTemplate = new DataTemplate(CreateMenuItemView);
+                ListViewItem.FooterTemplate = CreateFooterTemplate();
+                listViewSaleReceiptDetail.ItemTemplate = new DataTemplate(() => new SaleItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate());
+                listItemPreHold.ItemTemplate = CreateHoldSendRowTemplate();
+                listHoldMinutes.ItemTemplate = CreateHoldMinutesTemplate();
 
                 model = BindingContext as SalesViewModel;
                 visualContainer = ListViewItem.GetVisualContainer();

@@ -1,0 +1,120 @@
+using System.Linq;
+using System.Threading.Tasks;
+using FormsHost;
+using Rg.Plugins.Popup.Services;
+using SolroNia.Utility;
+using SolroNia.ViewModels;
+using SolroNia.Views;
+using Xunit;
+
+namespace SolroNia.Tests
+{
+    public class SalesTests
+    {
+        /// <summary>
+        /// A new install: server address and menu download; then a launch, sign-in and the Sales
+        /// tile.
+        /// </summary>
+        private static async Task<Microsoft.AspNetCore.Builder.WebApplication> StartAtSalesAsync(string employeeCode)
+        {
+            AppFixture.FreshData();
+            var server = await AppFixture.StartServerAsync();
+            AppSettings.QOrderServiceAddress = null;
+            AppSettings.Employee = null;
+            AppFixture.StartApp();
+            AppFixture.WaitForPage<ServerAddressView>();
+            Host.Run("tap Enter POS Server IP Address Manually");
+            AppFixture.WaitForPage<EnterIpAddressView>();
+            Host.Run("tap Skip");
+            Host.Run("type AddressInput " + AppFixture.AddressOf(server));
+            AppFixture.WaitForPage<GetMenuView>();
+            Host.Run("tap btnGetMenu_Get");
+            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("reload data"), "the confirmation");
+            Host.Run("answer OK");
+            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
+            // The next launch reads the saved address, the cached menu and the store's settings.
+            AppFixture.StartApp();
+            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
+            Host.Run("type inputPassword " + employeeCode);
+            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.Count, count => count == 0, "the sign-in");
+            Host.Run("wait 1");
+            Host.Run("tap Sales");
+            AppFixture.WaitForPage<SalesView>();
+            return server;
+        }
+
+        private static SalesViewModel Model => (SalesViewModel)Host.CurrentPage.BindingContext;
+
+        [Fact]
+        public async Task TwoItemsAndASecondOfOneAreTotalledWithTax()
+        {
+            await using var server = await StartAtSalesAsync("2222");
+
+            Host.Run("tap Cheeseburger");
+            Host.Run("tap Drinks");
+            AppFixture.WaitFor(() => Host.Screen(), screen => screen.Contains("Cola"), "the drinks");
+            Host.Run("tap Cola");
+            Host.Run("tap Mains");
+            AppFixture.WaitFor(() => Host.Screen(), screen => screen.Contains("Veggie Burger"), "the mains");
+            Host.Run("tap Cheeseburger");
+
+            // 2 x 10.50 + 2.50 = 23.50; tax 6.25 %: 1.31 + 0.16.
+            AppFixture.WaitFor(() => Model.Total, total => total == 24.97m, "the total\n" + Host.Screen());
+            Assert.Equal(23.50m, Model.SubTotal);
+            Assert.Equal(1.47m, Model.TotalTax);
+            Assert.Equal(2, Model.ListSaleReceiptDetails.Count);
+            Assert.Equal(3m, Model.TotalQuantity);
+            Assert.Contains("$24.97", Host.Screen());
+        }
+
+        [Fact]
+        public async Task ADiscountAndAServiceChargeChangeTheTotal()
+        {
+            await using var server = await StartAtSalesAsync("2222");
+            Host.Run("tap Cheeseburger");
+            AppFixture.WaitFor(() => Model.Total, total => total == 11.16m, "the total");
+
+            // 10 % off the line: 9.45, tax 0.59.
+            Host.Run("tap btnExpandMenu");
+            Host.Run("tap Discount");
+            Host.Run("tap 10%");
+            Host.Run("tap btnOKDiscount");
+            AppFixture.WaitFor(() => Model.Total, total => total == 10.04m, "the discounted total\n" + Host.Screen());
+
+            // 10 % service charge on 9.45: 0.95, taxed 6.25 %: 0.06.
+            Host.Run("tap btnExpandMenu");
+            Host.Run("tap Service Charge");
+            Host.Run("tap keyServiceCharge_1");
+            Host.Run("tap keyServiceCharge_0");
+            Host.Run("tap keyServiceCharge_0");
+            Host.Run("tap keyServiceCharge_0");
+            Assert.Equal("10.00%", Model.ServiceChargeString);
+            Host.Run("tap btnOKServiceCharge");
+            AppFixture.WaitFor(() => Model.Total, total => total == 11.05m, "the total with service charge\n" + Host.Screen());
+            Assert.Equal(0.95m, Model.TotalServiceCharge);
+            Assert.Equal(0.65m, Model.TotalTax);
+        }
+
+        [Fact]
+        public async Task AServerWithoutTheGuestsRightIsAskedForAManagerOverride()
+        {
+            await using var server = await StartAtSalesAsync("5555");
+
+            // The app ignores a second tap within 500 ms of the Sales tile (its double-tap guard).
+            Host.Run("wait 1");
+            Host.Run("tap btnExpandMenu");
+            Host.Run("tap Number of Guests");
+            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("sufficient permission"), "the permission warning");
+            Host.Run("answer Overwrite");
+            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the override popup");
+            Host.Run("wait 1");
+            Host.Run("type inputPassword 1111");
+
+            AppFixture.WaitFor(() => Model.popupShowNumberOfGuestVisible, visible => visible, "the guests keypad\n" + Host.Screen());
+            Host.Run("tap keyGuests_4");
+            Host.Run("tap btnOKNumberOfGuests");
+            Assert.Equal(4, Model.NumberOfGuestsValue);
+            Assert.Equal(5, AppSettings.Employee.EmployeeID);
+        }
+    }
+}
