@@ -45,6 +45,7 @@ namespace SolroNia.ViewModels
         private bool _GoEditForceModifier;
         private bool _AutoSubmit_ChangeLocation;
         private bool _IsTicketCLO;
+        private ItemViewModel _ItemAutoSendTime;
         private ItemViewModel ItemDiscountCurrent;
         private RootPayment RootPay;
         private PaymentMethodDetail PaymentMethodDetail;
@@ -152,8 +153,8 @@ namespace SolroNia.ViewModels
         public ICommand SetAutoSendTimeCommand => new Command(SetAutoSendTime);
         public ICommand HoldItemCommand => new Command(HoldItem);
         public ICommand SendItemCommand => new Command(SendItem);
-        public ICommand HoldNowItemCommand => new Command(HoldItem);
-        public ICommand SendNowItemCommand => new Command(SendItem);
+        public ICommand HoldNowItemCommand => new Command(HoldNowItem);
+        public ICommand SendNowItemCommand => new Command(SendNowItem);
         public ICommand SendAutoTimeCommand => new Command(SendAutoTime);
         public ICommand TapHoldMinutesCommand => new Command(TapHoldMinutes);
         public ICommand ClosePageSetHoldItemCommand => new Command(ActionHoldItemSaveData);
@@ -938,7 +939,8 @@ namespace SolroNia.ViewModels
         #region Hold / send
 
         /// <summary>
-        /// Hold a line (and its modifiers): the kitchen does not get it until it is sent.
+        /// Hold a line of the ticket (and its modifiers): the kitchen does not get it until it is
+        /// sent.
         /// </summary>
         private void HoldItem(object obj)
         {
@@ -950,7 +952,7 @@ namespace SolroNia.ViewModels
         }
 
         /// <summary>
-        /// Send a held line now.
+        /// Send a held line of the ticket now.
         /// </summary>
         private void SendItem(object obj)
         {
@@ -962,41 +964,63 @@ namespace SolroNia.ViewModels
         }
 
         /// <summary>
-        /// Timed send: the held lines with their minutes, chosen on the hold page.
+        /// The hold page: one row per item of the ticket, with Hold, Send Now and a timed send.
         /// </summary>
         private void SetAutoSendTime(object obj)
         {
             popupShowExpandMenuVisible = false;
-            ListItemPreHold = ListSaleReceiptDetails?.Where(o => o.IsItemGroup && !o.IsExistsReceipt).Select(o => o.ShallowCopy()).ToList() ?? new List<ItemViewModel>();
+            _ItemAutoSendTime = null;
+            ListItemPreHold = Utility_Common.GetListItemPreHold(ListSaleReceiptDetails?.ToList(), findReceiptFromRecall?.SaleReceiptDetails ?? new List<SaleReceiptDetails>()) ?? new List<ItemViewModel>();
             pageSetHoldItemVisible = ListItemPreHold.Count > 0;
         }
 
         /// <summary>
-        /// A line of the hold page goes out after its hold minutes.
+        /// Hold page: hold a row until it is sent by hand.
         /// </summary>
-        private void SendAutoTime(object obj)
+        private void HoldNowItem(object obj)
         {
-            if (obj is ItemViewModel item)
-            {
-                item.Status = eItemStatus.Hold;
-                item.ItemHoldDateTime = DateTime.Now;
-                item.BackgroundColorItem = item.SetBackgroundColorItem();
-            }
+            SetPreHoldStatus(obj as ItemViewModel, eItemStatus.Hold, 0);
         }
 
         /// <summary>
-        /// A minutes button of the hold page: every held line of the page waits that long.
+        /// Hold page: send a row with the order.
+        /// </summary>
+        private void SendNowItem(object obj)
+        {
+            SetPreHoldStatus(obj as ItemViewModel, eItemStatus.Normal, 0);
+        }
+
+        /// <summary>
+        /// Hold page: a row goes out after the minutes tapped next.
+        /// </summary>
+        private void SendAutoTime(object obj)
+        {
+            _ItemAutoSendTime = obj as ItemViewModel;
+            SetPreHoldStatus(_ItemAutoSendTime, eItemStatus.Hold, 0);
+        }
+
+        /// <summary>
+        /// Hold page: the minutes of the row chosen for a timed send.
         /// </summary>
         private void TapHoldMinutes(object obj)
         {
-            if (!(obj is HoldMinuteModel minutes))
+            if (obj is HoldMinuteModel minutes && _ItemAutoSendTime != null)
+            {
+                SetPreHoldStatus(_ItemAutoSendTime, eItemStatus.Hold, minutes.Minutes);
+            }
+        }
+
+        private void SetPreHoldStatus(ItemViewModel item, int status, int minutes)
+        {
+            if (item == null)
             {
                 return;
             }
-            foreach (var item in ListItemPreHold.Where(o => o.Status == eItemStatus.Hold))
-            {
-                item.ItemHoldMinutes = minutes.Minutes;
-            }
+            item.Status = status;
+            item.ItemHoldDateTime = DateTime.Now;
+            item.ItemHoldMinutes = minutes;
+            item.SetBackgroundColorForHoldItem();
+            _IsListItemChange = true;
         }
 
         #endregion

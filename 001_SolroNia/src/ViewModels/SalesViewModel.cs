@@ -458,10 +458,6 @@ namespace SolroNia.ViewModels
 
         private async void RemoveAllAsync(object obj)
         {
-            if (AppSettings.CheckIsOpened_DoubleClick())
-            {
-                return;
-            }
             await RemoveAll();
         }
         private async Task RemoveAll()
