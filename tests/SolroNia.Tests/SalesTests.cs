@@ -96,6 +96,56 @@ namespace SolroNia.Tests
         }
 
         [Fact]
+        public async Task SearchChangeAQuantityAndSwipeALineAway()
+        {
+            await using var server = await StartAtSalesAsync("2222");
+            Host.Run("tap Cheeseburger");
+
+            Host.Run("type filterItemText COLA");
+            AppFixture.WaitFor(() => Model.ListItem.Count, count => count == 1, "the search result");
+            Host.Run("tap Cola");
+            Host.Run("select listViewSaleReceiptDetail 1");
+            Host.Run("type ItemQuantity 3");
+            // 10.50 + 3 x 2.50 = 18.00; tax 0.66 + 0.47.
+            AppFixture.WaitFor(() => Model.Total, total => total == 19.13m, "the new quantity");
+
+            Host.Run("tap btnCloseLine");
+            Host.Run("swipe listViewSaleReceiptDetail/0 left");
+            Host.Run("tap Delete");
+            AppFixture.WaitFor(() => Model.Total, total => total == 7.97m, "the line to go\n" + Host.Screen());
+            Assert.Equal("Cola", Model.ListSaleReceiptDetails.Single().ItemName);
+        }
+
+        [Fact]
+        public async Task ClearingOrLeavingATicketWithLinesAsksFirst()
+        {
+            await using var server = await StartAtSalesAsync("2222");
+            Host.Run("tap Cheeseburger");
+
+            Host.Run("wait 1");
+            Host.Run("tap Back");
+            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("cancel this change"), "the question");
+            Host.Run("answer Cancel");
+            Host.Run("wait 1");
+            Host.Run("tap Remove all");
+            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("Delete just added Items?"), "the question");
+            Host.Run("answer Cancel");
+            Assert.Single(Model.ListSaleReceiptDetails);
+
+            Host.Run("wait 1");
+            Host.Run("tap Remove all");
+            Host.Run("answer OK");
+            AppFixture.WaitFor(() => Model.ListSaleReceiptDetails.Count, count => count == 0, "the empty ticket");
+            Assert.Equal(0m, Model.Total);
+            Host.Run("wait 1");
+            Host.Run("tap Back");
+            // Without "keep me signed in", leaving the page signs the user out.
+            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the main menu's sign-in");
+            Assert.Null(Host.Dialog);
+            Assert.Null(AppSettings.Employee);
+        }
+
+        [Fact]
         public async Task AServerWithoutTheGuestsRightIsAskedForAManagerOverride()
         {
             await using var server = await StartAtSalesAsync("5555");

@@ -844,7 +844,7 @@ namespace SolroNia.ViewModels
                 return;
             }
             decimal lineAmount = item.RegularPriceModify * item.Quantity;
-            decimal ticketAmount = TotalAmountForServiceCharge + TotalDiscount + (ListSaleReceiptDetails?.Where(o => !o.IsCompItem && o.TotalAmount > 0).Sum(o => o.SumDiscountAmount) ?? 0);
+            decimal ticketAmount = ListSaleReceiptDetails?.Where(o => !o.IsCompItem && o.RegularPriceModify > 0).Sum(o => o.RegularPriceModify * o.Quantity) ?? 0;
             switch (DiscountSelectedItem?.ID)
             {
                 case 1:
