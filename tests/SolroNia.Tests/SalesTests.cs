@@ -146,6 +146,20 @@ namespace SolroNia.Tests
         }
 
         [Fact]
+        public async Task ARenameWithoutTheRightAndWithoutAnOverrideKeepsTheName()
+        {
+            await using var server = await StartAtSalesAsync("2222");
+            Host.Run("tap Cheeseburger");
+            Host.Run("select listViewSaleReceiptDetail 0");
+
+            Host.Run("type ItemNameModify Big Burger");
+            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("sufficient permission"), "the permission warning");
+            Host.Run("answer OK");
+
+            AppFixture.WaitFor(() => Model.ListSaleReceiptDetails[0].ItemNameModify, name => name == "Cheeseburger", "the old name");
+        }
+
+        [Fact]
         public async Task AServerWithoutTheGuestsRightIsAskedForAManagerOverride()
         {
             await using var server = await StartAtSalesAsync("5555");
