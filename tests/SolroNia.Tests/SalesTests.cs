@@ -15,7 +15,7 @@ namespace SolroNia.Tests
         /// A new install: server address and menu download; then a launch, sign-in and the Sales
         /// tile.
         /// </summary>
-        private static async Task<Microsoft.AspNetCore.Builder.WebApplication> StartAtSalesAsync(string employeeCode)
+        private static async Task<Microsoft.AspNetCore.Builder.WebApplication> StartAtSalesAsync(string employeeCode, string saleTypeTile = null)
         {
             AppFixture.FreshData();
             var server = await AppFixture.StartServerAsync();
@@ -38,7 +38,11 @@ namespace SolroNia.Tests
             Host.Run("type inputPassword " + employeeCode);
             AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.Count, count => count == 0, "the sign-in");
             Host.Run("wait 1");
-            Host.Run("tap Sales");
+            if (saleTypeTile != null)
+            {
+                Host.Run("tap btnPager");
+            }
+            Host.Run("tap " + (saleTypeTile ?? "Sales"));
             AppFixture.WaitForPage<SalesView>();
             return server;
         }
@@ -65,6 +69,16 @@ namespace SolroNia.Tests
             Assert.Equal(2, Model.ListSaleReceiptDetails.Count);
             Assert.Equal(3m, Model.TotalQuantity);
             Assert.Contains("$24.97", Host.Screen());
+        }
+
+        [Fact]
+        public async Task ASaleTypeTileOpensATicketOfThatType()
+        {
+            await using var server = await StartAtSalesAsync("2222", "DoorDash");
+
+            Assert.Equal("DoorDash", Model.TicketName);
+            Assert.Equal(SolroNia.Utility.Enum.eOrderType.DoorDash, AppSettings.OrderType);
+            Assert.Contains(Model.ListCategory, category => category.name == "Mains");
         }
 
         [Fact]
