@@ -16,6 +16,7 @@ using Color = Android.Graphics.Color;
 using View = Android.Views.View;
 
 
+[assembly: ExportRenderer(typeof(SolroNia.ControlUI.SfImage), typeof(SolroNia.Droid.ControlUI.SfImageRenderer))]
 namespace SolroNia.Droid.ControlUI
 {
     [Preserve(AllMembers = true)]
