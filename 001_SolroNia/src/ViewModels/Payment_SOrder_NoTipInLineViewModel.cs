@@ -1274,7 +1274,8 @@ namespace SolroNia.ViewModels
                     Task.Run(async () =>
                     {
                         await Task.Delay(1500);
-                        SaveCreditCard();
+                        if (!popupShowInforCash_CCMobileVisible)
+                            SaveCreditCard();
                     });
 
 

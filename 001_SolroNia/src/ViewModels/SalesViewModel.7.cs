@@ -223,7 +223,7 @@ namespace SolroNia.ViewModels
             if (!AppSettings.IsOpenShift)
             {
                 Start_EndShiftService shiftService = new Start_EndShiftService();
-                shiftService.Start_EndShift(false, 0);
+                await Task.Run(() => shiftService.Start_EndShift(false, 0));
 
                 // Re-read after the automatic start attempt. Payment goes on only if a shift is
                 // now open.
@@ -288,15 +288,11 @@ namespace SolroNia.ViewModels
             // The tip-in-line setting selects which payment page receives the same payload.
             if (AppSettings.UsingTipInLine)
             {
-#if ISSUE13
                 await _navigationService.PushAsync<Payment_SOrderViewModel>(InitDataForPayment());
-#endif
             }
             else
             {
-#if ISSUE13
                 await _navigationService.PushAsync<Payment_SOrder_NoTipInLineViewModel>(InitDataForPayment());
-#endif
             }
         }
 

@@ -158,6 +158,7 @@ namespace SolroNia.ViewModels
         public ICommand SendAutoTimeCommand => new Command(SendAutoTime);
         public ICommand TapHoldMinutesCommand => new Command(TapHoldMinutes);
         public ICommand ClosePageSetHoldItemCommand => new Command(ActionHoldItemSaveData);
+        public ICommand NavigateToPaymentSaleCommand => new Command(async (obj) => await NavigateToPaymentSale(obj));
 
         #endregion
 
@@ -443,6 +444,14 @@ namespace SolroNia.ViewModels
                 }
 
                 InitData();
+                // Back from payment: the ticket made there is the page's ticket now; after a paid
+                // to-go or sale-type ticket the page starts a new one.
+                MessagingCenter.Subscribe<RootPayment>(this, "RefreshTicket_CreateNew", root => Task.Run(() => RefreshTicket(root.saleReceipts.SaleReceiptID)));
+                MessagingCenter.Subscribe<object>(this, "PaymentOrder", value => Device.BeginInvokeOnMainThread(() =>
+                {
+                    findReceiptFromRecall = null;
+                    InitDataEmtry();
+                }));
 
                 if (findReceiptFromRecall != null)
                 {
@@ -563,6 +572,8 @@ namespace SolroNia.ViewModels
         {
             IsDispose = true;
             MessagingCenter.Unsubscribe<object>(this, "OverridePermission");
+            MessagingCenter.Unsubscribe<RootPayment>(this, "RefreshTicket_CreateNew");
+            MessagingCenter.Unsubscribe<object>(this, "PaymentOrder");
         }
 
         #endregion

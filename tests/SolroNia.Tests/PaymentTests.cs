@@ -1,0 +1,161 @@
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using FormsHost;
+using PosServer.Data;
+using Rg.Plugins.Popup.Services;
+using SolroNia.Utility;
+using SolroNia.ViewModels;
+using SolroNia.Views;
+using Xunit;
+
+namespace SolroNia.Tests
+{
+    public class PaymentTests
+    {
+        /// <summary>
+        /// A new install on the tablet that has the card terminal (the seed's device
+        /// SOLRONIA-TAB-01): address, menu, sign-in as the manager, the Sales tile, two
+        /// cheeseburgers (2 x 10.50 + 6.25 % tax = 22.31), Pay.
+        /// </summary>
+        private static async Task<(Microsoft.AspNetCore.Builder.WebApplication, PosStore)> PayTwoBurgersAsync(decimal cardFunds = 500m)
+        {
+            AppFixture.FreshData();
+            File.WriteAllText(Path.Combine(System.Environment.GetEnvironmentVariable("SOLRONIA_DATA"), "DeviceId.txt"), "SOLRONIA-TAB-01");
+            var server = await AppFixture.StartServerAsync();
+            var store = (PosStore)server.Services.GetService(typeof(PosStore));
+            store.Cards[0].AvailableAmount = cardFunds;
+            AppSettings.QOrderServiceAddress = null;
+            AppSettings.Employee = null;
+            AppFixture.StartApp();
+            AppFixture.WaitForPage<ServerAddressView>();
+            Host.Run("tap Enter POS Server IP Address Manually");
+            AppFixture.WaitForPage<EnterIpAddressView>();
+            Host.Run("tap Skip");
+            Host.Run("type AddressInput " + AppFixture.AddressOf(server));
+            AppFixture.WaitForPage<GetMenuView>();
+            Host.Run("tap btnGetMenu_Get");
+            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("reload data"), "the confirmation");
+            Host.Run("answer OK");
+            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
+            AppFixture.StartApp();
+            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
+            Host.Run("type inputPassword 1111");
+            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.Count, count => count == 0, "the sign-in");
+            Host.Run("wait 1");
+            Host.Run("tap Sales");
+            AppFixture.WaitForPage<SalesView>();
+            Host.Run("tap Cheeseburger");
+            Host.Run("tap Cheeseburger");
+            AppFixture.WaitFor(() => ((SalesViewModel)Host.CurrentPage.BindingContext).Total, total => total == 22.31m, "the total");
+            Host.Run("wait 1");
+            Host.Run("tap Pay");
+            AppFixture.WaitForPage<Payment_SOrderView>();
+            return (server, store);
+        }
+
+        private static Ticket TheTicket(PosStore store)
+        {
+            lock (store.Sync)
+            {
+                return store.Tickets.Single();
+            }
+        }
+
+        private static void WaitForScreen(string text)
+        {
+            AppFixture.WaitFor(() => Host.Screen(), screen => screen.Contains(text), text);
+        }
+
+        [Fact]
+        public async Task ACardPaymentWithATipIsSignedSettledAndPrinted()
+        {
+            var (server, store) = await PayTwoBurgersAsync();
+            await using var _ = server;
+
+            // The card sale starts by itself (22.31 + 3 % SVC fee = 22.98); 15 % of the 21.00 before
+            // tax is 3.15, plus its 3 % SVC fee.
+            WaitForScreen("\"15%\"");
+            Host.Run("tap 15%");
+            Host.Run("sign signatureView");
+            Host.Run("wait 1");
+            Host.Run("tap Print Receipt");
+            WaitForScreen("\"APPROVED\"");
+
+            AppFixture.WaitFor(() => TheTicket(store).Status, status => status == "FIN", "the paid ticket");
+            JsonAssert(store.CardTransactions.Single(), "Gratuity", 3.24m);
+            Assert.Contains(TheTicket(store).Payments, p => (string)p["PaymentMethodName"] == "Credit Card" && (decimal)p["Gratuity"] == 3.24m);
+            Assert.Single(store.Signatures);
+            AppFixture.WaitFor(() => store.PrintedTexts.Count, count => count == 2, "the receipt and the customer copy");
+        }
+
+        [Fact]
+        public async Task ACashPaymentClosesTheTicket()
+        {
+            var (server, store) = await PayTwoBurgersAsync();
+            await using var _ = server;
+
+            // Cash is chosen before the card sale starts by itself (1.5 s after the page opens),
+            // once the double-tap guard of Pay (0.5 s) lets a tap through.
+            var payment = (Payment_SOrderViewModel)Host.CurrentPage.BindingContext;
+            AppFixture.WaitFor(() => !payment.IsBusy && !AppSettings._IsOpened_DoubleClick, ready => ready, "the page");
+            Host.Run("tap Cash");
+            WaitForScreen("PAID");
+
+            Ticket ticket = TheTicket(store);
+            Assert.Equal("FIN", ticket.Status);
+            Assert.Contains(ticket.Payments, p => (string)p["PaymentMethodName"] == "Cash" && (decimal)p["AmountTendered"] == 22.98m);
+        }
+
+        [Fact]
+        public async Task ASaleAboveTheCardsFundsIsPartlyApprovedAndTheRestStaysDue()
+        {
+            var (server, store) = await PayTwoBurgersAsync(cardFunds: 10m);
+            await using var _ = server;
+
+            WaitForScreen("APPROVED PARTIAL AMOUNT");
+            Host.Run("tap Done");
+            WaitForScreen("\"APPROVED\"");
+
+            AppFixture.WaitFor(() => TheTicket(store).Status, status => status == "OPER", "the partly paid ticket");
+            Assert.Equal(10m, TheTicket(store).PaidAmount);
+            Assert.True(TheTicket(store).TotalAmount - TheTicket(store).PaidAmount > 12m);
+        }
+
+        [Fact]
+        public async Task AnEmailReceiptReachesTheMailServerAndAnEmptyAddressIsRefused()
+        {
+            var (server, store) = await PayTwoBurgersAsync();
+            await using var _ = server;
+            WaitForScreen("No Tip");
+            Host.Run("tap No Tip");
+            Host.Run("sign signatureView");
+            Host.Run("wait 1");
+            Host.Run("tap No Receipt");
+            WaitForScreen("Email Receipt");
+            Host.Run("wait 1");
+            Host.Run("tap Email Receipt");
+            AppFixture.WaitForPage<SendMailReceiptView>();
+            AppFixture.WaitFor(() => ((SendMailReceiptViewModel)Host.CurrentPage.BindingContext).IsBusy, busy => !busy, "the customer lookup");
+            Host.Run("wait 1");
+
+            Host.Run("tap Send Email");
+            WaitForScreen("Enter your email address");
+            Assert.Empty(store.Mails);
+
+            Host.Run("type Entry john@example.com");
+            Host.Run("wait 1");
+            Host.Run("tap Send Email");
+            WaitForScreen("Thank you for your order!");
+            Mail mail = store.Mails.Single();
+            Assert.Equal("john@example.com", mail.To);
+            Assert.Contains("#" + TheTicket(store).Number, mail.Subject);
+            Assert.Contains("$22.98", mail.Body);
+        }
+
+        private static void JsonAssert(System.Text.Json.Nodes.JsonObject row, string column, decimal expected)
+        {
+            Assert.Equal(expected, (decimal)row[column]);
+        }
+    }
+}
