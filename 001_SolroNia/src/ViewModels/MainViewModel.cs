@@ -40,8 +40,8 @@ namespace SolroNia.ViewModels
         #region Command
 
         public ICommand SalesCommand => new Command(async () => await NavigateSaleAsync(null));
-        public ICommand FullServiceCommand => new Command(async () => await ShowNotAvailableAsync("Dine In"));
-        public ICommand RecallCommand => new Command(async () => await ShowNotAvailableAsync("Recall"));
+        public ICommand FullServiceCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<FullServiceViewModel>(); });
+        public ICommand RecallCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<RecallViewModel>(); });
         public ICommand SelfOrderCommand => new Command(async () => await ShowNotAvailableAsync("Self Order"));
         public ICommand TimeClockCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<TimeClockViewModel>(); });
         public ICommand ShiftCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<Start_EndOfShiftViewModel>(); });

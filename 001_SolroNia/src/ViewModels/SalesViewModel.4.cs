@@ -441,15 +441,15 @@ namespace SolroNia.ViewModels
                         NumberOfGuestsString = NumberOfGuestsValue = number;
                     }
 
-#if ISSUE12
                     UpdateTaxFullService();
-#endif
                     #region Submit Sale Receipt change location
                     // A recalled receipt is resubmitted at once so it is saved under the new
-                    // table. The double-click guard is cleared first so the submit is not blocked.
+                    // table. The double-click guard and the busy flag set above are cleared first so
+                    // the submit is not blocked.
                     if (findReceiptFromRecall != null)
                     {
                         AppSettings._IsOpened_DoubleClick = false;
+                        IsBusy = false;
                         _AutoSubmit_ChangeLocation = true;
                         SubmitSaleReceipt(null);
                     }
@@ -494,9 +494,24 @@ namespace SolroNia.ViewModels
             queryData.NumberOfGuests = NumberOfGuestsValue;
             if (TableCurrent != null)
                 queryData.TableID = TableCurrent.TableID;
-#if ISSUE12
             await _navigationService.NavigateToAsync<FullServiceViewModel>(queryData);
-#endif
+        }
+
+        /// <summary>
+        /// After a change of table the lines are taxed as dine-in, and the totals take the new
+        /// table's area fee and number of guests.
+        /// </summary>
+        private void UpdateTaxFullService()
+        {
+            foreach (var item in ListSaleReceiptDetails)
+            {
+                if (!string.IsNullOrEmpty(item.TaxCodeIDFullService))
+                {
+                    item.TaxCodeID = item.TaxCodeIDFullService;
+                }
+                item.TotalTax = Calculator_TotalTaxForItem(item, true);
+            }
+            UpdateTotaldetail();
         }
         #endregion
 

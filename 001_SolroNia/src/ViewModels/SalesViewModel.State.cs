@@ -150,6 +150,7 @@ namespace SolroNia.ViewModels
         public ICommand CancelNumberOfGuestsCommand => new Command((obj) => popupShowNumberOfGuestVisible = false);
         public ICommand SetWaitingForServerCommand => new Command(async () => await SetWaitingForServerAsync());
         public ICommand SetVacantCommand => new Command(async () => await SetVacantAsync());
+        public ICommand ChangeLocationCommand => new Command(async (obj) => { popupShowExpandMenuVisible = false; await ChangeLocationAsync(obj); });
         public ICommand SetAutoSendTimeCommand => new Command(SetAutoSendTime);
         public ICommand HoldItemCommand => new Command(HoldItem);
         public ICommand SendItemCommand => new Command(SendItem);
@@ -443,6 +444,7 @@ namespace SolroNia.ViewModels
                 }
 
                 InitData();
+                InitDataEmtry();
 
                 if (findReceiptFromRecall != null)
                 {
@@ -461,13 +463,12 @@ namespace SolroNia.ViewModels
         }
 
         /// <summary>
-        /// Loads the menu for the current sale type and starts an empty ticket.
+        /// Loads the menu for the current sale type (the ticket's lines stay).
         /// </summary>
         private void InitData()
         {
             LoadData();
             InitAgainConfig();
-            InitDataEmtry();
         }
 
         /// <summary>

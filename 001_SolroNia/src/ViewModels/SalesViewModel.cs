@@ -34,6 +34,7 @@ namespace SolroNia.ViewModels
                 if (!IsInitAsync)
                 {
                     InitData();
+                    InitDataEmtry();
                 }
 
                 IsCallFromFullService = findReceiptFromRecall.CallFromFullService;

@@ -1,6 +1,7 @@
 using SolroNia.ControlUI;
 using SolroNia.Models;
 using SolroNia.Utility;
+using SolroNia.Utility.Enum;
 using SolroNia.ViewModels;
 using FormsControls.Base;
 using System;

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using SolroNia.ControlUI;
+using SolroNia.Model.Class.HubConnection;
 using SolroNia.Utility;
 using SolroNia.Utility.Logs;
 using SolroNia.ViewModels;
@@ -57,6 +58,7 @@ namespace SolroNia.Views
                 // The model stays null if the XAML binding context is not a FullServiceViewModel;
                 // every handler returns early in that case.
                 this.model = BindingContext as FullServiceViewModel;
+                listViewAreas.ItemTemplate = LoadDataTemplate();
             }
             catch (Exception ex)
             {
@@ -245,6 +247,10 @@ namespace SolroNia.Views
                     // Shows the signed-in employee's first name; this is null when no employee is
                     // set.
                     this.model.LoginName = AppSettings.Employee?.EmployeeFirstName;
+                    // Back from the sale page the tables are read again, and again whenever the
+                    // server reports a changed ticket while the floor plan is shown.
+                    this.model.LoadTables();
+                    MessagingCenter.Subscribe<ClsOnBroadCast>(this, "OnBroadCastMessageForSaleReceipts", message => this.model.LoadTables());
                 }
                
                 // Syncs the switch with the stored setting on every appearance.
@@ -257,6 +263,7 @@ namespace SolroNia.Views
             try
             {
                 base.OnDisappearing();
+                MessagingCenter.Unsubscribe<ClsOnBroadCast>(this, "OnBroadCastMessageForSaleReceipts");
             }
             catch (Exception ex)
             {
@@ -272,6 +279,10 @@ namespace SolroNia.Views
             AppSettings.ShowServerName = CheckboxShowServerName.IsChecked.GetValueOrDefault();
             // Rebuilds the table display so server names are shown or hidden at once.
             gridListTables_BindingContextChanged(null, null);
+        }
+
+        private void ListViewCheckIn_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
         }
     }
 }

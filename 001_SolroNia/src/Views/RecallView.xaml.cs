@@ -67,6 +67,8 @@ namespace SolroNia.Views
                     recallViewModel.Employee = AppSettings.Employee;
                     // With no signed-in employee, LoginName becomes null instead of throwing.
                     recallViewModel.LoginName = AppSettings.Employee?.EmployeeFirstName;
+                    // The open tickets are read again on every appearance, also back from the sale page.
+                    recallViewModel.LoadOpenReceipts();
                 }
             }
             catch (Exception ex)
