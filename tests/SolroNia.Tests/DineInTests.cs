@@ -1,0 +1,111 @@
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using FormsHost;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using PosServer.Data;
+using Rg.Plugins.Popup.Services;
+using SolroNia.Utility;
+using SolroNia.ViewModels;
+using SolroNia.Views;
+using Xunit;
+
+namespace SolroNia.Tests
+{
+    public class DineInTests
+    {
+        private const string T1 = "7AB1E000-0000-4000-8000-000000000001";
+        private const string T2 = "7AB1E000-0000-4000-8000-000000000002";
+
+        /// <summary>
+        /// A new install: server address and menu download; then a launch and a sign-in that keeps
+        /// the employee signed in, on the main menu.
+        /// </summary>
+        private static async Task<WebApplication> StartSignedInAsync()
+        {
+            AppFixture.FreshData();
+            var server = await AppFixture.StartServerAsync();
+            AppSettings.QOrderServiceAddress = null;
+            AppSettings.Employee = null;
+            AppFixture.StartApp();
+            AppFixture.WaitForPage<ServerAddressView>();
+            Host.Run("tap Enter POS Server IP Address Manually");
+            AppFixture.WaitForPage<EnterIpAddressView>();
+            Host.Run("tap Skip");
+            Host.Run("type AddressInput " + AppFixture.AddressOf(server));
+            AppFixture.WaitForPage<GetMenuView>();
+            Host.Run("tap btnGetMenu_Get");
+            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("reload data"), "the confirmation");
+            Host.Run("answer OK");
+            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
+            AppFixture.StartApp();
+            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
+            Host.Run("tap checkboxKeepMe");
+            Host.Run("type inputPassword 2222");
+            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.Count, count => count == 0, "the sign-in");
+            // Taps within 500 ms of the last one are ignored (the app's double-tap guard).
+            Host.Run("wait 1");
+            return server;
+        }
+
+        private static SalesViewModel Sale => (SalesViewModel)Host.CurrentPage.BindingContext;
+
+        private static FullServiceViewModel FloorPlan => (FullServiceViewModel)Host.CurrentPage.BindingContext;
+
+        /// <summary>
+        /// Sends the ticket as the sale page's Send does.
+        /// </summary>
+        private static void Send()
+        {
+            Host.Invoke(() => typeof(SalesViewModel).GetMethod("SubmitSaleReceipt", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Sale, new object[] { null }));
+        }
+
+        private static Ticket OpenTicket(WebApplication server)
+        {
+            var store = server.Services.GetRequiredService<PosStore>();
+            lock (store.Sync)
+            {
+                return store.Tickets.SingleOrDefault(t => t.IsOpenTicket);
+            }
+        }
+
+        /// <summary>
+        /// Waits until the floor plan shows the given table with the given status.
+        /// </summary>
+        private static void WaitForTable(string tableID, int status)
+        {
+            AppFixture.WaitForPage<FullServiceView>();
+            AppFixture.WaitFor(() => FloorPlan.ListTables?.FirstOrDefault(t => t.TableID == tableID)?.Status, s => s == status, "table " + tableID + " with status " + status + "\n" + Host.Screen());
+        }
+
+        [Fact]
+        public async Task AVacantTableTakesTheSentTicketAndOpensItAgain()
+        {
+            await using var server = await StartSignedInAsync();
+            Host.Run("tap FullService");
+            WaitForTable(T1, 0);
+            Host.Run("wait 1");
+            Host.Run("tap 1");
+            AppFixture.WaitForPage<SalesView>();
+            Host.Run("tap Cheeseburger");
+            Host.Run("tap Drinks");
+            AppFixture.WaitFor(() => Host.Screen(), screen => screen.Contains("Cola"), "the drinks");
+            Host.Run("tap Cola");
+            Send();
+
+            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("Successfully"), "the sent notice");
+            Host.Run("answer OK");
+            WaitForTable(T1, 1);
+            var ticket = OpenTicket(server);
+            Assert.Equal(T1, ticket.TableID);
+            Assert.Equal(2, ticket.Lines.Count);
+
+            Host.Run("wait 1");
+            Host.Run("tap 1");
+            AppFixture.WaitForPage<SalesView>();
+            AppFixture.WaitFor(() => Sale.ListSaleReceiptDetails.Count, count => count == 2, "the ticket's lines");
+            Assert.Equal(ticket.Id, Sale.findReceiptFromRecall.SaleReceipts[0].SaleReceiptID);
+        }
+    }
+}
