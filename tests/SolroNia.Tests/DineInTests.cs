@@ -107,5 +107,52 @@ namespace SolroNia.Tests
             AppFixture.WaitFor(() => Sale.ListSaleReceiptDetails.Count, count => count == 2, "the ticket's lines");
             Assert.Equal(ticket.Id, Sale.findReceiptFromRecall.SaleReceipts[0].SaleReceiptID);
         }
+        [Fact]
+        public async Task RecallOpensTheOpenTicketAndChangeLocationMovesItToATable()
+        {
+            await using var server = await StartSignedInAsync();
+            Host.Run("tap Sales");
+            AppFixture.WaitForPage<SalesView>();
+            Host.Run("tap Cheeseburger");
+            Host.Run("tap Drinks");
+            AppFixture.WaitFor(() => Host.Screen(), screen => screen.Contains("Cola"), "the drinks");
+            Host.Run("tap Cola");
+            Send();
+            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("Successfully"), "the sent notice");
+            Host.Run("answer OK");
+            var ticket = OpenTicket(server);
+            Assert.Null(ticket.TableID);
+            Host.Run("wait 1");
+            Host.Run("tap btnBack");
+            AppFixture.WaitForPage<MainView>();
+            Host.Run("wait 1");
+
+            Host.Run("tap Recall");
+            AppFixture.WaitForPage<RecallView>();
+            AppFixture.WaitFor(() => Host.Screen(), screen => screen.Contains("#" + ticket.Number), "the open ticket");
+            Host.Run("tap Recall");
+            AppFixture.WaitForPage<SalesView>();
+            AppFixture.WaitFor(() => Sale.ListSaleReceiptDetails.Count, count => count == 2, "the recalled lines");
+            Assert.True(Sale.IsCallFromRecall);
+
+            Host.Run("wait 1");
+            Host.Run("tap btnExpandMenu");
+            Host.Run("tap Change Location");
+            WaitForTable(T2, 0);
+            Host.Run("wait 1");
+            Host.Run("tap 2");
+            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("Changed Location"), "the moved notice\n" + Host.Screen());
+            Host.Run("answer OK");
+            ticket = OpenTicket(server);
+            Assert.Equal(T2, ticket.TableID);
+            Assert.Equal(2, ticket.Lines.Count);
+
+            AppFixture.WaitForPage<RecallView>();
+            Host.Run("tap btnBack");
+            AppFixture.WaitForPage<MainView>();
+            Host.Run("wait 1");
+            Host.Run("tap FullService");
+            WaitForTable(T2, 1);
+        }
     }
 }
