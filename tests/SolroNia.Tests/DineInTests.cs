@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
 using System.Threading.Tasks;
 using FormsHost;
@@ -17,6 +19,7 @@ namespace SolroNia.Tests
     {
         private const string T1 = "7AB1E000-0000-4000-8000-000000000001";
         private const string T2 = "7AB1E000-0000-4000-8000-000000000002";
+        private const string T3 = "7AB1E000-0000-4000-8000-000000000003";
 
         /// <summary>
         /// A new install: server address and menu download; then a launch and a sign-in that keeps
@@ -39,6 +42,7 @@ namespace SolroNia.Tests
             AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("reload data"), "the confirmation");
             Host.Run("answer OK");
             AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
+            AppSettings.IsConnectedTransferMessage = false;
             AppFixture.StartApp();
             AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
             Host.Run("tap checkboxKeepMe");
@@ -153,6 +157,54 @@ namespace SolroNia.Tests
             Host.Run("wait 1");
             Host.Run("tap FullService");
             WaitForTable(T2, 1);
+        }
+        [Fact]
+        public async Task ANewTicketMovedToATableKeepsItsLinesAndTakesTheAreaFee()
+        {
+            await using var server = await StartSignedInAsync();
+            Host.Run("tap Sales");
+            AppFixture.WaitForPage<SalesView>();
+            Host.Run("tap Cheeseburger");
+            AppFixture.WaitFor(() => Sale.ListSaleReceiptDetails.Count, count => count == 1, "the line");
+            Assert.Equal(0m, Sale.TotalServiceCharge);
+
+            Host.Run("tap btnExpandMenu");
+            Host.Run("tap Change Location");
+            WaitForTable(T1, 0);
+            Host.Run("tap listViewAreas/1/Patio");
+            AppFixture.WaitFor(() => FloorPlan.AreaSelected?.AreaName, name => name == "Patio", "the patio");
+            WaitForTable("7AB1E000-0000-4000-8000-000000000005", 0);
+            Host.Run("wait 1");
+            Host.Run("tap 1");
+
+            // The patio's 5 % area fee on 10.50.
+            AppFixture.WaitForPage<SalesView>();
+            AppFixture.WaitFor(() => Sale.TotalServiceCharge, charge => charge == 0.53m, "the area fee\n" + Host.Screen());
+            Assert.Equal("P1", Sale.TicketName);
+            Assert.Single(Sale.ListSaleReceiptDetails);
+            Assert.Null(OpenTicket(server));
+        }
+
+        [Fact]
+        public async Task TheFloorPlanShowsATableThatAnotherWorkstationSetsWaiting()
+        {
+            await using var server = await StartSignedInAsync();
+            AppFixture.WaitFor(() => AppSettings.IsConnectedTransferMessage, connected => connected, "the hub connection");
+            Host.Run("tap FullService");
+            WaitForTable(T3, 0);
+
+            using (var http = new HttpClient())
+            {
+                await http.PostAsync($"http://{AppFixture.AddressOf(server)}/QOrderConnectorService/Service.asmx/NewProcessRequest",
+                    new FormUrlEncodedContent(new Dictionary<string, string>
+                    {
+                        ["sTargetFacade"] = "Table",
+                        ["sTargetAction"] = "setTableStatus",
+                        ["dsParams"] = "{\"TablesData\":[{\"TableID\":\"" + T3 + "\",\"Status\":3,\"Description\":\"\"}]}",
+                    }));
+            }
+
+            WaitForTable(T3, 3);
         }
     }
 }
