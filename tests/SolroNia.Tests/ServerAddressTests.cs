@@ -39,6 +39,9 @@ namespace SolroNia.Tests
             AppFixture.WaitFor(() => QOrderDBStatic.ListAllItem, items => items != null && items.Count > 0, "the cached items");
             Assert.Contains(QOrderDBStatic.ListAllCategory, category => category.name == "Mains");
             Assert.Contains(QOrderDBStatic.ListAllItem, item => item.ItemName == "Cheeseburger");
+            // The new address's workstation and sale types load as they do at start.
+            AppFixture.WaitFor(() => QOrderDBStatic.ListFeatures, features => features != null && features.Count > 0, "the sale types");
+            Assert.NotNull(AppSettings.WorkStation);
         }
 
         [Theory]

@@ -702,7 +702,7 @@ namespace SolroNia.Utility
         /// <summary>
         /// Dùng để load ConfigurationInform từ booting beginning
         /// </summary>
-        private static void GetDataFirst()
+        public static void GetDataFirst()
         {
             try
             {

@@ -115,6 +115,8 @@ namespace SolroNia.ViewModels
                 IsSuccess = true;
                 if (_IsFromServerAddress)
                 {
+                    // A new address: the workstation, its settings and sale types load as at start.
+                    await Task.Run(() => AppSettings.GetDataFirst());
                     await _navigationService.NavigateToAsync<MainViewModel>();
                 }
             }
