@@ -206,5 +206,19 @@ namespace SolroNia.Tests
 
             WaitForTable(T3, 3);
         }
+        [Fact]
+        public async Task ATableWhoseTicketsCannotBeCheckedIsNotOpenedAsANewTicket()
+        {
+            await using var server = await StartSignedInAsync();
+            Host.Run("tap FullService");
+            WaitForTable(T1, 0);
+            await server.StopAsync();
+
+            Host.Run("wait 1");
+            Host.Run("tap 1");
+            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("Can not connect"), "the connection warning");
+            Host.Run("answer OK");
+            Assert.IsType<FullServiceView>(Host.CurrentPage);
+        }
     }
 }
