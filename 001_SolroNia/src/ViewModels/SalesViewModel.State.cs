@@ -150,6 +150,7 @@ namespace SolroNia.ViewModels
         public ICommand CancelNumberOfGuestsCommand => new Command((obj) => popupShowNumberOfGuestVisible = false);
         public ICommand SetWaitingForServerCommand => new Command(async () => await SetWaitingForServerAsync());
         public ICommand SetVacantCommand => new Command(async () => await SetVacantAsync());
+        public ICommand ChangeLocationCommand => new Command(async (obj) => { popupShowExpandMenuVisible = false; await ChangeLocationAsync(obj); });
         public ICommand SetAutoSendTimeCommand => new Command(SetAutoSendTime);
         public ICommand HoldItemCommand => new Command(HoldItem);
         public ICommand SendItemCommand => new Command(SendItem);
@@ -444,6 +445,7 @@ namespace SolroNia.ViewModels
                 }
 
                 InitData();
+                InitDataEmtry();
                 // Back from payment: the ticket made there is the page's ticket now; after a paid
                 // to-go or sale-type ticket the page starts a new one.
                 MessagingCenter.Subscribe<RootPayment>(this, "RefreshTicket_CreateNew", root => Task.Run(() => RefreshTicket(root.saleReceipts.SaleReceiptID)));
@@ -470,13 +472,12 @@ namespace SolroNia.ViewModels
         }
 
         /// <summary>
-        /// Loads the menu for the current sale type and starts an empty ticket.
+        /// Loads the menu for the current sale type (the ticket's lines stay).
         /// </summary>
         private void InitData()
         {
             LoadData();
             InitAgainConfig();
-            InitDataEmtry();
         }
 
         /// <summary>
