@@ -18,7 +18,7 @@ namespace SolroNia.Tests
         /// SOLRONIA-TAB-01): address, menu, sign-in as the manager, the Sales tile, two
         /// cheeseburgers (2 x 10.50 + 6.25 % tax = 22.31), Pay.
         /// </summary>
-        private static async Task<(Microsoft.AspNetCore.Builder.WebApplication, PosStore)> PayTwoBurgersAsync(decimal cardFunds = 500m)
+        private static async Task<(Microsoft.AspNetCore.Builder.WebApplication, PosStore)> PayTwoBurgersAsync(decimal cardFunds = 500m, bool keepSignedIn = false)
         {
             AppFixture.FreshData();
             File.WriteAllText(Path.Combine(System.Environment.GetEnvironmentVariable("SOLRONIA_DATA"), "DeviceId.txt"), "SOLRONIA-TAB-01");
@@ -40,6 +40,10 @@ namespace SolroNia.Tests
             AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
             AppFixture.StartApp();
             AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
+            if (keepSignedIn)
+            {
+                Host.Run("tap checkboxKeepMe");
+            }
             Host.Run("type inputPassword 1111");
             AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.Count, count => count == 0, "the sign-in");
             Host.Run("wait 1");
@@ -120,6 +124,42 @@ namespace SolroNia.Tests
             AppFixture.WaitFor(() => TheTicket(store).Status, status => status == "OPER", "the partly paid ticket");
             Assert.Equal(10m, TheTicket(store).PaidAmount);
             Assert.True(TheTicket(store).TotalAmount - TheTicket(store).PaidAmount > 12m);
+        }
+
+        [Fact]
+        public async Task DoneAfterAPaidToGoTicketReturnsToANewTicket()
+        {
+            var (server, store) = await PayTwoBurgersAsync(keepSignedIn: true);
+            await using var _ = server;
+            WaitForScreen("No Tip");
+            Host.Run("tap No Tip");
+            Host.Run("sign signatureView");
+            Host.Run("wait 1");
+            Host.Run("tap No Receipt");
+            WaitForScreen("\"APPROVED\"");
+            Host.Run("wait 1");
+            Host.Run("tap Done");
+
+            AppFixture.WaitForPage<SalesView>();
+            var sale = (SalesViewModel)Host.CurrentPage.BindingContext;
+            AppFixture.WaitFor(() => sale.ListSaleReceiptDetails.Count, count => count == 0, "an empty ticket");
+            Assert.Equal(0m, sale.Total);
+            Assert.Equal("FIN", TheTicket(store).Status);
+        }
+
+        [Fact]
+        public async Task StopAfterADeclinedCardReturnsToTheTicketWithItsLines()
+        {
+            var (server, store) = await PayTwoBurgersAsync(cardFunds: 0m);
+            await using var _ = server;
+            WaitForScreen("DECLINE");
+            Host.Run("tap Stop");
+
+            AppFixture.WaitForPage<SalesView>();
+            var sale = (SalesViewModel)Host.CurrentPage.BindingContext;
+            Assert.Equal(2, sale.ListSaleReceiptDetails.Sum(line => line.Quantity));
+            Assert.Equal(22.31m, sale.Total);
+            Assert.False(TheTicket(store).IsOpen);
         }
 
         [Fact]

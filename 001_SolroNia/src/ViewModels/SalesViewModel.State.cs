@@ -446,9 +446,7 @@ namespace SolroNia.ViewModels
 
                 InitData();
                 InitDataEmtry();
-                // Back from payment: the ticket made there is the page's ticket now; after a paid
-                // to-go or sale-type ticket the page starts a new one.
-                MessagingCenter.Subscribe<RootPayment>(this, "RefreshTicket_CreateNew", root => Task.Run(() => RefreshTicket(root.saleReceipts.SaleReceiptID)));
+                // After a paid to-go or sale-type ticket the page starts a new one.
                 MessagingCenter.Subscribe<object>(this, "PaymentOrder", value => Device.BeginInvokeOnMainThread(() =>
                 {
                     findReceiptFromRecall = null;
@@ -573,7 +571,6 @@ namespace SolroNia.ViewModels
         {
             IsDispose = true;
             MessagingCenter.Unsubscribe<object>(this, "OverridePermission");
-            MessagingCenter.Unsubscribe<RootPayment>(this, "RefreshTicket_CreateNew");
             MessagingCenter.Unsubscribe<object>(this, "PaymentOrder");
         }
 
