@@ -371,12 +371,11 @@ namespace SolroNia.ViewModels
                         Device.BeginInvokeOnMainThread(async () =>
                         {
                             await _dialogService.ShowDialog("This ticket has been changed from other workstation. It will be refreshed now. Please check all the items and try again.", "Warning", "OK", eMessage.Warning);
-#if ISSUE11
                             GetAgainTableID(TableCurrent.TableID);
-#endif
                             IsBusy = false;
                             return;
                         });
+                        return;
                     }
 
                     // The same response text is read a second time, as a receipt shape.
@@ -421,6 +420,11 @@ namespace SolroNia.ViewModels
                         // The double-click guard is cleared only after a successful send.
                         AppSettings._IsOpened_DoubleClick = false;
 
+                        // Send & Print: the guest check of the ticket just sent.
+                        if (obj is bool print && print)
+                        {
+                            PrintSentReceipt(ojbRecept?.SaleReceipts?.FirstOrDefault()?.SaleReceiptID);
+                        }
                         FinishReceipt();
                     });
                 }))

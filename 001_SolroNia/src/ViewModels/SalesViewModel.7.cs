@@ -391,7 +391,7 @@ namespace SolroNia.ViewModels
             Item item;
 
             // Get Data from Receipt
-            if (findReceiptFromRecall.SaleReceipts != null)
+            if (findReceiptFromRecall?.SaleReceipts != null)
             {
                 receipt = findReceiptFromRecall.SaleReceipts[0];
                 if (receipt != null)
@@ -714,6 +714,32 @@ namespace SolroNia.ViewModels
                 IsBusy = false;
                 MireTraOderLogger.Error("PrintAsync on SalesViewModel", e);
             }
+        }
+
+        /// <summary>
+        /// Send &amp; Print: prints the guest check of the ticket just sent, found by its ID, as Print
+        /// does.
+        /// </summary>
+        private void PrintSentReceipt(string SaleReceiptID)
+        {
+            new Thread(async () =>
+            {
+                try
+                {
+                    DataSet dataResult_SaleReceipt = InitDtForPrint_SaleReceipt(SaleReceiptID);
+                    if (dataResult_SaleReceipt == null || dataResult_SaleReceipt.Tables.Contains("ERROR_TABLE") || dataResult_SaleReceipt.Tables.Contains("ERROR"))
+                        return;
+
+                    Print(dataResult_SaleReceipt);
+                    if (TableCurrent != null && await ChangeStatusTable(TableCurrent, 2))
+                        TableCurrent.Status = 2;
+                }
+                catch (Exception ex)
+                {
+                    MireTraOderLogger.Error("PrintSentReceipt on SalesViewModel", ex);
+                }
+            })
+            { IsBackground = true }.Start();
         }
 
         private void Print(DataSet dataSet)

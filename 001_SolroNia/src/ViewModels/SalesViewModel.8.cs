@@ -18,13 +18,62 @@ using Xamarin.Forms;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.SfDataGrid.XForms;
 using Newtonsoft.Json;
+using SolroNia.DatasetModels;
+using SolroNia.Utility.Logs;
 
 namespace SolroNia.ViewModels
 {
     public partial class SalesViewModel : ViewModelBase
     {
         #region RefreshTickePage
-        async void RefreshTicket(string SaleReceiptID)
+        /// <summary>
+        /// The table's ticket changed elsewhere: the table's open ticket (checkExistTableByID) is
+        /// loaded again; a table without one starts an empty ticket.
+        /// </summary>
+        void GetAgainTableID(string TableID)
+        {
+            try
+            {
+                var open = JsonConvert.DeserializeObject<SaleReceiptDatasetModel>(receiptService.CheckExistTableByID(TableID));
+                if (open?.SaleReceipts != null && open.SaleReceipts.Count > 0)
+                {
+                    RefreshTicket(open.SaleReceipts[0].SaleReceiptID);
+                    return;
+                }
+                findReceiptFromRecall = null;
+                InitDataEmtry();
+            }
+            catch (Exception ex)
+            {
+                MireTraOderLogger.Error("GetAgainTableID on SalesViewModel", ex);
+            }
+        }
+
+        /// <summary>
+        /// A split ticket: its one open part (GetSalesByRefSaleReceiptID) is loaded in its place;
+        /// no part leaves an empty ticket.
+        /// </summary>
+        void GetSaleReceiptByRefSaleReceiptID(string RefSaleReceiptID)
+        {
+            try
+            {
+                var parts = JsonConvert.DeserializeObject<SaleReceiptDatasetModel>(receiptService.GetSalesByRefSaleReceiptID(RefSaleReceiptID));
+                if (parts?.SaleReceipts == null || parts.SaleReceipts.Count == 0)
+                {
+                    InitDataEmtry();
+                }
+                else if (parts.SaleReceipts.Count == 1)
+                {
+                    RefreshTicket(parts.SaleReceipts[0].SaleReceiptID);
+                }
+            }
+            catch (Exception ex)
+            {
+                MireTraOderLogger.Error("GetSaleReceiptByRefSaleReceiptID on SalesViewModel", ex);
+            }
+        }
+
+        public async void RefreshTicket(string SaleReceiptID)
         {
             bool _error = false;
             var resultReceipt = new RootFindReceipt();
@@ -48,9 +97,7 @@ namespace SolroNia.ViewModels
                     if (TableCurrent != null && !string.IsNullOrEmpty(TableCurrent.TableID))
                         Device.BeginInvokeOnMainThread(() =>
                         {
-#if ISSUE18
                             GetAgainTableID(TableCurrent.TableID);
-#endif
                         });
                     else
                         _error = true;
@@ -61,9 +108,7 @@ namespace SolroNia.ViewModels
                     // being bound directly.
                     Device.BeginInvokeOnMainThread(() =>
                     {
-#if ISSUE18
                         GetSaleReceiptByRefSaleReceiptID(resultReceipt.SaleReceipts[0].SaleReceiptID);
-#endif
                     });
                 }
                 else

@@ -148,6 +148,9 @@ namespace SolroNia.ViewModels
         public ICommand InputNumberOfGuestsCommand => new Command(InputNumberOfGuests);
         public ICommand OKNumberOfGuestsCommand => new Command(OKNumberOfGuests);
         public ICommand CancelNumberOfGuestsCommand => new Command((obj) => popupShowNumberOfGuestVisible = false);
+        public ICommand SubmitSaleReceiptCommand => new Command(SubmitSaleReceipt);
+        public ICommand PrintCommand => new Command(PrintAsync);
+        public ICommand SendAndPrintCommand => new Command(() => SubmitSaleReceipt(true));
         public ICommand SetWaitingForServerCommand => new Command(async () => await SetWaitingForServerAsync());
         public ICommand SetVacantCommand => new Command(async () => await SetVacantAsync());
         public ICommand SetAutoSendTimeCommand => new Command(SetAutoSendTime);

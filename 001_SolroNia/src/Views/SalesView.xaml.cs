@@ -1,5 +1,6 @@
 using SolroNia.Model;
 using SolroNia.Model.Class;
+using SolroNia.Model.Class.HubConnection;
 using SolroNia.Utility;
 using SolroNia.Utility.Logs;
 using SolroNia.ViewModels;
@@ -114,6 +115,7 @@ namespace SolroNia.Views
                 {
                     model.ReceivedDate = DateTime.Now;
                 }
+                MessagingCenter.Subscribe<ClsOnBroadCast>(this, "OnBroadCastMessageForSaleReceipts", OnBroadCastMessageForSaleReceipts);
                 Space_SendAndPrint.IsVisible = AppSettings.ShowSendAndPrint;
                 btnSendAndPrint.IsVisible = AppSettings.ShowSendAndPrint;
                 // Widths split SalesMain into tenths. With a width of 1000 the receipt and tap-out
@@ -140,6 +142,7 @@ namespace SolroNia.Views
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
+            MessagingCenter.Unsubscribe<ClsOnBroadCast>(this, "OnBroadCastMessageForSaleReceipts");
             if (model != null && model.IsDispose)
             {
                 //Unsubscrisbes event prevent from memory leak
@@ -176,6 +179,18 @@ namespace SolroNia.Views
                 System.GC.Collect();
                 System.GC.WaitForPendingFinalizers();
                 System.GC.Collect();
+            }
+        }
+
+        /// <summary>
+        /// The open ticket was changed by another workstation: it is loaded again.
+        /// </summary>
+        private void OnBroadCastMessageForSaleReceipts(ClsOnBroadCast broadCast)
+        {
+            string openID = model?.findReceiptFromRecall?.SaleReceipts?.FirstOrDefault()?.SaleReceiptID;
+            if (!string.IsNullOrEmpty(openID) && openID == broadCast?.SaleReceiptID)
+            {
+                model.RefreshTicket(openID);
             }
         }
 
