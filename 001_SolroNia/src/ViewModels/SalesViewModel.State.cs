@@ -425,6 +425,7 @@ namespace SolroNia.ViewModels
                     if (tableDB != null)
                     {
                         TableCurrent = new TableModel(tableDB);
+                        TableCurrent.Status = table.TableStatus;
                         TicketName = tableDB.TableName;
                     }
                     NumberOfGuestsValue = NumberOfGuestsString = table.NumberOfGuests;

@@ -62,6 +62,8 @@ namespace SolroNia.ViewModels
                             Party_GratuityPercent = saleReceipts.PartyServiceFee;
 
                             ServiceChargeTaxRate = saleReceipts.ServiceChargeTaxRate;
+                            // A ticket closed on a payment screen is opened again before it is sent.
+                            _IsTicketCLO = saleReceipts.TransactionStatusID == eTransactionStatus.CLO;
 
                             // total
 
