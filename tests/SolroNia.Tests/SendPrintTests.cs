@@ -196,6 +196,27 @@ namespace SolroNia.Tests
         }
 
         [Fact]
+        public async Task AChangedMenuStopsTheSendAndOpensGetMenu()
+        {
+            await using var server = await StartSignedInAsync();
+            Host.Run("tap Sales");
+            AppFixture.WaitForPage<SalesView>();
+            Host.Run("wait 1");
+            Host.Run("tap Cheeseburger");
+            AppSettings.IsNotifyGetMenu = true;
+            try
+            {
+                Host.Run("tap btnSend");
+                AppFixture.WaitForPage<GetMenuView>();
+                Assert.Empty(Store(server).Tickets);
+            }
+            finally
+            {
+                AppSettings.IsNotifyGetMenu = false;
+            }
+        }
+
+        [Fact]
         public async Task ATableTakenByAnotherWorkstationIsRefusedAndItsTicketIsLoaded()
         {
             await using var server = await StartSignedInAsync();
