@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
-using System.Reflection;
 using System.Threading.Tasks;
 using FormsHost;
 using Microsoft.AspNetCore.Builder;
@@ -57,14 +56,6 @@ namespace SolroNia.Tests
 
         private static FullServiceViewModel FloorPlan => (FullServiceViewModel)Host.CurrentPage.BindingContext;
 
-        /// <summary>
-        /// Sends the ticket as the sale page's Send does.
-        /// </summary>
-        private static void Send()
-        {
-            Host.Invoke(() => typeof(SalesViewModel).GetMethod("SubmitSaleReceipt", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Sale, new object[] { null }));
-        }
-
         private static Ticket OpenTicket(WebApplication server)
         {
             var store = server.Services.GetRequiredService<PosStore>();
@@ -96,7 +87,7 @@ namespace SolroNia.Tests
             Host.Run("tap Drinks");
             AppFixture.WaitFor(() => Host.Screen(), screen => screen.Contains("Cola"), "the drinks");
             Host.Run("tap Cola");
-            Send();
+            Host.Run("tap btnSend");
 
             AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("Successfully"), "the sent notice");
             Host.Run("answer OK");
@@ -121,7 +112,7 @@ namespace SolroNia.Tests
             Host.Run("tap Drinks");
             AppFixture.WaitFor(() => Host.Screen(), screen => screen.Contains("Cola"), "the drinks");
             Host.Run("tap Cola");
-            Send();
+            Host.Run("tap btnSend");
             AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("Successfully"), "the sent notice");
             Host.Run("answer OK");
             var ticket = OpenTicket(server);
