@@ -90,6 +90,16 @@ namespace SolroNia.ViewModels
         public ICommand CancelQuantityCommand { get; set; }
         public ICommand OKQuantityCommand { get; set; }
 
+        // Colours of a level (default / chosen) and of a modifier (default / chosen), set in the ctor.
+        public Color BackgroundColorDefault { get; set; }
+        public Color BackgroundColorSelected { get; set; }
+        public Color TextColorDefault { get; set; }
+        public Color TextColorSelected { get; set; }
+        public Color BackgroundColorModifierDefault { get; set; }
+        public Color BackgroundColorModifierSelected { get; set; }
+        public Color TextColorModifierDefault { get; set; }
+        public Color TextColorModifierSelected { get; set; }
+
         public ForceModifierViewModel(INavigationService navigationService, IDialogService dialogService)
                : base(navigationService, dialogService)
         {

@@ -42,7 +42,7 @@ namespace SolroNia.ViewModels
         public ICommand SalesCommand => new Command(async () => await ShowNotAvailableAsync("Sales"));
         public ICommand FullServiceCommand => new Command(async () => await ShowNotAvailableAsync("Dine In"));
         public ICommand RecallCommand => new Command(async () => await ShowNotAvailableAsync("Recall"));
-        public ICommand SelfOrderCommand => new Command(async () => await ShowNotAvailableAsync("Self Order"));
+        public ICommand SelfOrderCommand => new Command(async () => { if (AppSettings.CheckIsOpened_DoubleClick() || !await EnsureSignedInAsync()) return; await _navigationService.NavigateToAsync<SelfOrderViewModel>(new Model.RootObject.RootFindReceipt { CallFromSelfOrder = true }); });
         public ICommand TimeClockCommand => new Command(async () => await ShowNotAvailableAsync("Time Clock"));
         public ICommand ShiftCommand => new Command(async () => await ShowNotAvailableAsync(ShiftTitle));
         public ICommand BatchSettelmentCommand => new Command(async () => await ShowNotAvailableAsync("Batch Settlement"));

@@ -373,7 +373,7 @@ namespace SolroNia.ViewModels
 
                 // A non-empty result is a message that some ordered items fall outside the menu
                 // schedule.
-                string result = Utility_Common.CheckSendOrderWithMenuScheduler(ListSaleReceiptDetails.ToList(), isCheckViewOrder: true);
+                string result = Utility_Common.CheckSendOrderWithMenuScheduler(ListSaleReceiptDetails.ToList(), SelfOrder: true);
 
                 if (!string.IsNullOrEmpty(result))
                 {

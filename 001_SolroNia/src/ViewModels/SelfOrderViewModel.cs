@@ -241,7 +241,7 @@ namespace SolroNia.ViewModels
 
 
                         //Update For Feature ServiceCharge per item
-                        itemView.ServiceChargeTemplateID = itemCurrent?.ServiceChargeTemplateID ?? 0;
+                        itemView.ServiceChargeTemplateID = itemCurrent?.ServiceChargeTemplateID ?? Guid.Empty;
                         itemView.ServiceChargeTypeForItems = itemCurrent?.ServiceChargeTypeForItems ?? 0;
                         itemView.ServiceChargeValueForItems = itemCurrent?.ServiceChargeValueForItems ?? 0;
 
