@@ -46,7 +46,19 @@ namespace SolroNia.Model
         public string ItemNameModify
         {
             get { return _ItemNameModify; }
-            set { SetProperty(ref _ItemNameModify, value); }
+            set
+            {
+                SetProperty(ref _ItemNameModify, value);
+                OnPropertyChanged("ItemNameModifyView");
+            }
+        }
+
+        /// <summary>
+        /// The name on a receipt line: a modifier line is indented under its item.
+        /// </summary>
+        public string ItemNameModifyView
+        {
+            get { return IsItemGroup ? _ItemNameModify : "   " + _ItemNameModify; }
         }
 
         public int DepartmentID { get; set; }

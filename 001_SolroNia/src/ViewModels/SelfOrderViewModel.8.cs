@@ -153,8 +153,8 @@ namespace SolroNia.ViewModels
         public bool VisibleCreditCard { get; set; }
         public bool IsTicket { get; set; }
 
-        int _HeightFooterListItems;
-        public int HeightFooterListItems { get { return _HeightFooterListItems; } set { _HeightFooterListItems = value; OnPropertyChanged("HeightFooterListItems"); } }
+        double _HeightFooterListItems;
+        public double HeightFooterListItems { get { return _HeightFooterListItems; } set { _HeightFooterListItems = value; OnPropertyChanged("HeightFooterListItems"); } }
 
         int _HeightListViewDetail;
         public int HeightListViewDetail { get { return _HeightListViewDetail; } set { _HeightListViewDetail = value; OnPropertyChanged("HeightListViewDetail"); } }
@@ -362,8 +362,19 @@ namespace SolroNia.ViewModels
                 AppSettings.Employee = null;
                 LoginName = AppSettings.SelfOrder.EmployeeFirstName;
 
-                findReceiptFromRecall = data as RootFindReceipt ?? new RootFindReceipt { CallFromSelfOrder = true };
-                SetAgainSaleReceipt();
+                // A ticket handed over with its lines is shown; otherwise the kiosk starts a new
+                // one (no recalled ticket, so the send is a newReceipt).
+                var root = data as RootFindReceipt;
+                if (root?.SaleReceiptDetails != null)
+                {
+                    findReceiptFromRecall = root;
+                    SetAgainSaleReceipt();
+                }
+                else
+                {
+                    IsCallFromSelfOrder = root?.CallFromSelfOrder ?? true;
+                    InitDataEmtry();
+                }
 
                 if (AppSettings.IsNotifyGetMenu)
                 {
@@ -409,7 +420,7 @@ namespace SolroNia.ViewModels
         /// </summary>
         private void InitDataEmtry()
         {
-            findReceiptFromRecall = new RootFindReceipt { CallFromSelfOrder = IsCallFromSelfOrder };
+            findReceiptFromRecall = null;
             InitData();
         }
 

@@ -112,7 +112,7 @@ namespace SolroNia.Views
                 ItemSize = 150,
                 ItemSpacing = new Thickness(2),
                 IsScrollingEnabled = true,
-                ItemTemplate = new DataTemplate(CreateModifierItemCell)
+                ItemTemplate = CreateForceModifierItemTemplate()
             };
             Grid.SetRow(listViewModifier, 1);
             listViewModifier.SetBinding(SfListView.ItemsSourceProperty, ".ListItemModifier");

@@ -39,6 +39,7 @@ namespace SolroNia.Views
 			{
 				// Builds the XAML-defined controls; named elements stay null until this runs.
 				InitializeComponent();
+				listViewLevel.ItemTemplate = new DataTemplate(CreateModifierLevelCell);
 				// The view model comes from the BindingContext set in XAML; popup focus handling is
 				// wired only when it is present.
 				this.model = this.BindingContext as ViewModels.ForceModifier_SOrderViewModel;

@@ -5,6 +5,7 @@ using SolroNia.Utility.Logs;
 using SolroNia.ViewModels;
 using FormsControls.Base;
 using Syncfusion.ListView.XForms;
+using Syncfusion.ListView.XForms.Control;
 using Syncfusion.ListView.XForms.Control.Helpers;
 using Syncfusion.SfPullToRefresh.XForms;
 using System;
@@ -15,6 +16,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using ScrollToPosition = Syncfusion.ListView.XForms.ScrollToPosition;
+using SwipeStartedEventArgs = Syncfusion.ListView.XForms.SwipeStartedEventArgs;
 
 namespace SolroNia.Views
 {
@@ -58,6 +61,13 @@ namespace SolroNia.Views
             {
                 InitializeComponent();
                 NavigationPage.SetHasNavigationBar(this, false);
+                // The templates built in code.
+                listViewCategory.ItemTemplate = new DataTemplate(CreateCategoryRowView);
+                ListViewItem.ItemTemplate = new DataTemplate(LoadItemTemplate);
+                ListViewItem.LoadMoreTemplate = new DataTemplate(CreateLoadMoreView);
+                ListViewItem.FooterTemplate = new DataTemplate(new FooterTemplateLoader { root = this }.LoadDataTemplate);
+                listViewSaleReceiptDetail_Exists.ItemTemplate = new DataTemplate(LoadReceiptItemTemplate);
+                ItemCollectionListView.ItemTemplate = new DataTemplate(CreateOrderCell);
                 model = BindingContext as SelfOrderViewModel;
                 visualContainer = SfListViewHelper.GetVisualContainer(ListViewItem);
                 // The handler is removed before it is added so that building the page again cannot

@@ -49,6 +49,13 @@ namespace SolroNia.Model.CustomObject
         public string LevelID { get; set; }
         public string LevelDescription { get; set; }
         public int LevelMinQty { get; set; }
+        /// <summary>
+        /// On a level header: the level needs a choice.
+        /// </summary>
+        public bool VisibleLevelMinQty
+        {
+            get { return LevelMinQty > 0; }
+        }
         public int LevelMaxQty { get; set; }
         public int MinQty { get; set; }
         public int MaxQty { get; set; }
@@ -92,7 +99,25 @@ namespace SolroNia.Model.CustomObject
         public decimal Quantity
         {
             get { return _Quantity; }
-            set { SetProperty(ref _Quantity, value); }
+            set
+            {
+                SetProperty(ref _Quantity, value);
+                OnPropertyChanged("TotalQuantityForceModifier");
+                OnPropertyChanged("VisibleQuantityForceModifier");
+            }
+        }
+
+        /// <summary>
+        /// The badge of a chosen modifier: how many go with one item (1 when it is only chosen).
+        /// </summary>
+        public decimal TotalQuantityForceModifier
+        {
+            get { return _QuantityForceModifier > 0 ? _QuantityForceModifier : 1; }
+        }
+
+        public bool VisibleQuantityForceModifier
+        {
+            get { return _Quantity > 0; }
         }
 
         private decimal _QuantityForceModifier;
