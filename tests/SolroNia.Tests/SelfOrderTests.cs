@@ -2,6 +2,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using FormsHost;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using PosServer.Data;
+using Cell = PosServer.Wire.Cell;
 using Rg.Plugins.Popup.Services;
 using SolroNia.ObjectStatic;
 using SolroNia.Utility;
@@ -83,8 +86,13 @@ namespace SolroNia.Tests
             AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("Your order has been sent."), "the sent message");
             Host.Run("answer Continue");
 
+            var ticket = server.Services.GetRequiredService<PosStore>().Tickets.Single();
+            Assert.Equal(-2, ticket.CashierID);
+            Assert.Equal(new[] { "Cheeseburger", "Medium", "Cola" }, ticket.Lines.Select(line => Cell.String(line, "Description")));
+            // The sent ticket is shown again as ordered already, with nothing left to send.
             Assert.Null(AppSettings.Employee);
             Assert.All(Kiosk.ListSaleReceiptDetails, line => Assert.True(line.IsExistsReceipt));
+            Assert.Equal(ticket.Id, Kiosk.findReceiptFromRecall.SaleReceipts[0].SaleReceiptID);
             Assert.False(Kiosk.ButtonSendVisible);
         }
 
