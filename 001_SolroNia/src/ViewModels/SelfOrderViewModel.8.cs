@@ -374,6 +374,7 @@ namespace SolroNia.ViewModels
                 {
                     IsCallFromSelfOrder = root?.CallFromSelfOrder ?? true;
                     InitDataEmtry();
+                    SendAutoFocusOrderedAlready = false;
                 }
 
                 if (AppSettings.IsNotifyGetMenu)
@@ -519,8 +520,9 @@ namespace SolroNia.ViewModels
         #region Lines
 
         /// <summary>
-        /// Adds a line (a main item at the end, a modifier after the last line of its group), or,
-        /// with isAdd false, updates it; a line at quantity 0 leaves with its whole group.
+        /// Adds a line (a main item at the end, a modifier after the last line of its group; a line
+        /// already there is replaced in place), or, with isAdd false, updates it; a line at
+        /// quantity 0 leaves with its whole group.
         /// </summary>
         private void UpdateSaleReceiptDetails(ItemViewModel item, bool isAdd)
         {
@@ -530,7 +532,12 @@ namespace SolroNia.ViewModels
                 {
                     return;
                 }
-                if (isAdd)
+                var same = ListSaleReceiptDetails.FirstOrDefault(o => o.GroupItemID == item.GroupItemID && o.ItemID == item.ItemID && o.IsItemGroup == item.IsItemGroup && o.LevelID == item.LevelID);
+                if (isAdd && same != null)
+                {
+                    ListSaleReceiptDetails[ListSaleReceiptDetails.IndexOf(same)] = item;
+                }
+                else if (isAdd)
                 {
                     var last = item.IsItemGroup ? null : ListSaleReceiptDetails.LastOrDefault(o => o.GroupItemID == item.GroupItemID);
                     if (last == null)
