@@ -133,5 +133,48 @@ namespace SolroNia.Tests
             AppFixture.WaitFor(() => Kiosk.ListSaleReceiptDetails.Count, count => count == 0, "the empty order");
             Assert.False(Kiosk.ButtonSendVisible);
         }
+
+        [Fact]
+        public async Task ARequiredModifierLevelBlocksDoneAndCancelAddsNothing()
+        {
+            await using var server = await OpenKioskAsync();
+            Host.Run("wait 0.6");
+            Host.Run("tap Cheeseburger");
+            AppFixture.WaitForPage<ForceModifier_SOrderView>();
+
+            Host.Run("wait 0.6");
+            Host.Run("tap btnDone");
+            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("Please select modifier of \"Temperature\""), "the warning");
+            Host.Run("answer OK");
+            Assert.IsType<ForceModifier_SOrderView>(Host.CurrentPage);
+
+            Host.Run("tap Rare");
+            Host.Run("wait 0.6");
+            Host.Run("tap btnCancel");
+            AppFixture.WaitForPage<SelfOrderView>();
+            Assert.Empty(Kiosk.ListSaleReceiptDetails);
+            Assert.False(Kiosk.popupShowQuestionViewOrderVisible);
+        }
+
+        [Fact]
+        public async Task AChangedMenuStopsTheSendAndOpensGetMenu()
+        {
+            await using var server = await OpenKioskAsync();
+            AddItem("Cheeseburger", "Medium");
+            Host.Run("tap View Order");
+            AppSettings.IsNotifyGetMenu = true;
+            try
+            {
+                Host.Run("wait 0.6");
+                Host.Run("tap btnSend");
+
+                AppFixture.WaitForPage<GetMenuView>();
+                Assert.Empty(server.Services.GetRequiredService<PosStore>().Tickets);
+            }
+            finally
+            {
+                AppSettings.IsNotifyGetMenu = false;
+            }
+        }
     }
 }
