@@ -521,8 +521,8 @@ namespace SolroNia.ViewModels
 
         /// <summary>
         /// Adds a line (a main item at the end, a modifier after the last line of its group; a line
-        /// already there is replaced in place), or, with isAdd false, updates it; a line at
-        /// quantity 0 leaves with its whole group.
+        /// already there is replaced in place), or, with isAdd false, updates it; an item at
+        /// quantity 0 leaves with its whole group, a modifier alone.
         /// </summary>
         private void UpdateSaleReceiptDetails(ItemViewModel item, bool isAdd)
         {
@@ -551,7 +551,7 @@ namespace SolroNia.ViewModels
                 }
                 else if (item.Quantity <= decimal.Zero)
                 {
-                    foreach (var line in ListSaleReceiptDetails.Where(o => o.GroupItemID == item.GroupItemID).ToList())
+                    foreach (var line in ListSaleReceiptDetails.Where(o => o.GroupItemID == item.GroupItemID && (item.IsItemGroup || o == same)).ToList())
                     {
                         ListSaleReceiptDetails.Remove(line);
                     }
