@@ -221,6 +221,50 @@ namespace SolroNia.ViewModels
             popupShowItem_Quantity = popupShowItem_Quantity + 1;
         }
 
+        private async Task NavigateToTicketNoteAsync()
+        {
+            // Ignores a second tap while a screen opened by an earlier tap is still open.
+            if(AppSettings.CheckIsOpened_DoubleClick())
+            {
+                return;
+            }
+#if ISSUE10
+            await PopupNavigation.PushAsync(new TicketNoteView(TicketNote));
+#endif
+
+            // update TicketNote
+            MessagingCenter.Subscribe<string>(this, "TicketNote", (value) =>
+            {
+                if(SaleReceipt!=null)
+                    SaleReceipt.Comments=value;
+                TicketNote = value;
+                // Marks the order as changed so the send button reflects the new note.
+                _IsListItemChange = true;
+                SetVisibleButtonSend();
+                MessagingCenter.Unsubscribe<string>(this, "TicketNote");
+            });
+            popupShowExpandMenuVisible = false;
+        }
+        private async Task NavigateToOpenPriceAsync()
+        {
+            if (AppSettings.CheckIsOpened_DoubleClick())
+            {
+                return;
+            }
+#if ISSUE10
+            await _navigationService.NavigateToAsync<OpenPriceViewModel>();
+#endif
+
+            // One-shot: a null item closes the subscription without adding anything.
+            MessagingCenter.Subscribe<Item>(this, "OpenPrice", (value) =>
+            {
+                if (value != null)
+                {
+                    AddItemOpenPrice(value);
+                }
+                MessagingCenter.Unsubscribe<Item>(this, "OpenPrice");
+            });
+        }
         /// <summary>
         /// MinQuantity
         /// </summary>
@@ -362,6 +406,75 @@ namespace SolroNia.ViewModels
         }
         #endregion 
     
+        private async Task ChangeLocationAsync(object obj)
+        {
+            if(AppSettings.CheckIsOpened_DoubleClick())
+            {
+                return;
+            }
+            // The subscription is registered on a background thread while the location screen is
+            // opened, and the handler unsubscribes after the first reply.
+            Thread t = new Thread(() =>
+            {
+                MessagingCenter.Subscribe(this, "ChangeLocation", delegate (TableModel value)
+                {
+                    // The table's name becomes the ticket name before the area fee is looked up.
+                    TicketName = value.TableName;
+                    TableCurrent = value;
+                    if (TableCurrent == null)
+                    {
+                        // With no table the area fee and its percent both reset to zero.
+                        decimal num = (decimal)(AreaFee = 0);
+                        AreaFeePercent = num;
+                    } else
+                    {
+                        // Fee percent comes from the table's area; an unknown area gives 0.
+                        Area areaFee = ObjectStatic.QOrderDBStatic.ListArea.Where((Area o) => o.AreaID == TableCurrent.AreaID).ToList().FirstOrDefault();
+                        AreaFeePercent = ((areaFee != null) ? areaFee.AreaFee : 0m);
+                    }
+                    if (value != null && !string.IsNullOrEmpty(value.NumberOfGuest))
+                    {
+                        int result = 0;
+                        // A guest count that fails to parse becomes 0 and is written to both the
+                        // value and the string fields.
+                        int.TryParse(value.NumberOfGuest, out result);
+                        NumberOfGuestsValue = (NumberOfGuestsString = result);
+                    }
+                    // Tax is recalculated after the fee and guest count change, because both feed
+                    // the full-service totals.
+                    UpdateTaxFullService();
+
+                    // A recalled order is re-submitted to the new table straight away; the
+                    // double-click guard is cleared first so the submit can go through.
+                    if (findReceiptFromRecall != null)
+                    {
+                        // Mở lại tính năng bấm đúp
+                        AppSettings._IsOpened_DoubleClick = false;
+                        // Đánh cờ Tự động cập nhật bàn GioHang bàn mới
+                        _AutoSubmit_ChangeLocation = true;
+                        // Submit
+                        SubmitSaleReceipt(null);
+                    }
+                    MessagingCenter.Unsubscribe<TableModel>(this, "ChangeLocation");
+                });
+            })
+            {IsBackground= true};
+            t.Start();
+
+            // Truyền thêm NumberOfGuests lên FullServiceLocationView
+            var _ParamsForSale = new Cls_ParamsForSale();
+            // The current guest count and table are passed so the location screen opens with them
+            // preselected.
+            _ParamsForSale.NumberOfGuests = this.NumberOfGuestsValue;
+            if (TableCurrent != null)
+            {
+                _ParamsForSale.TableID = TableCurrent.TableID;
+            }
+#if ISSUE12
+            await _navigationService.NavigateToAsync<FullServiceViewModel>(_ParamsForSale);
+#endif
+
+        }
 
         private void AddItemOpenPrice(Item item)
         {

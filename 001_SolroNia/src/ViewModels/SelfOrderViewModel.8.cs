@@ -69,6 +69,9 @@ namespace SolroNia.ViewModels
         public ICommand CancelServiceChargeCommand => new Command(CancelServiceCharge);
         public ICommand NumberOfGuestsCommand => new Command(NumberOfGuests);
         public ICommand OKNumberOfGuestsCommand => new Command(OKNumberOfGuests);
+        public ICommand TicketNoteCommand => new Command(async () => await NavigateToTicketNoteAsync());
+        public ICommand OpenPriceCommand => new Command(async () => await NavigateToOpenPriceAsync());
+        public ICommand ChangeLocationCommand => new Command(async (obj) => await ChangeLocationAsync(obj));
         public ICommand GetMenuCommand => new Command(GetMenu);
         public ICommand ClosePopupSaleReceiptCommand => new Command(ClosePopupSaleReceipt);
 
