@@ -75,14 +75,38 @@ namespace SolroNia.Model
         public string UrlImage
         {
             get { return _UrlImage; }
-            set { SetProperty(ref _UrlImage, value); }
+            set
+            {
+                SetProperty(ref _UrlImage, value);
+                OnPropertyChanged("UrlItemImage");
+            }
+        }
+
+        /// <summary>
+        /// The menu tiles' name for UrlImage.
+        /// </summary>
+        public string UrlItemImage
+        {
+            get { return _UrlImage; }
         }
 
         private bool _VisibleItemImage;
         public bool VisibleItemImage
         {
             get { return _VisibleItemImage; }
-            set { SetProperty(ref _VisibleItemImage, value); }
+            set
+            {
+                SetProperty(ref _VisibleItemImage, value);
+                OnPropertyChanged("UnVisibleItemImage");
+            }
+        }
+
+        /// <summary>
+        /// A menu tile without its picture shows the item's name in its place.
+        /// </summary>
+        public bool UnVisibleItemImage
+        {
+            get { return !_VisibleItemImage; }
         }
 
         private string _BackgroundColor;
