@@ -148,8 +148,12 @@ namespace SolroNia.ViewModels
         public ICommand InputNumberOfGuestsCommand => new Command(InputNumberOfGuests);
         public ICommand OKNumberOfGuestsCommand => new Command(OKNumberOfGuests);
         public ICommand CancelNumberOfGuestsCommand => new Command((obj) => popupShowNumberOfGuestVisible = false);
+        public ICommand SubmitSaleReceiptCommand => new Command(SubmitSaleReceipt);
+        public ICommand PrintCommand => new Command(PrintAsync);
+        public ICommand SendAndPrintCommand => new Command(() => SubmitSaleReceipt(true));
         public ICommand SetWaitingForServerCommand => new Command(async () => await SetWaitingForServerAsync());
         public ICommand SetVacantCommand => new Command(async () => await SetVacantAsync());
+        public ICommand ChangeLocationCommand => new Command(async (obj) => { popupShowExpandMenuVisible = false; await ChangeLocationAsync(obj); });
         public ICommand SetAutoSendTimeCommand => new Command(SetAutoSendTime);
         public ICommand HoldItemCommand => new Command(HoldItem);
         public ICommand SendItemCommand => new Command(SendItem);
@@ -422,6 +426,7 @@ namespace SolroNia.ViewModels
                     if (tableDB != null)
                     {
                         TableCurrent = new TableModel(tableDB);
+                        TableCurrent.Status = table.TableStatus;
                         TicketName = tableDB.TableName;
                     }
                     NumberOfGuestsValue = NumberOfGuestsString = table.NumberOfGuests;
@@ -443,6 +448,7 @@ namespace SolroNia.ViewModels
                 }
 
                 InitData();
+                InitDataEmtry();
 
                 if (findReceiptFromRecall != null)
                 {
@@ -461,13 +467,12 @@ namespace SolroNia.ViewModels
         }
 
         /// <summary>
-        /// Loads the menu for the current sale type and starts an empty ticket.
+        /// Loads the menu for the current sale type (the ticket's lines stay).
         /// </summary>
         private void InitData()
         {
             LoadData();
             InitAgainConfig();
-            InitDataEmtry();
         }
 
         /// <summary>

@@ -470,9 +470,7 @@ namespace SolroNia.ViewModels
             {
                 _ParamsForSale.TableID = TableCurrent.TableID;
             }
-#if ISSUE12
             await _navigationService.NavigateToAsync<FullServiceViewModel>(_ParamsForSale);
-#endif
 
         }
 
