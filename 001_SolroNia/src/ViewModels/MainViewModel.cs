@@ -42,7 +42,7 @@ namespace SolroNia.ViewModels
         public ICommand SalesCommand => new Command(async () => await NavigateSaleAsync(null));
         public ICommand FullServiceCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<FullServiceViewModel>(); });
         public ICommand RecallCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<RecallViewModel>(); });
-        public ICommand SelfOrderCommand => new Command(async () => await ShowNotAvailableAsync("Self Order"));
+        public ICommand SelfOrderCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<SelfOrderViewModel>(new Model.RootObject.RootFindReceipt { CallFromSelfOrder = true }); });
         public ICommand TimeClockCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<TimeClockViewModel>(); });
         public ICommand ShiftCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<Start_EndOfShiftViewModel>(); });
         public ICommand BatchSettelmentCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<BatchSettelmentViewModel>(); });
