@@ -16,9 +16,9 @@ namespace SolroNia.Tests
         /// <summary>
         /// A new install on the tablet that has the card terminal (the seed's device
         /// SOLRONIA-TAB-01): address, menu, sign-in as the manager, the Sales tile, two
-        /// cheeseburgers (2 x 10.50 + 6.25 % tax = 22.31), Pay.
+        /// cheeseburgers (2 x 10.50 + 6.25 % tax = 22.31), [Send and Recall,] Pay.
         /// </summary>
-        private static async Task<(Microsoft.AspNetCore.Builder.WebApplication, PosStore)> PayTwoBurgersAsync(decimal cardFunds = 500m, bool keepSignedIn = false)
+        private static async Task<(Microsoft.AspNetCore.Builder.WebApplication, PosStore)> PayTwoBurgersAsync(decimal cardFunds = 500m, bool keepSignedIn = false, bool sendFirst = false)
         {
             AppFixture.FreshData();
             File.WriteAllText(Path.Combine(System.Environment.GetEnvironmentVariable("SOLRONIA_DATA"), "DeviceId.txt"), "SOLRONIA-TAB-01");
@@ -53,6 +53,24 @@ namespace SolroNia.Tests
             Host.Run("tap Cheeseburger");
             AppFixture.WaitFor(() => ((SalesViewModel)Host.CurrentPage.BindingContext).Total, total => total == 22.31m, "the total");
             Host.Run("wait 1");
+            if (sendFirst)
+            {
+                // Sent, then opened again from Recall.
+                Host.Run("tap btnSend");
+                AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("Successfully"), "the sent notice");
+                Host.Run("answer OK");
+                Host.Run("wait 1");
+                Host.Run("tap btnBack");
+                AppFixture.WaitForPage<MainView>();
+                Host.Run("wait 1");
+                Host.Run("tap Recall");
+                AppFixture.WaitForPage<RecallView>();
+                AppFixture.WaitFor(() => Host.Screen(), screen => screen.Contains("#000001"), "the sent ticket");
+                Host.Run("tap Recall");
+                AppFixture.WaitForPage<SalesView>();
+                AppFixture.WaitFor(() => ((SalesViewModel)Host.CurrentPage.BindingContext).ListSaleReceiptDetails.Count, count => count == 1, "the recalled line");
+                Host.Run("wait 1");
+            }
             Host.Run("tap Pay");
             AppFixture.WaitForPage<Payment_SOrderView>();
             return (server, store);
@@ -72,9 +90,9 @@ namespace SolroNia.Tests
         }
 
         [Fact]
-        public async Task ACardPaymentWithATipIsSignedSettledAndPrinted()
+        public async Task ACardPaymentOfASentTicketWithATipIsSignedSettledAndPrinted()
         {
-            var (server, store) = await PayTwoBurgersAsync();
+            var (server, store) = await PayTwoBurgersAsync(keepSignedIn: true, sendFirst: true);
             await using var _ = server;
 
             // The card sale starts by itself (22.31 + 3 % SVC fee = 22.98); 15 % of the 21.00 before

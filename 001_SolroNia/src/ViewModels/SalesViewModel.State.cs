@@ -47,7 +47,7 @@ namespace SolroNia.ViewModels
         private bool _IsTicketCLO;
         private ItemViewModel _ItemAutoSendTime;
         private ItemViewModel ItemDiscountCurrent;
-        private RootPayment RootPay;
+        private RootPayment RootPay = new RootPayment();
         private PaymentMethodDetail PaymentMethodDetail;
         private Customers CustomerCurrent;
         private TableModel TableOld;
