@@ -105,7 +105,7 @@ namespace SolroNia.Tests
             WaitForScreen("\"APPROVED\"");
 
             AppFixture.WaitFor(() => TheTicket(store).Status, status => status == "FIN", "the paid ticket");
-            JsonAssert(store.CardTransactions.Single(), "Gratuity", 3.24m);
+            Assert.Equal(3.24m, (decimal)store.CardTransactions.Single()["Gratuity"]);
             Assert.Contains(TheTicket(store).Payments, p => (string)p["PaymentMethodName"] == "Credit Card" && (decimal)p["Gratuity"] == 3.24m);
             Assert.Single(store.Signatures);
             AppFixture.WaitFor(() => store.PrintedTexts.Count, count => count == 2, "the receipt and the customer copy");
@@ -209,11 +209,6 @@ namespace SolroNia.Tests
             Assert.Equal("john@example.com", mail.To);
             Assert.Contains("#" + TheTicket(store).Number, mail.Subject);
             Assert.Contains("$22.98", mail.Body);
-        }
-
-        private static void JsonAssert(System.Text.Json.Nodes.JsonObject row, string column, decimal expected)
-        {
-            Assert.Equal(expected, (decimal)row[column]);
         }
     }
 }
