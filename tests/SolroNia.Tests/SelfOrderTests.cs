@@ -94,6 +94,10 @@ namespace SolroNia.Tests
             Assert.All(Kiosk.ListSaleReceiptDetails, line => Assert.True(line.IsExistsReceipt));
             Assert.Equal(ticket.Id, Kiosk.findReceiptFromRecall.SaleReceipts[0].SaleReceiptID);
             Assert.False(Kiosk.ButtonSendVisible);
+
+            // Another workstation adds a line: the kiosk's open ticket is read again.
+            await SendPrintTests.PostAsync(server, "updateReceipt", (System.Text.Json.Nodes.JsonObject)ticket.Header.DeepClone(), ticket.Lines.Select(l => l.DeepClone()).Append(SendPrintTests.ColaLine()));
+            AppFixture.WaitFor(() => Kiosk.ListSaleReceiptDetails.Count, count => count == 4, "the refreshed ticket");
         }
 
         [Fact]

@@ -89,7 +89,7 @@ namespace SolroNia.Tests
         }
 
         /// <summary>Another workstation's newReceipt / updateReceipt.</summary>
-        private static async Task<string> PostAsync(WebApplication server, string action, JsonObject header, IEnumerable<JsonNode> lines)
+        internal static async Task<string> PostAsync(WebApplication server, string action, JsonObject header, IEnumerable<JsonNode> lines)
         {
             var data = new JsonObject { ["SaleReceipts"] = new JsonArray(header), ["SaleReceiptDetails"] = new JsonArray(lines.ToArray()) };
             using var http = new HttpClient();
@@ -98,7 +98,7 @@ namespace SolroNia.Tests
             return await reply.Content.ReadAsStringAsync();
         }
 
-        private static JsonObject ColaLine() => new JsonObject
+        internal static JsonObject ColaLine() => new JsonObject
         {
             ["SaleReceiptDetailID"] = "", ["ItemID"] = Cola, ["GroupID"] = Guid.NewGuid().ToString(), ["Description"] = "Cola",
             ["Quantity"] = 1, ["Price"] = 2.50, ["ExtendedPrice"] = 2.50, ["PriceInitial"] = "P", ["Taxable"] = true, ["TaxAmount"] = 0.16,

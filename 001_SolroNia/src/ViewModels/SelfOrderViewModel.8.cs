@@ -483,7 +483,7 @@ namespace SolroNia.ViewModels
         /// <summary>
         /// Reloads a ticket from the server (Receipt/findReceiptById) and shows it.
         /// </summary>
-        private void GetAgainSaleReceipt(object saleReceiptID)
+        public void GetAgainSaleReceipt(object saleReceiptID)
         {
             IsBusy = true;
             Task.Run(() => RefreshInBackground(saleReceiptID?.ToString()));

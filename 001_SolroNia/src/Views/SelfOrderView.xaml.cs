@@ -1,5 +1,6 @@
 using SolroNia.Model;
 using SolroNia.Model.Class;
+using SolroNia.Model.Class.HubConnection;
 using SolroNia.Utility;
 using SolroNia.Utility.Logs;
 using SolroNia.ViewModels;
@@ -103,9 +104,28 @@ namespace SolroNia.Views
             }
 
         }
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            MessagingCenter.Subscribe<ClsOnBroadCast>(this, "OnBroadCastMessageForSaleReceipts", OnBroadCastMessageForSaleReceipts);
+        }
+
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
+            MessagingCenter.Unsubscribe<ClsOnBroadCast>(this, "OnBroadCastMessageForSaleReceipts");
+        }
+
+        /// <summary>
+        /// The server says a ticket changed: the kiosk's open ticket is read again.
+        /// </summary>
+        private void OnBroadCastMessageForSaleReceipts(ClsOnBroadCast broadCast)
+        {
+            string openID = model?.findReceiptFromRecall?.SaleReceipts?.FirstOrDefault()?.SaleReceiptID;
+            if (!string.IsNullOrEmpty(openID) && openID == broadCast?.SaleReceiptID)
+            {
+                model.GetAgainSaleReceipt(openID);
+            }
         }
         /// <summary>
         /// Returning true swallows the hardware back button, so this page cannot be left that way.
