@@ -152,26 +152,6 @@ namespace SolroNia.ViewModels
         }
 
         /// <summary>
-        /// The tiles whose page is not in this version yet say so instead of opening it.
-        /// </summary>
-        private async Task ShowNotAvailableAsync(string pageName)
-        {
-            try
-            {
-                if (AppSettings.CheckIsOpened_DoubleClick())
-                    return;
-                if (!await EnsureSignedInAsync())
-                    return;
-
-                await _dialogService.ShowDialog($"{pageName} is not available in this version yet.", pageName, "OK");
-            }
-            catch (Exception ex)
-            {
-                MireTraOderLogger.Error("ShowNotAvailableAsync On MainViewModel", ex);
-            }
-        }
-
-        /// <summary>
         /// True when someone is signed in; otherwise opens the sign-in popup and returns false.
         /// </summary>
         private async Task<bool> EnsureSignedInAsync()
