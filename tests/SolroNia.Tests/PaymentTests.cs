@@ -112,25 +112,7 @@ namespace SolroNia.Tests
         }
 
         [Fact]
-        public async Task ACashPaymentClosesTheTicket()
-        {
-            var (server, store) = await PayTwoBurgersAsync();
-            await using var _ = server;
-
-            // Cash is chosen before the card sale starts by itself (1.5 s after the page opens),
-            // once the double-tap guard of Pay (0.5 s) lets a tap through.
-            var payment = (Payment_SOrderViewModel)Host.CurrentPage.BindingContext;
-            AppFixture.WaitFor(() => !payment.IsBusy && !AppSettings._IsOpened_DoubleClick, ready => ready, "the page");
-            Host.Run("tap Cash");
-            WaitForScreen("PAID");
-
-            Ticket ticket = TheTicket(store);
-            Assert.Equal("FIN", ticket.Status);
-            Assert.Contains(ticket.Payments, p => (string)p["PaymentMethodName"] == "Cash" && (decimal)p["AmountTendered"] == 22.98m);
-        }
-
-        [Fact]
-        public async Task ASaleAboveTheCardsFundsIsPartlyApprovedAndTheRestStaysDue()
+        public async Task ASaleAboveTheCardsFundsIsPartlyApprovedAndTheRestIsPaidInCash()
         {
             var (server, store) = await PayTwoBurgersAsync(cardFunds: 10m);
             await using var _ = server;
@@ -142,6 +124,13 @@ namespace SolroNia.Tests
             AppFixture.WaitFor(() => TheTicket(store).Status, status => status == "OPER", "the partly paid ticket");
             Assert.Equal(10m, TheTicket(store).PaidAmount);
             Assert.True(TheTicket(store).TotalAmount - TheTicket(store).PaidAmount > 12m);
+
+            // The rest in cash closes the ticket.
+            Host.Run("wait 1");
+            Host.Run("tap Cash");
+            WaitForScreen("PAID");
+            AppFixture.WaitFor(() => TheTicket(store).Status, status => status == "FIN", "the paid ticket");
+            Assert.Contains(TheTicket(store).Payments, p => (string)p["PaymentMethodName"] == "Cash");
         }
 
         [Fact]

@@ -447,14 +447,12 @@ namespace SolroNia.ViewModels
                     {
                         IsBusy = false;
                     });
-                    // The card charge starts on its own after 1.5 s, without a tap, unless cash or
-                    // CC Mobile was taken meanwhile. SaveCreditCard returns at once if IsBusy is
-                    // still set at that point.
+                    // The card charge starts on its own after 1.5 s, without a tap. SaveCreditCard
+                    // returns at once if IsBusy is still set at that point.
                     Task.Run(async () =>
                     {
                         await Task.Delay(1500);
-                        if (!popupShowInforCash_CCMobileVisible)
-                            SaveCreditCard();
+                        SaveCreditCard();
                     });
                 }
             }

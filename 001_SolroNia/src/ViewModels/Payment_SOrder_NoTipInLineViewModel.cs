@@ -1274,8 +1274,7 @@ namespace SolroNia.ViewModels
                     Task.Run(async () =>
                     {
                         await Task.Delay(1500);
-                        if (!popupShowInforCash_CCMobileVisible)
-                            SaveCreditCard();
+                        SaveCreditCard();
                     });
 
 
