@@ -1,8 +1,7 @@
 // Stand-in for Syncfusion's data-grid columns (package not served here). GridColumn is the common
 // base that SfDataGrid.Columns holds: a header text and the item property (MappingName) the column
-// shows and sorts on. GridTextColumn shows that property as text, or through its
-// ValueBindingTemplate; GridTemplateColumn shows its CellTemplate. Each cell view gets the row's
-// item as BindingContext. Written from how the app calls them.
+// shows. GridTextColumn shows that property as text; GridTemplateColumn shows its CellTemplate.
+// Each cell view gets the row's item as BindingContext. Written from how the app calls them.
 using Xamarin.Forms;
 
 namespace Syncfusion.SfDataGrid.XForms
@@ -13,14 +12,10 @@ namespace Syncfusion.SfDataGrid.XForms
 
         public string MappingName { get; set; }
 
-        public TextAlignment TextAlignment { get; set; } = TextAlignment.Start;
-
-        public TextAlignment HeaderTextAlignment { get; set; } = TextAlignment.Start;
-
         // The view of this column's cell in the row of the given item.
         internal virtual View CreateCellView(object item)
         {
-            var label = new Label { HorizontalTextAlignment = TextAlignment, BindingContext = item };
+            var label = new Label { BindingContext = item };
             if (!string.IsNullOrEmpty(MappingName))
             {
                 label.SetBinding(Label.TextProperty, MappingName);
@@ -49,12 +44,6 @@ namespace Syncfusion.SfDataGrid.XForms
 
     public class GridTextColumn : GridColumn
     {
-        public DataTemplate ValueBindingTemplate { get; set; }
-
-        internal override View CreateCellView(object item)
-        {
-            return ValueBindingTemplate != null ? FromTemplate(ValueBindingTemplate, item) : base.CreateCellView(item);
-        }
     }
 
     public class GridTemplateColumn : GridColumn

@@ -1,19 +1,16 @@
 // Stand-in for Syncfusion's SfDataGrid (package not served here): a ContentView that shows a
 // header row (each column's HeaderText) and one row per item of ItemsSource, with one cell per
-// column (see GridColumn), ordered by SortColumnDescriptions. With AutoGenerateColumns on (the
-// default) and no columns given, it makes a text column per public property of the first item.
-// The rows are rebuilt when ItemsSource, its collection (INotifyCollectionChanged), the columns
-// or the sort descriptions change. It does not group, so the group helpers find no groups.
+// column (see GridColumn). With AutoGenerateColumns on (the default) and no columns given, it
+// makes a text column per public property of the first item. The rows are rebuilt when
+// ItemsSource, its collection (INotifyCollectionChanged) or the columns change. It does not group, so the group helpers find no groups.
 // Written from how the app calls it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
-using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
-using System.Windows.Input;
 using Xamarin.Forms;
 
 namespace Syncfusion.SfDataGrid.XForms
@@ -24,20 +21,13 @@ namespace Syncfusion.SfDataGrid.XForms
             BindableProperty.Create(nameof(ItemsSource), typeof(object), typeof(SfDataGrid), null,
                 propertyChanged: (b, o, n) => ((SfDataGrid)b).OnItemsSourceChanged(o, n));
 
-        public static readonly BindableProperty SelectionChangedCommandProperty =
-            BindableProperty.Create(nameof(SelectionChangedCommand), typeof(ICommand), typeof(SfDataGrid), null);
-
         private readonly StackLayout rowsLayout;
-        private double headerRowHeight = -1;
-        private double rowHeight = -1;
         private bool autoGenerateColumns = true;
 
         public SfDataGrid()
         {
             Columns = new ObservableCollection<GridColumn>();
             Columns.CollectionChanged += (sender, e) => Rebuild();
-            SortColumnDescriptions = new ObservableCollection<SortColumnDescription>();
-            SortColumnDescriptions.CollectionChanged += (sender, e) => Rebuild();
             rowsLayout = new StackLayout { Spacing = 0 };
             Content = new ScrollView { Content = rowsLayout };
             Rebuild();
@@ -49,19 +39,9 @@ namespace Syncfusion.SfDataGrid.XForms
             set { SetValue(ItemsSourceProperty, value); }
         }
 
-        public ICommand SelectionChangedCommand
-        {
-            get { return (ICommand)GetValue(SelectionChangedCommandProperty); }
-            set { SetValue(SelectionChangedCommandProperty, value); }
-        }
-
         public ObservableCollection<GridColumn> Columns { get; }
 
-        public ObservableCollection<SortColumnDescription> SortColumnDescriptions { get; }
-
         public DataGridSelectionMode SelectionMode { get; set; }
-
-        public bool AllowSorting { get; set; }
 
         public bool AutoGenerateColumns
         {
@@ -72,32 +52,6 @@ namespace Syncfusion.SfDataGrid.XForms
             set
             {
                 autoGenerateColumns = value;
-                Rebuild();
-            }
-        }
-
-        public double HeaderRowHeight
-        {
-            get
-            {
-                return headerRowHeight;
-            }
-            set
-            {
-                headerRowHeight = value;
-                Rebuild();
-            }
-        }
-
-        public double RowHeight
-        {
-            get
-            {
-                return rowHeight;
-            }
-            set
-            {
-                rowHeight = value;
                 Rebuild();
             }
         }
@@ -151,21 +105,20 @@ namespace Syncfusion.SfDataGrid.XForms
             List<GridColumn> columns = ShownColumns(items);
 
             rowsLayout.Children.Clear();
-            Grid header = CreateRowGrid(columns.Count, headerRowHeight);
+            Grid header = CreateRowGrid(columns.Count);
             for (int i = 0; i < columns.Count; i++)
             {
                 header.Children.Add(new Label
                 {
                     Text = columns[i].HeaderText ?? columns[i].MappingName,
-                    HorizontalTextAlignment = columns[i].HeaderTextAlignment,
                     FontAttributes = FontAttributes.Bold
                 }, i, 0);
             }
             rowsLayout.Children.Add(header);
 
-            foreach (object item in Sort(items))
+            foreach (object item in items)
             {
-                Grid row = CreateRowGrid(columns.Count, rowHeight);
+                Grid row = CreateRowGrid(columns.Count);
                 row.BindingContext = item;
                 for (int i = 0; i < columns.Count; i++)
                 {
@@ -191,41 +144,9 @@ namespace Syncfusion.SfDataGrid.XForms
             return columns;
         }
 
-        private IEnumerable<object> Sort(List<object> items)
-        {
-            IOrderedEnumerable<object> ordered = null;
-            foreach (SortColumnDescription description in SortColumnDescriptions)
-            {
-                if (string.IsNullOrEmpty(description.ColumnName))
-                {
-                    continue;
-                }
-                Func<object, object> key = item => ValueOf(item, description.ColumnName);
-                bool descending = description.SortDirection == ListSortDirection.Descending;
-                if (ordered == null)
-                {
-                    ordered = descending ? items.OrderByDescending(key, Comparer<object>.Default) : items.OrderBy(key, Comparer<object>.Default);
-                }
-                else
-                {
-                    ordered = descending ? ordered.ThenByDescending(key, Comparer<object>.Default) : ordered.ThenBy(key, Comparer<object>.Default);
-                }
-            }
-            return ordered ?? (IEnumerable<object>)items;
-        }
-
-        private static object ValueOf(object item, string propertyName)
-        {
-            return item?.GetType().GetRuntimeProperty(propertyName)?.GetValue(item);
-        }
-
-        private static Grid CreateRowGrid(int columnCount, double height)
+        private static Grid CreateRowGrid(int columnCount)
         {
             var grid = new Grid { ColumnSpacing = 0, RowSpacing = 0 };
-            if (height > 0)
-            {
-                grid.HeightRequest = height;
-            }
             for (int i = 0; i < columnCount; i++)
             {
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
