@@ -29,15 +29,7 @@ namespace Syncfusion.ListView.XForms
         public bool Cancel { get; set; }
     }
 
-    // ItemTapped: raised for every tap on an item (the app reads nothing from it).
-    public class ItemTappedEventArgs : EventArgs
-    {
-        internal ItemTappedEventArgs()
-        {
-        }
-    }
-
-    // The arguments of a swipe on an item (the stand-in has no swipe gesture, so none is raised).
+    // SwipeStarted: the swiped item; setting Cancel keeps the swipe template hidden.
     public class SwipeStartedEventArgs : EventArgs
     {
         internal SwipeStartedEventArgs(object itemData)

@@ -3,10 +3,10 @@
 // View is used), with each child's BindingContext set to its item. The shown items are those of
 // ItemsSource that pass DataSource's filters; the rows are rebuilt when ItemsSource, its
 // collection (INotifyCollectionChanged) or the filter changes. HeaderTemplate, FooterTemplate and
-// (with a LoadMoreOption) LoadMoreTemplate are shown around the items. A tap on an item raises
-// ItemTapped, runs TapCommand, then (unless SelectionMode is None) raises SelectionChanging and,
-// if not cancelled, updates SelectedItems/SelectedItem and raises SelectionChanged. Written from
-// how the app calls it.
+// (with a LoadMoreOption) LoadMoreTemplate are shown around the items. A tap on an item runs
+// TapCommand with TapCommandParameter, then (unless SelectionMode is None) raises
+// SelectionChanging and, if not cancelled, updates SelectedItems/SelectedItem and raises
+// SelectionChanged. Written from how the app calls it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -75,8 +75,6 @@ namespace Syncfusion.ListView.XForms
             Content = root;
             RebuildAll();
         }
-
-        public event EventHandler<ItemTappedEventArgs> ItemTapped;
 
         // A left swipe on a row (AllowSwipe) raises SwipeStarted; unless cancelled, the row shows
         // RightSwipeTemplate (bound to the item) beside its content. The console has no drag, so
@@ -488,10 +486,8 @@ namespace Syncfusion.ListView.XForms
             {
                 return;
             }
-            var tappedArgs = new ItemTappedEventArgs();
-            ItemTapped?.Invoke(this, tappedArgs);
             ICommand command = TapCommand;
-            object parameter = IsSet(TapCommandParameterProperty) ? TapCommandParameter : tappedArgs;
+            object parameter = TapCommandParameter;
             if (command != null && command.CanExecute(parameter))
             {
                 command.Execute(parameter);
