@@ -9,9 +9,9 @@ using Xamarin.Forms;
 
 namespace Syncfusion.SfPicker.XForms
 {
+    // The arguments of OkButtonClicked; the app reads nothing from them.
     public class SelectionChangedEventArgs : EventArgs
     {
-        public object NewValue { get; set; }
     }
 
     public class SfPicker : ContentView
@@ -37,7 +37,7 @@ namespace Syncfusion.SfPicker.XForms
             ok.Clicked += (s, e) =>
             {
                 IsOpen = false;
-                OkButtonClicked?.Invoke(this, new SelectionChangedEventArgs { NewValue = SelectedItem });
+                OkButtonClicked?.Invoke(this, new SelectionChangedEventArgs());
             };
             var cancel = new Button { Text = "Cancel" };
             cancel.Clicked += (s, e) => IsOpen = false;
