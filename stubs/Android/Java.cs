@@ -30,11 +30,7 @@ namespace Java.Lang
         }
     }
 
-    public class Throwable : System.Exception
-    {
-    }
-
-    public class Exception : Throwable
+    public class Exception : System.Exception
     {
     }
 
@@ -105,6 +101,5 @@ namespace Android.Runtime
     public sealed class PreserveAttribute : Attribute
     {
         public bool AllMembers;
-        public bool Conditional;
     }
 }

@@ -364,11 +364,6 @@ namespace Android.Views
         {
         }
 
-        public int ChildCount
-        {
-            get { return children.Count; }
-        }
-
         public View GetChildAt(int index)
         {
             return index >= 0 && index < children.Count ? children[index] : null;
@@ -422,13 +417,6 @@ namespace Android.Views
             public int Width { get; }
 
             public int Height { get; }
-        }
-
-        public class MarginLayoutParams : LayoutParams
-        {
-            public MarginLayoutParams(int width, int height) : base(width, height)
-            {
-            }
         }
     }
 

@@ -209,7 +209,7 @@ namespace Android.Widget
         {
         }
 
-        public new class LayoutParams : MarginLayoutParams
+        public new class LayoutParams : ViewGroup.LayoutParams
         {
             private readonly int[] rules = new int[22];
 
@@ -295,7 +295,7 @@ namespace Android.InputMethodServices
             OnKeyboardActionListener?.OnPress(code);
             OnKeyboardActionListener?.OnKey(code, key.Codes);
             OnKeyboardActionListener?.OnRelease(code);
-            Release?.Invoke(this, new ReleaseEventArgs(code));
+            Release?.Invoke(this, new ReleaseEventArgs());
             return true;
         }
 
@@ -306,26 +306,11 @@ namespace Android.InputMethodServices
             void OnPress([GeneratedEnum] Keycode primaryCode);
 
             void OnRelease([GeneratedEnum] Keycode primaryCode);
-
-            void OnText(Java.Lang.ICharSequence text);
-
-            void SwipeDown();
-
-            void SwipeLeft();
-
-            void SwipeRight();
-
-            void SwipeUp();
         }
 
+        // The renderer's Release handler reads nothing from its arguments.
         public class ReleaseEventArgs : EventArgs
         {
-            public ReleaseEventArgs(Keycode primaryCode)
-            {
-                PrimaryCode = primaryCode;
-            }
-
-            public Keycode PrimaryCode { get; }
         }
     }
 }
