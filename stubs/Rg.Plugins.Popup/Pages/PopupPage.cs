@@ -1,7 +1,6 @@
 // Stand-in for Rg.Plugins.Popup (package not served here): the page type of the app's popups.
 // A ContentPage, so XAML roots with direct content, OnAppearing/OnDisappearing and
 // OnBackButtonPressed work as on any page; PopupNavigation keeps the stack of shown popups.
-using System.Threading.Tasks;
 using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -24,22 +23,9 @@ namespace Rg.Plugins.Popup.Pages
         public bool CloseWhenBackgroundIsClicked { get; set; } = true;
 
         /// <summary>
-        /// Called by the platform (here: the host) when the area around the popup is tapped.
-        /// Closes the popup when <see cref="OnBackgroundClicked"/> returns true.
-        /// </summary>
-        public Task SendBackgroundClick()
-        {
-            if (OnBackgroundClicked())
-            {
-                return PopupNavigation.Instance.RemovePageAsync(this);
-            }
-
-            return Task.CompletedTask;
-        }
-
-        /// <summary>
         /// Decides whether a tap on the background closes the popup; by default that is
-        /// <see cref="CloseWhenBackgroundIsClicked"/>.
+        /// <see cref="CloseWhenBackgroundIsClicked"/>. The app overrides it; the console host
+        /// has no background to tap, so nothing calls it here.
         /// </summary>
         protected virtual bool OnBackgroundClicked()
         {

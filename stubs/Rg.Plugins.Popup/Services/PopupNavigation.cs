@@ -40,11 +40,6 @@ namespace Rg.Plugins.Popup.Services
             return instance.PopAsync(animate);
         }
 
-        public static Task PopAllAsync(bool animate = true)
-        {
-            return instance.PopAllAsync(animate);
-        }
-
         internal static void RaiseStackChanged()
         {
             StackChanged?.Invoke(instance, EventArgs.Empty);
