@@ -53,10 +53,5 @@ namespace Xamarin.Essentials
         {
             return name == null ? 0 : name.GetHashCode();
         }
-
-        public override string ToString()
-        {
-            return name ?? string.Empty;
-        }
     }
 }
