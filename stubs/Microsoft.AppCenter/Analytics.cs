@@ -1,12 +1,10 @@
 // Stand-in for Microsoft.AppCenter.Analytics (package not served here): the app names the service
 // in AppCenter.Start and tracks events. Nothing is recorded or sent.
-using System.Collections.Generic;
-
 namespace Microsoft.AppCenter.Analytics
 {
     public static class Analytics
     {
-        public static void TrackEvent(string name, IDictionary<string, string> properties = null)
+        public static void TrackEvent(string name)
         {
         }
     }

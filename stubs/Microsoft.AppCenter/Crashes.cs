@@ -2,13 +2,12 @@
 // in AppCenter.Start and reports caught exceptions (also from its logger). Nothing is recorded
 // or sent; the app's own log keeps the error.
 using System;
-using System.Collections.Generic;
 
 namespace Microsoft.AppCenter.Crashes
 {
     public static class Crashes
     {
-        public static void TrackError(Exception exception, IDictionary<string, string> properties = null)
+        public static void TrackError(Exception exception)
         {
         }
     }
