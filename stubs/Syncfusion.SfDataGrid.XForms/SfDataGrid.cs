@@ -4,7 +4,6 @@
 // makes a text column per public property of the first item. The rows are rebuilt when
 // ItemsSource, its collection (INotifyCollectionChanged) or the columns change. It does not group, so the group helpers find no groups.
 // Written from how the app calls it.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
