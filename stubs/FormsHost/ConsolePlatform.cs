@@ -354,11 +354,12 @@ namespace FormsHost
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             // Like Android's Handler.PostDelayed: the callback runs on the main thread and is
-            // scheduled again while it returns true.
+            // scheduled again while it returns true; it ends with the app that started it.
+            int generation = Host.Generation;
             Timer timer = null;
             timer = new Timer(_ => ui.Post(() =>
             {
-                if (callback())
+                if (generation == Host.Generation && callback())
                 {
                     timer.Change(interval, Timeout.InfiniteTimeSpan);
                 }
