@@ -72,6 +72,17 @@ namespace SolroNia.ViewModels
         }
         public bool ClearQuantityOld { get; set; }
 
+        // Level rows and modifier tiles take these colours when unselected or selected; set in
+        // the constructor.
+        Color BackgroundColorDefault { get; set; }
+        Color BackgroundColorSelected { get; set; }
+        Color TextColorDefault { get; set; }
+        Color TextColorSelected { get; set; }
+        Color BackgroundColorModifierDefault { get; set; }
+        Color BackgroundColorModifierSelected { get; set; }
+        Color TextColorModifierDefault { get; set; }
+        Color TextColorModifierSelected { get; set; }
+
         
         /// <summary>
         /// luu so quantity cu khi Cancel Edit ForceModifier

@@ -10,6 +10,14 @@ namespace SolroNia.Views
 {
     public partial class ForceModifierView : ContentPage, IAnimationPage
     {
+        Label LevelID;
+        SfListView listViewForceModifier;
+        SfListView ListViewModifier;
+        ContentView popupShowItem;
+        SoftkeyboardDisabledEntry txtQuantity;
+        Button ButtonClear;
+        ForceModifierView ForceModifierPage;
+
         private void InitializeComponent()
         {
             double largeLabelSize = Device.GetNamedSize(NamedSize.Large, typeof(Label));
@@ -166,12 +174,7 @@ namespace SolroNia.Views
             listViewForceModifier.SelectionMode = Syncfusion.ListView.XForms.SelectionMode.None;
             listViewForceModifier.SelectionBackgroundColor = Color.Transparent;
 
-            var levelTemplate = new DataTemplate();
-            var levelTemplateLoader = new LevelTemplateLoader();
-            levelTemplateLoader.parentValues = new object[] { levelTemplate, listViewForceModifier, levelGrid, bodyGrid, mainGrid, mainContainer, rootLayout, this };
-            levelTemplateLoader.root = this;
-            ((Xamarin.Forms.Internals.IDataTemplate)levelTemplate).LoadTemplate = levelTemplateLoader.LoadDataTemplate;
-            listViewForceModifier.ItemTemplate = levelTemplate;
+            listViewForceModifier.ItemTemplate = new DataTemplate(LoadDataTemplate);
             levelGrid.Children.Add(listViewForceModifier);
 
             var cancelButton = new SfButton
@@ -222,12 +225,7 @@ namespace SolroNia.Views
             ListViewModifier.SelectionBackgroundColor = Color.Transparent;
             ListViewModifier.LayoutManager = new Syncfusion.ListView.XForms.GridLayout { SpanCount = 3 };
 
-            var modifierTemplate = new DataTemplate();
-            var modifierTemplateLoader = new ModifierTemplateLoader();
-            modifierTemplateLoader.parentValues = new object[] { modifierTemplate, ListViewModifier, modifierGrid, bodyGrid, mainGrid, mainContainer, rootLayout, this };
-            modifierTemplateLoader.root = this;
-            ((Xamarin.Forms.Internals.IDataTemplate)modifierTemplate).LoadTemplate = modifierTemplateLoader.LoadDataTemplate;
-            ListViewModifier.ItemTemplate = modifierTemplate;
+            ListViewModifier.ItemTemplate = CreateModifierItemTemplate();
             modifierGrid.Children.Add(ListViewModifier);
 
             var doneButton = new SfButton
