@@ -95,6 +95,10 @@ namespace PosServer
             ReceiptFacade.Register(dispatcher);
             PrinterFacade.Register(dispatcher);
             AdminFacade.Register(dispatcher);
+            CardTerminalFacade.Register(dispatcher);
+            MerchantFacade.Register(dispatcher);
+            TimeClockFacade.Register(dispatcher);
+            ShiftFacade.Register(dispatcher);
             return dispatcher;
         }
 
