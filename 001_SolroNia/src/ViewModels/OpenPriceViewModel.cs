@@ -58,7 +58,6 @@ namespace SolroNia.ViewModels
         {
             try
             {
-                // Set once the page is shown: the view lays the tiles out by the grid's width.
                 OpenPriceItems = QOrderDBStatic.ListSpecialItemViewModel?.Where(o => o.DepartmentID == -2).ToList() ?? new List<ItemViewModel>();
                 NegativePriceItems = QOrderDBStatic.ListSpecialItemViewModel?.Where(o => o.DepartmentID == -3).ToList() ?? new List<ItemViewModel>();
             }

@@ -62,7 +62,9 @@ namespace SolroNia.Views
                 // Fits 120-unit tiles into the width, net of spacing. Example: width 600, spacing
                 // 15 gives (600 - 75.5) / 120 = 4.37, which rounds to 4 columns.
                 double specalSplitValue = (grid.Width - (grid.ColumnSpacing * (grid.Width / widthSquare) + .5)) / widthSquare;
-                double specalRoundValue = Math.Round(specalSplitValue);
+                // At least one column: a grid not laid out yet (width -1) would get none, and the
+                // row count below would be infinite.
+                double specalRoundValue = Math.Max(1, Math.Round(specalSplitValue));
 
                 // The fraction lost by rounding down is added to the tile height. In the example,
                 // 0.37 * 120 ≈ 44, giving rows about 164 high.
