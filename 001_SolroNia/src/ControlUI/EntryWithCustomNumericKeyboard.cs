@@ -9,7 +9,7 @@ namespace SolroNia.ControlUI
     /// </summary>
     public class EntryWithCustomNumericKeyboard : Entry
     {
-        public static readonly BindableProperty NumericValueProperty = BindableProperty.Create(nameof(NumericValue), typeof(decimal), typeof(EntryWithCustomNumericKeyboard), 0m);
+        public static readonly BindableProperty NumericValueProperty = BindableProperty.Create(nameof(NumericValue), typeof(decimal), typeof(EntryWithCustomNumericKeyboard), 0m, BindingMode.TwoWay);
 
         public decimal NumericValue
         {
