@@ -15,7 +15,7 @@ namespace SolroNia.Tests
         /// A new install: server address and menu download; then a launch, sign-in and the Sales
         /// tile.
         /// </summary>
-        private static async Task<Microsoft.AspNetCore.Builder.WebApplication> StartAtSalesAsync(string employeeCode, string saleTypeTile = null)
+        internal static async Task<Microsoft.AspNetCore.Builder.WebApplication> StartAtSalesAsync(string employeeCode, string saleTypeTile = null)
         {
             AppFixture.FreshData();
             var server = await AppFixture.StartServerAsync();
@@ -54,13 +54,13 @@ namespace SolroNia.Tests
         {
             await using var server = await StartAtSalesAsync("2222");
 
-            Host.Run("tap Cheeseburger");
+            Host.Run("tap Hamburger");
             Host.Run("tap Drinks");
             AppFixture.WaitFor(() => Host.Screen(), screen => screen.Contains("Cola"), "the drinks");
             Host.Run("tap Cola");
             Host.Run("tap Mains");
             AppFixture.WaitFor(() => Host.Screen(), screen => screen.Contains("Veggie Burger"), "the mains");
-            Host.Run("tap Cheeseburger");
+            Host.Run("tap Hamburger");
 
             // 2 x 10.50 + 2.50 = 23.50; tax 6.25 %: 1.31 + 0.16.
             AppFixture.WaitFor(() => Model.Total, total => total == 24.97m, "the total\n" + Host.Screen());
@@ -85,7 +85,7 @@ namespace SolroNia.Tests
         public async Task ADiscountAndAServiceChargeChangeTheTotal()
         {
             await using var server = await StartAtSalesAsync("2222");
-            Host.Run("tap Cheeseburger");
+            Host.Run("tap Hamburger");
             AppFixture.WaitFor(() => Model.Total, total => total == 11.16m, "the total");
 
             // 10 % off the line: 9.45, tax 0.59.
@@ -113,7 +113,7 @@ namespace SolroNia.Tests
         public async Task SearchChangeAQuantityAndSwipeALineAway()
         {
             await using var server = await StartAtSalesAsync("2222");
-            Host.Run("tap Cheeseburger");
+            Host.Run("tap Hamburger");
 
             Host.Run("type filterItemText COLA");
             AppFixture.WaitFor(() => Model.ListItem.Count, count => count == 1, "the search result");
@@ -134,7 +134,7 @@ namespace SolroNia.Tests
         public async Task ClearingOrLeavingATicketWithLinesAsksFirst()
         {
             await using var server = await StartAtSalesAsync("2222");
-            Host.Run("tap Cheeseburger");
+            Host.Run("tap Hamburger");
 
             Host.Run("wait 1");
             Host.Run("tap Back");
@@ -163,14 +163,14 @@ namespace SolroNia.Tests
         public async Task ARenameWithoutTheRightAndWithoutAnOverrideKeepsTheName()
         {
             await using var server = await StartAtSalesAsync("2222");
-            Host.Run("tap Cheeseburger");
+            Host.Run("tap Hamburger");
             Host.Run("select listViewSaleReceiptDetail 0");
 
             Host.Run("type ItemNameModify Big Burger");
             AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("sufficient permission"), "the permission warning");
             Host.Run("answer OK");
 
-            AppFixture.WaitFor(() => Model.ListSaleReceiptDetails[0].ItemNameModify, name => name == "Cheeseburger", "the old name");
+            AppFixture.WaitFor(() => Model.ListSaleReceiptDetails[0].ItemNameModify, name => name == "Hamburger", "the old name");
         }
 
         [Fact]

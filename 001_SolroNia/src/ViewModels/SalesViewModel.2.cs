@@ -31,7 +31,8 @@ namespace SolroNia.ViewModels
                     ListSaleReceiptDetails = new ObservableCollection<ItemViewModel>();
                 }
 
-                ItemViewModel detail = ListSaleReceiptDetails.FirstOrDefault(p => p.GroupItemID == item.GroupItemID);
+                // A modifier line shares its item's GroupItemID, so the line is its group, item and level.
+                ItemViewModel detail = ListSaleReceiptDetails.FirstOrDefault(p => p.GroupItemID == item.GroupItemID && p.ItemID == item.ItemID && p.LevelID == item.LevelID);
                 var taxDetail = ListSaleReceiptDetails.FirstOrDefault(p => p.MainItem == item.MainItem);
                 if (PlusQuantity)
                 {

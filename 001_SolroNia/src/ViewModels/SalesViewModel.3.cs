@@ -474,9 +474,7 @@ namespace SolroNia.ViewModels
                 SalesReceiptDetail = SaleReceiptSelectedItem,
                 SubForceModifier = item
             };
-#if ISSUE10
             _navigationService.NavigateToAsync<ForceModifierViewModel>(model);
-#endif
             // The reply handler unsubscribes after the first message, so each navigation handles
             // one "OpenForceModifier" result.
             MessagingCenter.Subscribe<ItemViewModel, bool>(this, "OpenForceModifier", (value, isCancelSelectForce) =>
@@ -648,9 +646,7 @@ namespace SolroNia.ViewModels
                 TicketNote = this.TicketNote;
             }
 
-#if ISSUE10
             await PopupNavigation.PushAsync(new TicketNoteView(TicketNote));
-#endif
             MessagingCenter.Subscribe<string>(this, "TicketNote", value =>
             {
                 // With a table the note is appended to the ticket name; without one the note
@@ -681,9 +677,7 @@ namespace SolroNia.ViewModels
             if (AppSettings.CheckIsOpened_DoubleClick())
                 return;
 
-#if ISSUE10
             await _navigationService.NavigateToAsync<OpenPriceViewModel>();
-#endif
 
             MessagingCenter.Subscribe<ItemViewModel>(this, "OpenPrice", (value) =>
             {

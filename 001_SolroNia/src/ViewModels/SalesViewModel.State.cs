@@ -158,6 +158,9 @@ namespace SolroNia.ViewModels
         public ICommand SendAutoTimeCommand => new Command(SendAutoTime);
         public ICommand TapHoldMinutesCommand => new Command(TapHoldMinutes);
         public ICommand ClosePageSetHoldItemCommand => new Command(ActionHoldItemSaveData);
+        public ICommand EditSubForceModifierCommand => new Command(EditSubForceModifier);
+        public ICommand TicketNoteCommand => new Command(async () => await NavigateToTicketNoteAsync());
+        public ICommand OpenPriceCommand => new Command(async () => await NavigateToOpenPriceAsync());
 
         #endregion
 
@@ -426,13 +429,14 @@ namespace SolroNia.ViewModels
                     }
                     NumberOfGuestsValue = NumberOfGuestsString = table.NumberOfGuests;
                 }
-                else if (data == null || data as string == "TO GO")
+                else if (data == null || data is string name && QOrderDBStatic.ListSaleTypes?.Any(o => o.SaleTypeID == name) != true)
                 {
-                    // The Sales tile: a take-away ticket without a table.
+                    // The Sales tile ("TO GO"), or the name typed on the ticket-name page: a
+                    // take-away ticket without a table.
                     IsCallFromToGo = true;
                     CurrentSaleType = Utility_Common.GetSaleTypeBySaleTypeID("0");
                     AppSettings.OrderType = eOrderType.GoTo;
-                    TicketName = TicketNote = "TO GO";
+                    TicketName = TicketNote = data as string ?? "TO GO";
                 }
                 else if (data is FeatureModel || data is string)
                 {
@@ -683,6 +687,21 @@ namespace SolroNia.ViewModels
                     newLine.Quantity = 1;
                     newLine.Status = eItemStatus.Normal;
                     newLine.SubItemForcedModifierViewModels = new ObservableCollection<SubItemViewModel>();
+                    if (!string.IsNullOrEmpty(newLine.ForcedModifierTypeJson))
+                    {
+                        // An item with forced modifiers is added once they are chosen.
+                        _navigationService.NavigateToAsync<ForceModifierViewModel>(newLine);
+                        MessagingCenter.Subscribe<ItemViewModel, bool>(this, "OpenForceModifier", (value, isCancelSelectForce) =>
+                        {
+                            MessagingCenter.Unsubscribe<ItemViewModel, bool>(this, "OpenForceModifier");
+                            if (!isCancelSelectForce)
+                            {
+                                AddItemForceModifier(value, true);
+                                SetColorIsChoose(ListSaleReceiptDetails.LastOrDefault(o => o.GroupItemID == value.GroupItemID));
+                            }
+                        });
+                        return;
+                    }
                     AddItemForceModifier(newLine, true);
                     SetColorIsChoose(ListSaleReceiptDetails.LastOrDefault(o => o.GroupItemID == newLine.GroupItemID));
                     return;
