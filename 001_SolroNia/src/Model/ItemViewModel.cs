@@ -46,7 +46,19 @@ namespace SolroNia.Model
         public string ItemNameModify
         {
             get { return _ItemNameModify; }
-            set { SetProperty(ref _ItemNameModify, value); }
+            set
+            {
+                SetProperty(ref _ItemNameModify, value);
+                OnPropertyChanged("ItemNameModifyView");
+            }
+        }
+
+        /// <summary>
+        /// The name on a receipt line: a modifier line is indented under its item.
+        /// </summary>
+        public string ItemNameModifyView
+        {
+            get { return IsItemGroup ? _ItemNameModify : "   " + _ItemNameModify; }
         }
 
         public int DepartmentID { get; set; }
@@ -63,14 +75,38 @@ namespace SolroNia.Model
         public string UrlImage
         {
             get { return _UrlImage; }
-            set { SetProperty(ref _UrlImage, value); }
+            set
+            {
+                SetProperty(ref _UrlImage, value);
+                OnPropertyChanged("UrlItemImage");
+            }
+        }
+
+        /// <summary>
+        /// The menu tiles' name for UrlImage.
+        /// </summary>
+        public string UrlItemImage
+        {
+            get { return _UrlImage; }
         }
 
         private bool _VisibleItemImage;
         public bool VisibleItemImage
         {
             get { return _VisibleItemImage; }
-            set { SetProperty(ref _VisibleItemImage, value); }
+            set
+            {
+                SetProperty(ref _VisibleItemImage, value);
+                OnPropertyChanged("UnVisibleItemImage");
+            }
+        }
+
+        /// <summary>
+        /// A menu tile without its picture shows the item's name in its place.
+        /// </summary>
+        public bool UnVisibleItemImage
+        {
+            get { return !_VisibleItemImage; }
         }
 
         private string _BackgroundColor;

@@ -72,17 +72,6 @@ namespace SolroNia.ViewModels
         }
         public bool ClearQuantityOld { get; set; }
 
-        // Level rows and modifier tiles take these colours when unselected or selected; set in
-        // the constructor.
-        Color BackgroundColorDefault { get; set; }
-        Color BackgroundColorSelected { get; set; }
-        Color TextColorDefault { get; set; }
-        Color TextColorSelected { get; set; }
-        Color BackgroundColorModifierDefault { get; set; }
-        Color BackgroundColorModifierSelected { get; set; }
-        Color TextColorModifierDefault { get; set; }
-        Color TextColorModifierSelected { get; set; }
-
         
         /// <summary>
         /// luu so quantity cu khi Cancel Edit ForceModifier
@@ -100,6 +89,16 @@ namespace SolroNia.ViewModels
         public ICommand InputQuantityCommand { get; set; }
         public ICommand CancelQuantityCommand { get; set; }
         public ICommand OKQuantityCommand { get; set; }
+
+        // Colours of a level (default / chosen) and of a modifier (default / chosen), set in the ctor.
+        public Color BackgroundColorDefault { get; set; }
+        public Color BackgroundColorSelected { get; set; }
+        public Color TextColorDefault { get; set; }
+        public Color TextColorSelected { get; set; }
+        public Color BackgroundColorModifierDefault { get; set; }
+        public Color BackgroundColorModifierSelected { get; set; }
+        public Color TextColorModifierDefault { get; set; }
+        public Color TextColorModifierSelected { get; set; }
 
         public ForceModifierViewModel(INavigationService navigationService, IDialogService dialogService)
                : base(navigationService, dialogService)

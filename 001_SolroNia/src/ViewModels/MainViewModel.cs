@@ -40,9 +40,9 @@ namespace SolroNia.ViewModels
         #region Command
 
         public ICommand SalesCommand => new Command(async () => await NavigateSaleAsync(null));
-        public ICommand FullServiceCommand => new Command(async () => await ShowNotAvailableAsync("Dine In"));
-        public ICommand RecallCommand => new Command(async () => await ShowNotAvailableAsync("Recall"));
-        public ICommand SelfOrderCommand => new Command(async () => await ShowNotAvailableAsync("Self Order"));
+        public ICommand FullServiceCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<FullServiceViewModel>(); });
+        public ICommand RecallCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<RecallViewModel>(); });
+        public ICommand SelfOrderCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<SelfOrderViewModel>(new Model.RootObject.RootFindReceipt { CallFromSelfOrder = true }); });
         public ICommand TimeClockCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<TimeClockViewModel>(); });
         public ICommand ShiftCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<Start_EndOfShiftViewModel>(); });
         public ICommand BatchSettelmentCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<BatchSettelmentViewModel>(); });
@@ -148,26 +148,6 @@ namespace SolroNia.ViewModels
             catch (Exception ex)
             {
                 MireTraOderLogger.Error("NavigateSaleAsync On MainViewModel", ex);
-            }
-        }
-
-        /// <summary>
-        /// The tiles whose page is not in this version yet say so instead of opening it.
-        /// </summary>
-        private async Task ShowNotAvailableAsync(string pageName)
-        {
-            try
-            {
-                if (AppSettings.CheckIsOpened_DoubleClick())
-                    return;
-                if (!await EnsureSignedInAsync())
-                    return;
-
-                await _dialogService.ShowDialog($"{pageName} is not available in this version yet.", pageName, "OK");
-            }
-            catch (Exception ex)
-            {
-                MireTraOderLogger.Error("ShowNotAvailableAsync On MainViewModel", ex);
             }
         }
 

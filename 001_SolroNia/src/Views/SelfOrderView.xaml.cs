@@ -1,10 +1,12 @@
 using SolroNia.Model;
 using SolroNia.Model.Class;
+using SolroNia.Model.Class.HubConnection;
 using SolroNia.Utility;
 using SolroNia.Utility.Logs;
 using SolroNia.ViewModels;
 using FormsControls.Base;
 using Syncfusion.ListView.XForms;
+using Syncfusion.ListView.XForms.Control;
 using Syncfusion.ListView.XForms.Control.Helpers;
 using Syncfusion.SfPullToRefresh.XForms;
 using System;
@@ -15,6 +17,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using ScrollToPosition = Syncfusion.ListView.XForms.ScrollToPosition;
+using SwipeStartedEventArgs = Syncfusion.ListView.XForms.SwipeStartedEventArgs;
 
 namespace SolroNia.Views
 {
@@ -58,6 +62,13 @@ namespace SolroNia.Views
             {
                 InitializeComponent();
                 NavigationPage.SetHasNavigationBar(this, false);
+                // The templates built in code.
+                listViewCategory.ItemTemplate = new DataTemplate(CreateCategoryRowView);
+                ListViewItem.ItemTemplate = new DataTemplate(LoadItemTemplate);
+                ListViewItem.LoadMoreTemplate = new DataTemplate(CreateLoadMoreView);
+                ListViewItem.FooterTemplate = new DataTemplate(new FooterTemplateLoader { root = this }.LoadDataTemplate);
+                listViewSaleReceiptDetail_Exists.ItemTemplate = new DataTemplate(LoadReceiptItemTemplate);
+                ItemCollectionListView.ItemTemplate = new DataTemplate(CreateOrderCell);
                 model = BindingContext as SelfOrderViewModel;
                 visualContainer = SfListViewHelper.GetVisualContainer(ListViewItem);
                 // The handler is removed before it is added so that building the page again cannot
@@ -93,9 +104,28 @@ namespace SolroNia.Views
             }
 
         }
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            MessagingCenter.Subscribe<ClsOnBroadCast>(this, "OnBroadCastMessageForSaleReceipts", OnBroadCastMessageForSaleReceipts);
+        }
+
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
+            MessagingCenter.Unsubscribe<ClsOnBroadCast>(this, "OnBroadCastMessageForSaleReceipts");
+        }
+
+        /// <summary>
+        /// The server says a ticket changed: the kiosk's open ticket is read again.
+        /// </summary>
+        private void OnBroadCastMessageForSaleReceipts(ClsOnBroadCast broadCast)
+        {
+            string openID = model?.findReceiptFromRecall?.SaleReceipts?.FirstOrDefault()?.SaleReceiptID;
+            if (!string.IsNullOrEmpty(openID) && openID == broadCast?.SaleReceiptID)
+            {
+                model.GetAgainSaleReceipt(openID);
+            }
         }
         /// <summary>
         /// Returning true swallows the hardware back button, so this page cannot be left that way.
