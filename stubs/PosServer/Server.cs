@@ -100,6 +100,7 @@ namespace PosServer
             TimeClockFacade.Register(dispatcher);
             ShiftFacade.Register(dispatcher);
             SettingsRequests.Register(dispatcher);
+            MailFacade.Register(dispatcher);
             return dispatcher;
         }
 

@@ -139,12 +139,11 @@ namespace SolroNia.ViewModels
             INavigationService navigationService, IDialogService dialogService)
             : base(navigationService, dialogService)
         {
-            // The setup runs on a worker thread, so the commands and labels may still be null or
-            // empty for a moment after the view model is built; InitCommand only fills commands
-            // that are still null.
+            // The commands are made before the page binds them; the labels are filled on a worker
+            // thread and may be empty for a moment.
+            InitCommand();
             Task.Run(() =>
             {
-                InitCommand();
                 _LoginName = AppSettings.Employee?.EmployeeFirstName;
                 AutoGratuityLabel = AppSettings.AutoGratuityName;
                 PartyGratuityLable = AppSettings.ServiceChargeName;
@@ -448,12 +447,14 @@ namespace SolroNia.ViewModels
                     {
                         IsBusy = false;
                     });
-                    // The card charge starts on its own after 1.5 s, without a tap. SaveCreditCard
-                    // returns at once if IsBusy is still set at that point.
+                    // The card charge starts on its own after 1.5 s, without a tap, unless cash or
+                    // CC Mobile was taken meanwhile. SaveCreditCard returns at once if IsBusy is
+                    // still set at that point.
                     Task.Run(async () =>
                     {
                         await Task.Delay(1500);
-                        SaveCreditCard();
+                        if (!popupShowInforCash_CCMobileVisible)
+                            SaveCreditCard();
                     });
                 }
             }
@@ -3318,6 +3319,7 @@ namespace SolroNia.ViewModels
                 return _DisplayFullScreenAlertVisible;
             }
         }
+        private Color _BgHeaderAlertView;
         public Color BgHeaderAlertView
         {
             set

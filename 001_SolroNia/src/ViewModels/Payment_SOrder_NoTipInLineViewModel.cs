@@ -58,9 +58,9 @@ namespace SolroNia.ViewModels
 
         public Payment_SOrder_NoTipInLineViewModel(INavigationService navigationService, IDialogService dialogService) : base(navigationService, dialogService)
 {
+            InitCommand();
             Task.Run(() =>
             {
-                InitCommand();
                 _LoginName = AppSettings.Employee?.EmployeeFirstName;
                 AutoGratuityLabel = AppSettings.AutoGratuityName;
                 PartyGratuityLable = AppSettings.ServiceChargeName;
@@ -1274,7 +1274,8 @@ namespace SolroNia.ViewModels
                     Task.Run(async () =>
                     {
                         await Task.Delay(1500);
-                        SaveCreditCard();
+                        if (!popupShowInforCash_CCMobileVisible)
+                            SaveCreditCard();
                     });
 
 

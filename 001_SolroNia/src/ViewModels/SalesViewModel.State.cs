@@ -47,7 +47,7 @@ namespace SolroNia.ViewModels
         private bool _IsTicketCLO;
         private ItemViewModel _ItemAutoSendTime;
         private ItemViewModel ItemDiscountCurrent;
-        private RootPayment RootPay;
+        private RootPayment RootPay = new RootPayment();
         private PaymentMethodDetail PaymentMethodDetail;
         private Customers CustomerCurrent;
         private TableModel TableOld;
@@ -165,6 +165,7 @@ namespace SolroNia.ViewModels
         public ICommand EditSubForceModifierCommand => new Command(EditSubForceModifier);
         public ICommand TicketNoteCommand => new Command(async () => await NavigateToTicketNoteAsync());
         public ICommand OpenPriceCommand => new Command(async () => await NavigateToOpenPriceAsync());
+        public ICommand NavigateToPaymentSaleCommand => new Command(async (obj) => await NavigateToPaymentSale(obj));
 
         #endregion
 
@@ -453,6 +454,12 @@ namespace SolroNia.ViewModels
 
                 InitData();
                 InitDataEmtry();
+                // After a paid to-go or sale-type ticket the page starts a new one.
+                MessagingCenter.Subscribe<object>(this, "PaymentOrder", value => Device.BeginInvokeOnMainThread(() =>
+                {
+                    findReceiptFromRecall = null;
+                    InitDataEmtry();
+                }));
 
                 if (findReceiptFromRecall != null)
                 {
@@ -572,6 +579,7 @@ namespace SolroNia.ViewModels
         {
             IsDispose = true;
             MessagingCenter.Unsubscribe<object>(this, "OverridePermission");
+            MessagingCenter.Unsubscribe<object>(this, "PaymentOrder");
         }
 
         #endregion

@@ -451,4 +451,12 @@ namespace PosServer.Data
         /// <summary>The terminal's batch number once BATCHCLOSE closed it; null while open.</summary>
         public string? BatchNum { get; set; }
     }
+
+    /// <summary>An e-mail the mail server sent.</summary>
+    public sealed class Mail
+    {
+        public string To { get; set; } = string.Empty;
+        public string Subject { get; set; } = string.Empty;
+        public string Body { get; set; } = string.Empty;
+    }
 }
