@@ -83,7 +83,7 @@ namespace SolroNia.Tests
             Host.Run("wait 1");
             Host.Run("tap 1");
             AppFixture.WaitForPage<SalesView>();
-            Host.Run("tap Cheeseburger");
+            Host.Run("tap Hamburger");
             Host.Run("tap Drinks");
             AppFixture.WaitFor(() => Host.Screen(), screen => screen.Contains("Cola"), "the drinks");
             Host.Run("tap Cola");
@@ -108,7 +108,7 @@ namespace SolroNia.Tests
             await using var server = await StartSignedInAsync();
             Host.Run("tap Sales");
             AppFixture.WaitForPage<SalesView>();
-            Host.Run("tap Cheeseburger");
+            Host.Run("tap Hamburger");
             Host.Run("tap Drinks");
             AppFixture.WaitFor(() => Host.Screen(), screen => screen.Contains("Cola"), "the drinks");
             Host.Run("tap Cola");
@@ -155,7 +155,7 @@ namespace SolroNia.Tests
             await using var server = await StartSignedInAsync();
             Host.Run("tap Sales");
             AppFixture.WaitForPage<SalesView>();
-            Host.Run("tap Cheeseburger");
+            Host.Run("tap Hamburger");
             AppFixture.WaitFor(() => Sale.ListSaleReceiptDetails.Count, count => count == 1, "the line");
             Assert.Equal(0m, Sale.TotalServiceCharge);
 

@@ -16,7 +16,7 @@ namespace SolroNia.Tests
         /// <summary>
         /// A new install on the tablet that has the card terminal (the seed's device
         /// SOLRONIA-TAB-01): address, menu, sign-in as the manager, the Sales tile, two
-        /// cheeseburgers (2 x 10.50 + 6.25 % tax = 22.31), [Send and Recall,] Pay.
+        /// hamburgers (2 x 10.50 + 6.25 % tax = 22.31), [Send and Recall,] Pay.
         /// </summary>
         private static async Task<(Microsoft.AspNetCore.Builder.WebApplication, PosStore)> PayTwoBurgersAsync(decimal cardFunds = 500m, bool keepSignedIn = false, bool sendFirst = false)
         {
@@ -49,8 +49,8 @@ namespace SolroNia.Tests
             Host.Run("wait 1");
             Host.Run("tap Sales");
             AppFixture.WaitForPage<SalesView>();
-            Host.Run("tap Cheeseburger");
-            Host.Run("tap Cheeseburger");
+            Host.Run("tap Hamburger");
+            Host.Run("tap Hamburger");
             AppFixture.WaitFor(() => ((SalesViewModel)Host.CurrentPage.BindingContext).Total, total => total == 22.31m, "the total");
             Host.Run("wait 1");
             if (sendFirst)

@@ -104,13 +104,13 @@ namespace SolroNia.Tests
             ["Quantity"] = 1, ["Price"] = 2.50, ["ExtendedPrice"] = 2.50, ["PriceInitial"] = "P", ["Taxable"] = true, ["TaxAmount"] = 0.16,
         };
 
-        /// <summary>A to-go ticket of one cheeseburger, sent from the app; the page stays for the next one.</summary>
-        private static Ticket SendCheeseburger(PosStore store)
+        /// <summary>A to-go ticket of one hamburger, sent from the app; the page stays for the next one.</summary>
+        private static Ticket SendHamburger(PosStore store)
         {
             Host.Run("tap Sales");
             AppFixture.WaitForPage<SalesView>();
             Host.Run("wait 1");
-            Host.Run("tap Cheeseburger");
+            Host.Run("tap Hamburger");
             SendAndAnswer("btnSend", "Successfully");
             return AppFixture.WaitFor(() => store.Tickets.LastOrDefault(), ticket => ticket != null, "the stored ticket");
         }
@@ -123,7 +123,7 @@ namespace SolroNia.Tests
             Host.Run("tap Sales");
             AppFixture.WaitForPage<SalesView>();
             Host.Run("wait 1");
-            Host.Run("tap Cheeseburger");
+            Host.Run("tap Hamburger");
             Host.Run("tap Drinks");
             AppFixture.WaitFor(() => Host.Screen(), screen => screen.Contains("Cola"), "the drinks");
             Host.Run("tap Cola");
@@ -135,7 +135,7 @@ namespace SolroNia.Tests
             Assert.Equal("OPER", ticket.Status);
             Assert.False(string.IsNullOrEmpty(ticket.Number));
             Assert.Equal(total, ticket.TotalAmount);
-            Assert.Equal(new[] { "Cheeseburger", "Cola" }, ticket.Lines.Select(l => l["Description"].ToString()));
+            Assert.Equal(new[] { "Hamburger", "Cola" }, ticket.Lines.Select(l => l["Description"].ToString()));
             // Ready for the next to-go ticket.
             Assert.Empty(Model.ListSaleReceiptDetails);
 
@@ -143,12 +143,12 @@ namespace SolroNia.Tests
             Assert.Equal(2, Model.ListSaleReceiptDetails.Count);
             Host.Run("tap Mains");
             AppFixture.WaitFor(() => Host.Screen(), screen => screen.Contains("Veggie Burger"), "the mains");
-            Host.Run("tap Veggie Burger");
+            Host.Run("tap Fish of the Day");
             SendAndAnswer("btnSend", "Successfully");
             Assert.Same(ticket, Assert.Single(store.Tickets));
             Assert.Equal(2, ticket.Version);
             Assert.Equal(3, ticket.Lines.Count);
-            Assert.Contains(ticket.Lines, l => l["Description"].ToString() == "Veggie Burger");
+            Assert.Contains(ticket.Lines, l => l["Description"].ToString() == "Fish of the Day");
         }
 
         [Fact]
@@ -156,7 +156,7 @@ namespace SolroNia.Tests
         {
             await using var server = await StartSignedInAsync();
             var store = Store(server);
-            var ticket = SendCheeseburger(store);
+            var ticket = SendHamburger(store);
             // Another workstation adds a cola to the ticket.
             var header = (JsonObject)ticket.Header.DeepClone();
             header["TableID"] = store.Tables.First(t => t.TableName == "T2").TableID;
@@ -167,7 +167,7 @@ namespace SolroNia.Tests
             var printed = AppFixture.WaitFor(() => store.PrintedTexts.LastOrDefault(), text => text != null, "the guest check");
             Assert.Contains("[Printer Receipt Printer] GUEST CHECK", printed);
             Assert.Contains($"Ticket #{ticket.Number}", printed);
-            Assert.Contains("1 Cheeseburger", printed);
+            Assert.Contains("1 Hamburger", printed);
             Assert.Contains("1 Cola", printed);
             Assert.Contains("TOTAL", printed);
             Assert.Contains(ticket.TotalAmount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture), printed);
@@ -187,12 +187,12 @@ namespace SolroNia.Tests
             SendAndAnswer("Send & Print", "An error occurred while sending the order to the store", "Diagnose and fix problems");
             Assert.Empty(store.Tickets);
 
-            Host.Run("tap Cheeseburger");
+            Host.Run("tap Hamburger");
             SendAndAnswer("Send & Print", "Successfully");
             var ticket = Assert.Single(store.Tickets);
             var printed = AppFixture.WaitFor(() => store.PrintedTexts.LastOrDefault(), text => text != null, "the guest check");
             Assert.Contains($"Ticket #{ticket.Number}", printed);
-            Assert.Contains("1 Cheeseburger", printed);
+            Assert.Contains("1 Hamburger", printed);
         }
 
         [Fact]
@@ -202,7 +202,7 @@ namespace SolroNia.Tests
             Host.Run("tap Sales");
             AppFixture.WaitForPage<SalesView>();
             Host.Run("wait 1");
-            Host.Run("tap Cheeseburger");
+            Host.Run("tap Hamburger");
             AppSettings.IsNotifyGetMenu = true;
             try
             {
@@ -223,7 +223,7 @@ namespace SolroNia.Tests
             var store = Store(server);
             var table = store.Tables.First(t => t.TableName == "T1");
             Open(new Cls_ParamsForSale { TableID = table.TableID, TableName = table.TableName, NumberOfGuests = 2 });
-            Host.Run("tap Cheeseburger");
+            Host.Run("tap Hamburger");
 
             var header = new JsonObject { ["TableID"] = table.TableID, ["TransactionStatusID"] = "OPER", ["SaleReceiptType"] = 16, ["CashierID"] = 1, ["TotalAmount"] = 2.66, ["TaxAmount"] = 0.16 };
             Assert.Contains("\"ReceiptNum\"", await PostAsync(server, "newReceipt", header, new[] { ColaLine() }));
@@ -257,7 +257,7 @@ namespace SolroNia.Tests
         {
             await using var server = await StartSignedInAsync();
             var store = Store(server);
-            var ticket = SendCheeseburger(store);
+            var ticket = SendHamburger(store);
             Recall(ticket);
             Assert.Single(Model.ListSaleReceiptDetails);
 
