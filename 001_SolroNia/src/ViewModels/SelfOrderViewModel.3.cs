@@ -228,9 +228,7 @@ namespace SolroNia.ViewModels
             {
                 return;
             }
-#if ISSUE10
             await PopupNavigation.PushAsync(new TicketNoteView(TicketNote));
-#endif
 
             // update TicketNote
             MessagingCenter.Subscribe<string>(this, "TicketNote", (value) =>
@@ -251,9 +249,7 @@ namespace SolroNia.ViewModels
             {
                 return;
             }
-#if ISSUE10
             await _navigationService.NavigateToAsync<OpenPriceViewModel>();
-#endif
 
             // One-shot: a null item closes the subscription without adding anything.
             MessagingCenter.Subscribe<Item>(this, "OpenPrice", (value) =>
