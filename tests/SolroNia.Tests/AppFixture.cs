@@ -33,6 +33,47 @@ namespace SolroNia.Tests
             Database.Helpers.DatabaseHelper.sqliteconnection = null;
         }
 
+        /// <summary>
+        /// A new install (on the device deviceId when given): server address and menu download;
+        /// then a launch connected to the hub and a sign-in, on the main menu.
+        /// </summary>
+        public static async Task<WebApplication> InstallAndSignInAsync(string employeeCode, bool keepSignedIn = false, string deviceId = null)
+        {
+            FreshData();
+            var server = await StartServerAsync();
+            if (deviceId != null)
+            {
+                File.WriteAllText(Path.Combine(Host.DataFolder, "DeviceId.txt"), deviceId);
+            }
+            AppSettings.QOrderServiceAddress = null;
+            AppSettings.Employee = null;
+            StartApp();
+            WaitForPage<SolroNia.Views.ServerAddressView>();
+            Host.Run("tap Enter POS Server IP Address Manually");
+            WaitForPage<SolroNia.Views.EnterIpAddressView>();
+            Host.Run("tap Skip");
+            Host.Run("type AddressInput " + AddressOf(server));
+            WaitForPage<SolroNia.Views.GetMenuView>();
+            Host.Run("tap btnGetMenu_Get");
+            WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("reload data"), "the confirmation");
+            Host.Run("answer OK");
+            WaitFor(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is SolroNia.Views.EmployeeLoginView, "the sign-in popup");
+            // The next launch connects to the hub at the saved address.
+            AppSettings.IsConnectedTransferMessage = false;
+            StartApp();
+            WaitFor(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is SolroNia.Views.EmployeeLoginView, "the sign-in popup");
+            WaitFor(() => AppSettings.IsConnectedTransferMessage, connected => connected, "the hub connection");
+            if (keepSignedIn)
+            {
+                Host.Run("tap checkboxKeepMe");
+            }
+            Host.Run("type inputPassword " + employeeCode);
+            WaitFor(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count, count => count == 0, "the sign-in");
+            // Taps within 500 ms of the last one are ignored (the app's double-tap guard).
+            Host.Run("wait 1");
+            return server;
+        }
+
         public static async Task<WebApplication> StartServerAsync()
         {
             WebApplication server = await PosServer.Server.StartAsync();

@@ -20,37 +20,7 @@ namespace SolroNia.Tests
         private const string T2 = "7AB1E000-0000-4000-8000-000000000002";
         private const string T3 = "7AB1E000-0000-4000-8000-000000000003";
 
-        /// <summary>
-        /// A new install: server address and menu download; then a launch and a sign-in that keeps
-        /// the employee signed in, on the main menu.
-        /// </summary>
-        private static async Task<WebApplication> StartSignedInAsync()
-        {
-            AppFixture.FreshData();
-            var server = await AppFixture.StartServerAsync();
-            AppSettings.QOrderServiceAddress = null;
-            AppSettings.Employee = null;
-            AppFixture.StartApp();
-            AppFixture.WaitForPage<ServerAddressView>();
-            Host.Run("tap Enter POS Server IP Address Manually");
-            AppFixture.WaitForPage<EnterIpAddressView>();
-            Host.Run("tap Skip");
-            Host.Run("type AddressInput " + AppFixture.AddressOf(server));
-            AppFixture.WaitForPage<GetMenuView>();
-            Host.Run("tap btnGetMenu_Get");
-            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("reload data"), "the confirmation");
-            Host.Run("answer OK");
-            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
-            AppSettings.IsConnectedTransferMessage = false;
-            AppFixture.StartApp();
-            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
-            Host.Run("tap checkboxKeepMe");
-            Host.Run("type inputPassword 2222");
-            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.Count, count => count == 0, "the sign-in");
-            // Taps within 500 ms of the last one are ignored (the app's double-tap guard).
-            Host.Run("wait 1");
-            return server;
-        }
+        private static Task<WebApplication> StartSignedInAsync() => AppFixture.InstallAndSignInAsync("2222", keepSignedIn: true);
 
         private static SalesViewModel Sale => (SalesViewModel)Host.CurrentPage.BindingContext;
 

@@ -20,33 +20,9 @@ namespace SolroNia.Tests
         /// </summary>
         private static async Task<(Microsoft.AspNetCore.Builder.WebApplication, PosStore)> PayTwoBurgersAsync(decimal cardFunds = 500m, bool keepSignedIn = false, bool sendFirst = false)
         {
-            AppFixture.FreshData();
-            File.WriteAllText(Path.Combine(System.Environment.GetEnvironmentVariable("SOLRONIA_DATA"), "DeviceId.txt"), "SOLRONIA-TAB-01");
-            var server = await AppFixture.StartServerAsync();
+            var server = await AppFixture.InstallAndSignInAsync("1111", keepSignedIn, "SOLRONIA-TAB-01");
             var store = (PosStore)server.Services.GetService(typeof(PosStore));
             store.Cards[0].AvailableAmount = cardFunds;
-            AppSettings.QOrderServiceAddress = null;
-            AppSettings.Employee = null;
-            AppFixture.StartApp();
-            AppFixture.WaitForPage<ServerAddressView>();
-            Host.Run("tap Enter POS Server IP Address Manually");
-            AppFixture.WaitForPage<EnterIpAddressView>();
-            Host.Run("tap Skip");
-            Host.Run("type AddressInput " + AppFixture.AddressOf(server));
-            AppFixture.WaitForPage<GetMenuView>();
-            Host.Run("tap btnGetMenu_Get");
-            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("reload data"), "the confirmation");
-            Host.Run("answer OK");
-            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
-            AppFixture.StartApp();
-            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
-            if (keepSignedIn)
-            {
-                Host.Run("tap checkboxKeepMe");
-            }
-            Host.Run("type inputPassword 1111");
-            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.Count, count => count == 0, "the sign-in");
-            Host.Run("wait 1");
             Host.Run("tap Sales");
             AppFixture.WaitForPage<SalesView>();
             Host.Run("tap Hamburger");

@@ -17,27 +17,7 @@ namespace SolroNia.Tests
         /// </summary>
         internal static async Task<Microsoft.AspNetCore.Builder.WebApplication> StartAtSalesAsync(string employeeCode, string saleTypeTile = null)
         {
-            AppFixture.FreshData();
-            var server = await AppFixture.StartServerAsync();
-            AppSettings.QOrderServiceAddress = null;
-            AppSettings.Employee = null;
-            AppFixture.StartApp();
-            AppFixture.WaitForPage<ServerAddressView>();
-            Host.Run("tap Enter POS Server IP Address Manually");
-            AppFixture.WaitForPage<EnterIpAddressView>();
-            Host.Run("tap Skip");
-            Host.Run("type AddressInput " + AppFixture.AddressOf(server));
-            AppFixture.WaitForPage<GetMenuView>();
-            Host.Run("tap btnGetMenu_Get");
-            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("reload data"), "the confirmation");
-            Host.Run("answer OK");
-            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
-            // The next launch reads the saved address, the cached menu and the store's settings.
-            AppFixture.StartApp();
-            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
-            Host.Run("type inputPassword " + employeeCode);
-            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.Count, count => count == 0, "the sign-in");
-            Host.Run("wait 1");
+            var server = await AppFixture.InstallAndSignInAsync(employeeCode);
             if (saleTypeTile != null)
             {
                 Host.Run("tap btnPager");

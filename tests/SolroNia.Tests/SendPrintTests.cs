@@ -27,39 +27,8 @@ namespace SolroNia.Tests
     {
         private const string Cola = "17E00000-0000-4000-8000-000000000201";
 
-        /// <summary>
-        /// A new install on the seed's "Tablet 1" (its receipt printer): server address and menu
-        /// download, then a launch (connected to the hub) and a sign-in with "Keep me signed in".
-        /// </summary>
-        private static async Task<WebApplication> StartSignedInAsync()
-        {
-            AppFixture.FreshData();
-            var server = await AppFixture.StartServerAsync();
-            File.WriteAllText(Path.Combine(Host.DataFolder, "DeviceId.txt"), "SOLRONIA-TAB-01");
-            AppSettings.QOrderServiceAddress = null;
-            AppSettings.Employee = null;
-            AppFixture.StartApp();
-            AppFixture.WaitForPage<ServerAddressView>();
-            Host.Run("tap Enter POS Server IP Address Manually");
-            AppFixture.WaitForPage<EnterIpAddressView>();
-            Host.Run("tap Skip");
-            Host.Run("type AddressInput " + AppFixture.AddressOf(server));
-            AppFixture.WaitForPage<GetMenuView>();
-            Host.Run("tap btnGetMenu_Get");
-            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("reload data"), "the confirmation");
-            Host.Run("answer OK");
-            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
-            AppSettings.IsConnectedTransferMessage = false;
-            AppFixture.StartApp();
-            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the sign-in popup");
-            AppFixture.WaitFor(() => AppSettings.IsConnectedTransferMessage, connected => connected, "the hub connection");
-            Host.Run("tap checkboxKeepMe");
-            Host.Run("type inputPassword 2222");
-            AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.Count, count => count == 0, "the sign-in");
-            // Taps within 500 ms of the last one are ignored (the app's double-tap guard).
-            Host.Run("wait 1");
-            return server;
-        }
+        /// <summary>On the seed's "Tablet 1" (its receipt printer), kept signed in.</summary>
+        private static Task<WebApplication> StartSignedInAsync() => AppFixture.InstallAndSignInAsync("2222", keepSignedIn: true, deviceId: "SOLRONIA-TAB-01");
 
         private static PosStore Store(WebApplication server) => server.Services.GetRequiredService<PosStore>();
 
