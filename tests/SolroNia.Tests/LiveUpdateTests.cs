@@ -44,7 +44,7 @@ namespace SolroNia.Tests
             Host.Run("tap btnGetMenu_Get");
             AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("reload data"), "the confirmation");
             Host.Run("answer OK");
-            AppFixture.WaitFor(() => QOrderDBStatic.ListAutoSendMesssage, versions => versions != null && versions.Count > 0, "the downloaded menu");
+            AppFixture.WaitFor(() => ((SolroNia.ViewModels.GetMenuViewModel)Host.CurrentPage.BindingContext).IsSuccess, done => done, "the downloaded menu");
             Host.Run("tap btnGetMenu_Home");
             // Back on the main menu, which signs out (Remember Me is off) and asks for an ID.
             AppFixture.WaitFor(() => PopupNavigation.Instance.PopupStack.LastOrDefault(), popup => popup is EmployeeLoginView, "the main menu");
