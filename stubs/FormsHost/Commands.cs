@@ -101,9 +101,6 @@ namespace FormsHost
         }
 
         /// <summary>
-        /// What a touch on this node does, or null to let its parent take the touch.
-        /// </summary>
-        /// <summary>
         /// A tap on a button of the message popup (the answer command).
         /// </summary>
         internal static string Press(Node node)
@@ -111,6 +108,9 @@ namespace FormsHost
             return TapOne(node);
         }
 
+        /// <summary>
+        /// What a touch on this node does, or null to let its parent take the touch.
+        /// </summary>
         private static string TapOne(Node node)
         {
             if (node.Element == null)
@@ -135,12 +135,6 @@ namespace FormsHost
                 case Switch toggle:
                     toggle.IsToggled = !toggle.IsToggled;
                     return "toggled " + Screen.Describe(node);
-                case CheckBox checkBox:
-                    checkBox.IsChecked = !checkBox.IsChecked;
-                    return "toggled " + Screen.Describe(node);
-                case RadioButton radio:
-                    radio.IsChecked = true;
-                    return "checked " + Screen.Describe(node);
                 case ToolbarItem toolbarItem:
                     ((IMenuItemController)toolbarItem).Activate();
                     return "tapped " + What(node);
@@ -223,17 +217,6 @@ namespace FormsHost
                     else
                     {
                         listView.NotifyRowTapped(index, cell);
-                    }
-
-                    return what;
-                case SelectableItemsView selectable:
-                    if (selectable.SelectionMode == SelectionMode.Multiple)
-                    {
-                        selectable.SelectedItems.Add(item);
-                    }
-                    else
-                    {
-                        selectable.SelectedItem = item;
                     }
 
                     return what;

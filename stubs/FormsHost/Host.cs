@@ -20,14 +20,7 @@ namespace FormsHost
     /// </summary>
     public static class Host
     {
-        /// <summary>
-        /// Environment variable naming the data folder (shared with the Plugin.Settings and
-        /// Xamarin.Essentials stand-ins).
-        /// </summary>
-        public const string DataFolderVariable = "SOLRONIA_DATA";
-
         private static readonly object gate = new object();
-        private static readonly List<Exception> errors = new List<Exception>();
         private static readonly StringBuilder notes = new StringBuilder();
         private static UiThread ui;
         private static SolroNia.Application application;
@@ -37,21 +30,12 @@ namespace FormsHost
         private static bool refreshPosted;
 
         /// <summary>
-        /// $SOLRONIA_DATA when set, otherwise &lt;LocalApplicationData&gt;/SolroNia.
+        /// $SOLRONIA_DATA when set, otherwise &lt;LocalApplicationData&gt;/SolroNia (the folder of
+        /// the Plugin.Settings and Xamarin.Essentials stand-ins).
         /// </summary>
         public static string DataFolder
         {
-            get
-            {
-                string folder = Environment.GetEnvironmentVariable(DataFolderVariable);
-                if (!string.IsNullOrWhiteSpace(folder))
-                {
-                    return folder;
-                }
-
-                string local = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                return System.IO.Path.Combine(string.IsNullOrEmpty(local) ? System.IO.Path.GetTempPath() : local, "SolroNia");
-            }
+            get { return Stubs.Shared.JsonFileStore.DataFolder; }
         }
 
         /// <summary>
@@ -77,21 +61,6 @@ namespace FormsHost
                     PopupPage popup = PopupNavigation.Instance.PopupStack.LastOrDefault(p => !Dialogs.IsMessagePopup(p));
                     return popup ?? ShownPages(false).LastOrDefault();
                 });
-            }
-        }
-
-        /// <summary>
-        /// Exceptions that escaped code run on the main thread (they would crash the app on
-        /// Android); each is also printed with the next command's output.
-        /// </summary>
-        public static IReadOnlyList<Exception> Errors
-        {
-            get
-            {
-                lock (gate)
-                {
-                    return errors.ToList();
-                }
             }
         }
 
@@ -304,11 +273,6 @@ namespace FormsHost
 
         internal static void ReportError(Exception ex)
         {
-            lock (gate)
-            {
-                errors.Add(ex);
-            }
-
             // The exception and the first frames of its stack.
             Note("! unhandled on the main thread: " + string.Join(Environment.NewLine, ex.ToString().Split('\n').Take(12).Select(l => l.TrimEnd())));
         }

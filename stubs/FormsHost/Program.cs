@@ -10,7 +10,7 @@ namespace FormsHost
         {
             if (args.Length == 2 && args[0] == "--data")
             {
-                Environment.SetEnvironmentVariable(Host.DataFolderVariable, args[1]);
+                Environment.SetEnvironmentVariable(Stubs.Shared.JsonFileStore.DataFolderVariable, args[1]);
             }
             else if (args.Length > 0)
             {

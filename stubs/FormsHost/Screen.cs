@@ -35,8 +35,6 @@ namespace FormsHost
     {
         private const int MaxItemsPrinted = 100;
         private static readonly string[] TextProperties = { "Text", "Title", "Placeholder", "Detail", "IsToggled", "IsChecked", "Value", "Date", "Time" };
-        private static readonly ConditionalWeakTable<Element, List<KeyValuePair<object, View>>> realized =
-            new ConditionalWeakTable<Element, List<KeyValuePair<object, View>>>();
         private static readonly FieldInfo nameScopeValues = typeof(NameScope).GetField("_values", BindingFlags.Instance | BindingFlags.NonPublic);
 
         /// <summary>
@@ -170,7 +168,7 @@ namespace FormsHost
 
         /// <summary>
         /// How an element shows inside a one-line list item: its text, an image's file, or a
-        /// switch's or check box's state.
+        /// switch's state.
         /// </summary>
         private static string ShortOf(Element element)
         {
@@ -184,8 +182,6 @@ namespace FormsHost
             {
                 case Switch toggle:
                     return toggle.IsToggled ? "(on)" : "(off)";
-                case CheckBox checkBox:
-                    return checkBox.IsChecked ? "[x]" : "[ ]";
                 default:
                     string source = SourceOf(element);
                     return source == null ? null : "<" + source + ">";
@@ -345,12 +341,6 @@ namespace FormsHost
                 return;
             }
 
-            if (element is ItemsView itemsView)
-            {
-                VisitItems(itemsView, node, depth + 1, names, nodes);
-                return;
-            }
-
             if (element is Picker picker)
             {
                 for (int i = 0; i < picker.Items.Count; i++)
@@ -399,47 +389,6 @@ namespace FormsHost
             Visit(list.Footer as Element, listNode, depth, names, nodes);
         }
 
-        private static void VisitItems(ItemsView list, Node listNode, int depth, Dictionary<object, string> names, List<Node> nodes)
-        {
-            IList<object> items = ItemsOf(list);
-            List<KeyValuePair<object, View>> views = realized.GetOrCreateValue(list);
-            for (int i = 0; i < items.Count; i++)
-            {
-                object item = items[i];
-                View view = null;
-                if (i < views.Count && Equals(views[i].Key, item))
-                {
-                    view = views[i].Value;
-                }
-                else if (list.ItemTemplate != null)
-                {
-                    DataTemplate template = list.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, list) : list.ItemTemplate;
-                    view = template?.CreateContent() as View;
-                    if (view != null)
-                    {
-                        view.BindingContext = item;
-                        view.Parent = list;
-                    }
-                }
-
-                if (i < views.Count)
-                {
-                    views[i] = new KeyValuePair<object, View>(item, view);
-                }
-                else
-                {
-                    views.Add(new KeyValuePair<object, View>(item, view));
-                }
-
-                AddItem(list, listNode, depth, -1, i, item, view, names, nodes);
-            }
-
-            if (views.Count > items.Count)
-            {
-                views.RemoveRange(items.Count, views.Count - items.Count);
-            }
-        }
-
         private static void AddItem(Element list, Node listNode, int depth, int group, int index, object item, Element content, Dictionary<object, string> names, List<Node> nodes)
         {
             var itemNode = new Node { Parent = listNode, Owner = listNode, Depth = depth, List = list, Item = item, Group = group, Index = index };
@@ -460,7 +409,7 @@ namespace FormsHost
             for (int l = 0; l < nodes.Count; l++)
             {
                 Element list = nodes[l].Element;
-                if (list == null || list is ListView || list is ItemsView || list is Picker || FindProperty(list.GetType(), "ItemsSource") == null)
+                if (list == null || list is ListView || list is Picker || FindProperty(list.GetType(), "ItemsSource") == null)
                 {
                     continue;
                 }

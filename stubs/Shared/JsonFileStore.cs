@@ -1,5 +1,5 @@
 // Shared by the Plugin.Settings and Xamarin.Essentials stand-ins: the file behind CrossSettings
-// and Preferences (linked into both projects).
+// and Preferences (linked into both projects, and into FormsHost for the data folder).
 // One JSON object per file, read on every access and rewritten on every change (through a
 // temporary file), so a value set by one part of the app, or by an earlier run, is seen by the
 // next read. The folder is $SOLRONIA_DATA when set (tests point it at their own folder),
