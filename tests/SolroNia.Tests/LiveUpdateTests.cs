@@ -7,7 +7,6 @@ using Microsoft.Extensions.DependencyInjection;
 using PosServer.Data;
 using Rg.Plugins.Popup.Services;
 using SolroNia.Model.Class.HubConnection;
-using SolroNia.ObjectStatic;
 using SolroNia.Utility;
 using SolroNia.Views;
 using Xamarin.Forms;
