@@ -40,14 +40,14 @@ namespace SolroNia.ViewModels
         #region Command
 
         public ICommand SalesCommand => new Command(async () => await NavigateSaleAsync(null));
-        public ICommand FullServiceCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<FullServiceViewModel>(); });
-        public ICommand RecallCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<RecallViewModel>(); });
-        public ICommand SelfOrderCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<SelfOrderViewModel>(new Model.RootObject.RootFindReceipt { CallFromSelfOrder = true }); });
-        public ICommand TimeClockCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<TimeClockViewModel>(); });
-        public ICommand ShiftCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<Start_EndOfShiftViewModel>(); });
-        public ICommand BatchSettelmentCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<BatchSettelmentViewModel>(); });
-        public ICommand BatchHistoryCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<BatchHistoryViewModel>(); });
-        public ICommand SettingsCommand => new Command(async () => { if (!AppSettings.CheckIsOpened_DoubleClick() && await EnsureSignedInAsync()) await _navigationService.NavigateToAsync<SettingViewModel>(); });
+        public ICommand FullServiceCommand => new Command(async () => await OpenTileAsync<FullServiceViewModel>());
+        public ICommand RecallCommand => new Command(async () => await OpenTileAsync<RecallViewModel>());
+        public ICommand SelfOrderCommand => new Command(async () => await OpenTileAsync<SelfOrderViewModel>(new Model.RootObject.RootFindReceipt { CallFromSelfOrder = true }));
+        public ICommand TimeClockCommand => new Command(async () => await OpenTileAsync<TimeClockViewModel>());
+        public ICommand ShiftCommand => new Command(async () => await OpenTileAsync<Start_EndOfShiftViewModel>());
+        public ICommand BatchSettelmentCommand => new Command(async () => await OpenTileAsync<BatchSettelmentViewModel>());
+        public ICommand BatchHistoryCommand => new Command(async () => await OpenTileAsync<BatchHistoryViewModel>());
+        public ICommand SettingsCommand => new Command(async () => await OpenTileAsync<SettingViewModel>());
         public ICommand GetMenuCommand => new Command(async () => await NavigateGetMenuAsync());
         public ICommand NavigateSaleCommand => new Command(async (id) => await NavigateSaleAsync(id));
         public ICommand LogoutCommand => new Command(async (obj) => await Logout(obj));
@@ -137,18 +137,27 @@ namespace SolroNia.ViewModels
         {
             try
             {
-                if (AppSettings.CheckIsOpened_DoubleClick())
-                    return;
-                if (!await EnsureSignedInAsync())
-                    return;
-
                 var feature = listFeatures?.FirstOrDefault(f => f.ID == id?.ToString());
-                await _navigationService.NavigateToAsync<SalesViewModel>(feature);
+                await OpenTileAsync<SalesViewModel>(feature);
             }
             catch (Exception ex)
             {
                 MireTraOderLogger.Error("NavigateSaleAsync On MainViewModel", ex);
             }
+        }
+
+        /// <summary>
+        /// A tile opens its page: not on a double tap, and only with someone signed in (otherwise
+        /// the sign-in popup opens).
+        /// </summary>
+        private async Task OpenTileAsync<TViewModel>(object parameter = null) where TViewModel : ViewModelBase
+        {
+            if (AppSettings.CheckIsOpened_DoubleClick())
+                return;
+            if (!await EnsureSignedInAsync())
+                return;
+
+            await _navigationService.NavigateToAsync<TViewModel>(parameter);
         }
 
         /// <summary>
