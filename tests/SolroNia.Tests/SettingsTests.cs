@@ -113,6 +113,7 @@ namespace SolroNia.Tests
                 Host.Run("tap MyListView/11/ic_more_detail");
                 Host.Run("tap listViewPrinters/2/BoxView");
                 AppFixture.WaitFor(() => ServerWorkstation(store).Printer1Name, name => name == "Bar Printer", "the printer on the server");
+                Assert.Contains("[2] \"Bar Printer | (o) |", Host.Screen());
 
                 Host.Run("tap listViewPrinters/2/PrintTest");
                 AppFixture.WaitFor(() => printed.ToString(), text => text.Contains("printer 'Bar Printer' prints:"), "the test page");
