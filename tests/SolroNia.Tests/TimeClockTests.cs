@@ -136,6 +136,10 @@ namespace SolroNia.Tests
             var shift = Assert.Single(store.Shifts);
             Assert.Equal((100.00m, (DateTime?)null), (shift.OpeningAmount, shift.CloseTime));
             WaitForText("End of Shift");
+            // A new start knows nothing of the shift: the main menu asks the server.
+            AppSettings.IsOpenShift = false;
+            AppFixture.StartApp();
+            WaitForText("End of Shift");
 
             Tap("Shift");
             AppFixture.WaitForPage<Start_EndOfShiftView>();

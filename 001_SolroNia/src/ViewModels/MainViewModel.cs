@@ -12,6 +12,7 @@ using SolroNia.Contracts.Data;
 using SolroNia.Contracts.General;
 using SolroNia.DatasetModels;
 using SolroNia.Model.Class;
+using SolroNia.Model.RootObject;
 using SolroNia.Models;
 using SolroNia.ObjectStatic;
 using SolroNia.Services.Data;
@@ -338,35 +339,46 @@ namespace SolroNia.ViewModels
         }
 
         /// <summary>
-        /// The Start/End of Shift tile follows AppSettings.IsOpenShift, which the shift page sets.
-        /// With isCheckServer the server is asked first (Security/CheckOpenShift).
+        /// The Start/End of Shift tile follows AppSettings.IsOpenShift, which the server is asked for
+        /// on every call (Security/CheckOpenShift), off the main thread; without a reply it stays as
+        /// it is. The flag that MainView passes has no role.
         /// </summary>
-        public void SetOpenShift(bool isCheckServer)
+        public void SetOpenShift(bool unused)
         {
             try
             {
-                if (isCheckServer)
+                ShowShift();
+                Task.Run(() =>
                 {
-                    string reply = securityService.CheckOpenShift();
-                    if (!string.IsNullOrEmpty(reply) && reply.TrimStart().StartsWith("{"))
+                    try
                     {
-                        JToken isOpen = JObject.Parse(reply).Properties()
-                            .Select(p => (p.Value as JArray)?.FirstOrDefault()?["IsOpenShift"])
-                            .FirstOrDefault(t => t != null);
-                        if (isOpen != null)
+                        string reply = securityService.CheckOpenShift();
+                        if (string.IsNullOrEmpty(reply) || reply == eConnection.ERROR.ToString())
+                            return;
+
+                        var result = JsonConvert.DeserializeObject<RootResult>(reply);
+                        if (result?.Result != null && result.Result.Count > 0)
                         {
-                            AppSettings.IsOpenShift = isOpen.Value<bool>();
+                            AppSettings.IsOpenShift = result.Result[0].IsOpenShift;
+                            Device.BeginInvokeOnMainThread(ShowShift);
                         }
                     }
-                }
-
-                ShiftTitle = AppSettings.IsOpenShift ? "End of Shift" : "Start of Shift";
-                ShiftIcon = AppSettings.IsOpenShift ? constMain.EndShiftIcon : constMain.StartShiftIcon;
+                    catch (Exception ex)
+                    {
+                        MireTraOderLogger.Error("SetOpenShift On MainViewModel", ex);
+                    }
+                });
             }
             catch (Exception ex)
             {
                 MireTraOderLogger.Error("SetOpenShift On MainViewModel", ex);
             }
+        }
+
+        void ShowShift()
+        {
+            ShiftTitle = AppSettings.IsOpenShift ? "End of Shift" : "Start of Shift";
+            ShiftIcon = AppSettings.IsOpenShift ? constMain.EndShiftIcon : constMain.StartShiftIcon;
         }
 
         /// <summary>
