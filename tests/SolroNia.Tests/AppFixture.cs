@@ -87,6 +87,11 @@ namespace SolroNia.Tests
 
         public static void StartApp()
         {
+            // The replaced app's subscription ends with it, as it would with the process.
+            if (Host.App != null)
+            {
+                MessagingCenter.Unsubscribe<SolroNia.Model.Class.HubConnection.ClsOnBroadCast>(Host.App, "OnBroadCastMessageForGetMenu");
+            }
             Host.Start();
         }
 
