@@ -392,12 +392,12 @@ namespace FormsHost
             }
         }
 
-        /// <summary>
-        /// Detaches the previous app: its dialogs are cancelled, popups closed, pages hidden.
-        /// </summary>
         /// <summary>Counts app starts; a timer of an earlier start no longer fires (as in a new process).</summary>
         internal static int Generation { get; private set; }
 
+        /// <summary>
+        /// Detaches the previous app: its dialogs are cancelled, popups closed, pages hidden.
+        /// </summary>
         private static void Stop()
         {
             Generation++;

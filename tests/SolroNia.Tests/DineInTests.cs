@@ -6,7 +6,6 @@ using FormsHost;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using PosServer.Data;
-using Rg.Plugins.Popup.Services;
 using SolroNia.Utility;
 using SolroNia.ViewModels;
 using SolroNia.Views;

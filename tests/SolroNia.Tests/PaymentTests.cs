@@ -1,10 +1,7 @@
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using FormsHost;
 using PosServer.Data;
-using Rg.Plugins.Popup.Services;
-using SolroNia.Utility;
 using SolroNia.ViewModels;
 using SolroNia.Views;
 using Xunit;

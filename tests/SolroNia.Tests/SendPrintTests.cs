@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text.Json.Nodes;
@@ -10,7 +9,6 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using PosServer.Data;
-using Rg.Plugins.Popup.Services;
 using SolroNia.Bootstrap;
 using SolroNia.Contracts.General;
 using SolroNia.Model.Class.FullService;

@@ -375,7 +375,7 @@ namespace SolroNia.ViewModels
             }
         }
 
-        void ShowShift()
+        private void ShowShift()
         {
             ShiftTitle = AppSettings.IsOpenShift ? "End of Shift" : "Start of Shift";
             ShiftIcon = AppSettings.IsOpenShift ? constMain.EndShiftIcon : constMain.StartShiftIcon;
