@@ -13,7 +13,7 @@ namespace SolroNia.Services.Data
     public class CustomerService
     {
         /// <summary>
-        /// The fields are static, so concurrent calls overwrite each other's action and payload.
+        /// The fields are static; each call uses its own local action and payload instead.
         /// </summary>
         static string sTargetAction = string.Empty;
         static string dsParamsNew = string.Empty;
@@ -29,8 +29,8 @@ namespace SolroNia.Services.Data
                 {
                     CustomerId = CustomerID
                 };
-                sTargetAction = "GetCustomerByID";
-                dsParamsNew = Newtonsoft.Json.JsonConvert.SerializeObject(queryParams);
+                string sTargetAction = "GetCustomerByID";
+                string dsParamsNew = Newtonsoft.Json.JsonConvert.SerializeObject(queryParams);
 
                 return DependencyService.Get<IRequestService>().NewProcessPhoneRequest(sTargetAction, dsParamsNew).Result;
             }
@@ -54,8 +54,8 @@ namespace SolroNia.Services.Data
                     CardNumber = CardNumber,
                     CardName = CardName
                 };
-                sTargetAction = "GetCustomerByCardNumber";
-                dsParamsNew = Newtonsoft.Json.JsonConvert.SerializeObject(queryParams);
+                string sTargetAction = "GetCustomerByCardNumber";
+                string dsParamsNew = Newtonsoft.Json.JsonConvert.SerializeObject(queryParams);
 
                 return DependencyService.Get<IRequestService>().NewProcessPhoneRequest(sTargetAction, dsParamsNew).Result;
             }
@@ -76,8 +76,8 @@ namespace SolroNia.Services.Data
         {
             try
             {
-                sTargetAction = "InsertCustomerAndCard";
-                dsParamsNew = Infos;
+                string sTargetAction = "InsertCustomerAndCard";
+                string dsParamsNew = Infos;
                 return DependencyService.Get<IRequestService>().NewProcessPhoneRequest(sTargetAction, dsParamsNew).Result;
             }
             catch (Exception e)
@@ -91,8 +91,8 @@ namespace SolroNia.Services.Data
         {
             try
             {
-                sTargetAction = "UpdateCustomer";
-                dsParamsNew = Infos;
+                string sTargetAction = "UpdateCustomer";
+                string dsParamsNew = Infos;
                 return DependencyService.Get<IRequestService>().NewProcessPhoneRequest(sTargetAction, dsParamsNew).Result;
             }
             catch (Exception e)
