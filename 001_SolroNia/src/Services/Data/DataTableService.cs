@@ -42,9 +42,10 @@ namespace SolroNia.Services.Data
                 {
                     if (pro.Name == column.ColumnName)
                     {
-                        // The raw cell value is assigned without conversion, so a DBNull or a type
-                        // mismatch throws.
-                        pro.SetValue(obj, dr[column.ColumnName], null);
+                        // A DBNull cell leaves the property at its default. Any other raw cell value
+                        // is assigned without conversion, so a type mismatch throws.
+                        if (dr[column.ColumnName] != DBNull.Value)
+                            pro.SetValue(obj, dr[column.ColumnName], null);
                     }
                 }
             }
