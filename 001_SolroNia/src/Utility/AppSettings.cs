@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Globalization;
 using Plugin.Settings.Abstractions;
 using Xamarin.Essentials;
 using SolroNia.DatasetModels;
@@ -406,7 +407,7 @@ namespace SolroNia.Utility
                         IsUseSuggestedTipsAmount = (config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? false : (config.ConfigurationValue == "1" ? true : false));
 
                         config = result.Configuration.FirstOrDefault(o => o.ConfigurationName.ToUpper() == Enum.eConfiguration.SuggestedTipsAmountValue.ToUpper());
-                        SuggestedTipsAmountValue = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? 0 : decimal.Parse(config.ConfigurationValue);
+                        SuggestedTipsAmountValue = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? 0 : ParseConfigDecimal(config.ConfigurationValue);
 
                         config = result.Configuration.FirstOrDefault(o => o.ConfigurationName.ToUpper() == Enum.eConfiguration.CCSuggestedTipsAmount.ToUpper());
                         CCSuggestedTipsAmount = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? string.Empty : config.ConfigurationValue;
@@ -422,7 +423,7 @@ namespace SolroNia.Utility
                         TaxCodeIDForServiceCharge = config?.ConfigurationValue;
 
                         config = result.Configuration.FirstOrDefault(o => o.ConfigurationName.ToUpper() == Enum.eConfiguration.PartyServiceChargeValue.ToUpper());
-                        PartyServiceFee = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? 0 : decimal.Parse(config.ConfigurationValue);
+                        PartyServiceFee = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? 0 : ParseConfigDecimal(config.ConfigurationValue);
 
                         config = result.Configuration.FirstOrDefault(o => o.ConfigurationName.ToUpper() == Enum.eConfiguration.GratuityName.ToUpper());
                         GratuityName = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? "Party Gratuity" : config.ConfigurationValue;
@@ -431,13 +432,13 @@ namespace SolroNia.Utility
                         ServiceChargeName = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? "Service Charge" : config.ConfigurationValue;
 
                         config = result.Configuration.FirstOrDefault(o => o.ConfigurationName.ToUpper() == Enum.eConfiguration.SVCFee.ToUpper());
-                        SVCFee = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? 0 : decimal.Parse(config.ConfigurationValue);
+                        SVCFee = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? 0 : ParseConfigDecimal(config.ConfigurationValue);
 
                         config = result.Configuration.FirstOrDefault(o => o.ConfigurationName.ToUpper() == Enum.eConfiguration.SVCFeeLabel.ToUpper());
                         SVCFeeLable = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? "SVC Fee" : config.ConfigurationValue;
 
                         config = result.Configuration.FirstOrDefault(o => o.ConfigurationName.ToUpper() == Enum.eConfiguration.MerchantFee.ToUpper());
-                        MerchantFee = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? 0 : decimal.Parse(config.ConfigurationValue);
+                        MerchantFee = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? 0 : ParseConfigDecimal(config.ConfigurationValue);
 
                         config = result.Configuration.FirstOrDefault(o => o.ConfigurationName.ToUpper() == Enum.eConfiguration.MerchantFeeLabel.ToUpper());
                         MerchantFeeLable = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? "Merchant Fee" : config.ConfigurationValue;
@@ -455,7 +456,7 @@ namespace SolroNia.Utility
                         CalculateExtraFeeBeforeDiscount = (config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? false : (config.ConfigurationValue == "1" ? true : false));
 
                         config = result.Configuration.FirstOrDefault(o => o.ConfigurationName.ToUpper() == Enum.eConfiguration.CashDiscount.ToUpper());
-                        CashDiscount = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? 0 : decimal.Parse(config.ConfigurationValue);
+                        CashDiscount = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? 0 : ParseConfigDecimal(config.ConfigurationValue);
 
                         config = result.Configuration.FirstOrDefault(o => o.ConfigurationName.ToUpper() == Enum.eConfiguration.DepositAmountLabel.ToUpper());
                         DepositAmountLabel = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? "Deposit Amount" : config.ConfigurationValue;
@@ -464,16 +465,16 @@ namespace SolroNia.Utility
                         GetNumberOfGuests = (config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? false : (config.ConfigurationValue == "1" ? true : false));
 
                         config = result.Configuration.FirstOrDefault(o => o.ConfigurationName.ToUpper() == Enum.eConfiguration.MinimumPartySize.ToUpper());
-                        MinimumPartySize = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? 0 : int.Parse(config.ConfigurationValue);
+                        MinimumPartySize = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? 0 : ParseConfigInt(config.ConfigurationValue);
 
                         config = result.Configuration.FirstOrDefault(o => o.ConfigurationName.ToUpper() == Enum.eConfiguration.CheckBraroLioSOrderVersion.ToUpper());
-                        BraroLioSOrderVersionLabel = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? 0 : int.Parse(config.ConfigurationValue);
+                        BraroLioSOrderVersionLabel = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? 0 : ParseConfigInt(config.ConfigurationValue);
 
                         config = result.Configuration.FirstOrDefault(o => o.ConfigurationName.ToUpper() == Enum.eConfiguration.AutoGratuityName.ToUpper());
                         AutoGratuityName = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? "Auto Service Charge" : config.ConfigurationValue;
 
                         config = result.Configuration.FirstOrDefault(o => o.ConfigurationName.ToUpper() == Enum.eConfiguration.AutoGratuityPercent.ToUpper());
-                        AutoGratuityPercent = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? 0 : decimal.Parse(config.ConfigurationValue);
+                        AutoGratuityPercent = config == null || string.IsNullOrEmpty(config.ConfigurationValue) ? 0 : ParseConfigDecimal(config.ConfigurationValue);
 
                         Utility_Common.SetSaleTypeFromConfigData(result);
                     }
@@ -483,6 +484,18 @@ namespace SolroNia.Utility
             {
                 MireTraOderLogger.Error("InitConfigurationForSettings on AppSettings", ex);
             }
+        }
+
+        private static decimal ParseConfigDecimal(string value)
+        {
+            decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal result);
+            return result;
+        }
+
+        private static int ParseConfigInt(string value)
+        {
+            int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int result);
+            return result;
         }
 
         /// <summary>
@@ -648,9 +661,9 @@ namespace SolroNia.Utility
             try
             {
                 InitializeApp();
-                GetAllDataFromDatabase();
+                await GetAllDataFromDatabase();
                 GetDataFirst();
-                InitializeNavigation();
+                await InitializeNavigation();
             }
             catch (Exception ex)
             {
