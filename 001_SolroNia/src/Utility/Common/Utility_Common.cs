@@ -584,7 +584,7 @@ namespace SolroNia.Utility.Common
                 // After the insert, a source that sat after the destination has moved up one
                 // place, so it is removed at srcIdx + 1. Example: moving index 3 to index 1
                 // inserts at 1, then removes at 4.
-                list.Insert(destIdx, list[srcIdx]);
+                list.Insert(destIdx > srcIdx ? destIdx + 1 : destIdx, list[srcIdx]);
                 list.RemoveAt(destIdx < srcIdx ? srcIdx + 1 : srcIdx);
             }
         }
