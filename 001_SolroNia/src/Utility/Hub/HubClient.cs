@@ -66,6 +66,11 @@ namespace SolroNia.Utility.Hub
                 IsDisConnected = true;
                 AppSettings.IsConnectedTransferMessage = false;
                 MireTraOderLogger.Error("InitConnection On HubClient", ex);
+                if (!IsStartTimerReconnected)
+                {
+                    IsStartTimerReconnected = true;
+                    StartTimerReConnectedTransferMessage();
+                }
             }
         }
 
@@ -124,7 +129,8 @@ namespace SolroNia.Utility.Hub
             Device.StartTimer(TimeSpan.FromSeconds(120.0), () =>
             {
                 ConnectedTransferMessage();
-                return !AppSettings.IsConnectedTransferMessage;
+                IsStartTimerReconnected = !AppSettings.IsConnectedTransferMessage;
+                return IsStartTimerReconnected;
             });
         }
         /// <summary>
