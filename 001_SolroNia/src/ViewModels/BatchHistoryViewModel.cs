@@ -611,7 +611,7 @@ namespace SolroNia.ViewModels
                         }
                         else
                         {
-                            ListTransactionDetailsALl = result.TransactionDetails?.OrderByDescending(o => o.Date).ToList();
+                            ListTransactionDetailsALl = result.TransactionDetails?.OrderByDescending(o => o.Date).ToList() ?? new List<Model.Class.Payment.TransactionDetailEntity>();
                             ListTransactionDetailsALl.ForEach(o =>
                             {
                                 // Returns and voids are shown as negative amounts, totals and
@@ -729,7 +729,7 @@ namespace SolroNia.ViewModels
                         var valueSearch = ValueSearchDetail.ToLower();
 
                         TransactionDetails = ListTransactionDetailsALl
-                            .Where(o => (!string.IsNullOrEmpty(o.TicketNumber) && o.TicketNumber.ToLower().Contains(valueSearch))
+                            ?.Where(o => (!string.IsNullOrEmpty(o.TicketNumber) && o.TicketNumber.ToLower().Contains(valueSearch))
                                      || (!string.IsNullOrEmpty(o.Number) && o.Number.ToLower().Contains(valueSearch))
                                      || (!string.IsNullOrEmpty(o.CustomerName) && o.CustomerName.ToLower().Contains(valueSearch))
                                      || (!string.IsNullOrEmpty(o.AuthCode) && o.AuthCode.ToLower().Contains(valueSearch))
