@@ -1296,6 +1296,11 @@ namespace SolroNia.ViewModels
             }
             catch (Exception ex)
             {
+                IsBusy = false;
+                popupShowCreditWaitingVisible = false;
+                TitleInforError = "Credit Card For TIP: FAILED";
+                DescriptionInforError = string.Empty;
+                popupShowInforErrorVisible = true;
                 Utility.Logs.MireTraOderLogger.Error("Credit Card on BatchSettelmentViewModel", ex);
             }
         }
