@@ -296,6 +296,7 @@ namespace SolroNia.ViewModels
                     {
                         ERROR = $"Service no exists Function NewProcessRequest";
                         ERRORVisible = true;
+                        IsBusy = false;
 
                         return;
                     }
@@ -511,6 +512,9 @@ namespace SolroNia.ViewModels
             try
             {
                 await PopupNavigation.PopAsync(true);
+
+                Timer.Elapsed -= OnTimedEvent;
+                Timer.Dispose();
 
                 if (VisibleTimeClock_LoginView)
                 {
