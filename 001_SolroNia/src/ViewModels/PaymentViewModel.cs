@@ -1369,7 +1369,7 @@ namespace SolroNia.ViewModels
             dtSaleReceiptDetails.TableName = "SaleReceiptDetails";
             dataSet.Tables.Add(dtSaleReceiptDetails);
 
-            var saleReceiptPaymentDetail = SaleReceiptPaymentDetails;
+            var saleReceiptPaymentDetail = rootPayment.SaleReceiptPaymentDetails;
 
             // A new payment line is built only when the receipt has no payment lines yet. If lines
             // were loaded with the receipt, that list is sent unchanged and no line for this
@@ -1671,6 +1671,7 @@ namespace SolroNia.ViewModels
                         {
                             RefNo = DateTime.Now.ToString("HHmmssff");
                             receiptService.UpdateRefNoSaleReceipt(SaleReceiptID, RefNo);
+                            rootCurrent.saleReceipts.RefNo = RefNo;
                         }
 
                         //Initial Credit Card
