@@ -265,6 +265,7 @@ namespace SolroNia.ViewModels
         {
             try
             {
+                Utils.IsConfirmOverridePermission = false;
                 ItemViewModel item = ListSaleReceiptDetails.FirstOrDefault(o => o.GroupItemID == subItem.GroupItemID && o.ItemID == subItem.SubItemID && o.LevelID == subItem.LevelID);
                 if (item == null)
                     return;
@@ -340,8 +341,9 @@ namespace SolroNia.ViewModels
                         item.RegularPriceModify = sbitem.RegularPrice;
                         CaculatorDiscountForItemModel(item);
                         item.TotalAmount = item.RegularPriceModify * item.Quantity - item.SumDiscountAmount;
-                        // The line takes the selected item's tax code before tax is recalculated.
-                        item.TaxCodeID = SaleReceiptSelectedItem.TaxCodeID;
+                        // The line takes the selected item's tax code, when one is selected, before
+                        // tax is recalculated.
+                        item.TaxCodeID = SaleReceiptSelectedItem?.TaxCodeID ?? item.TaxCodeID;
                         item.TotalTax = Calculator_TotalTaxForItem(item, false);
                     }
                 }
