@@ -45,6 +45,8 @@ namespace SolroNia.ViewModels
             List<ItemViewModel> lstItemByDepartment;
             // Each department linked to the parent as a modifier group adds every item in that
             // department, so the result is the union of all linked departments.
+            if (QOrderDBStatic.ListAllItemDepartmentModifiers == null)
+                return new List<SubItemViewModel>();
             foreach (var itemDepartment in QOrderDBStatic.ListAllItemDepartmentModifiers?.FindAll(o => o.ItemID == ItemParent.ItemID))
             {
                 if (itemDepartment != null)
