@@ -388,7 +388,7 @@ namespace SolroNia.ViewModels
                                         {
                                             totalSaleDiscountAmount = Math.Round((iTemp.RegularPriceModify * iTempQuantity) * (iTemp.TotalSaleDiscountPercent / 100), 2, MidpointRounding.AwayFromZero);
                                         }
-                                        var itemExtendedPrice = iTemp.RegularPriceModify * iTempQuantity - iTemp.SumDiscountAmount;
+                                        var itemExtendedPrice = iTemp.RegularPriceModify * iTempQuantity - (itemItemDiscountValue + totalSaleDiscountAmount);
 
                                         decimal itemRegularPriceModify_Tax = 0;
                                         var taxCodeDetail = QOrderDBStatic.ListAllTaxCodeDetail.FirstOrDefault(o => o.TaxCodeID == iTemp.TaxCodeID);
