@@ -81,5 +81,38 @@ namespace SolroNia.Tests
             Assert.Equal("T-7", received.TableID);
             Assert.Equal("6C1E2D3F-AAAA-4BBB-8CCC-000000000123", received.SaleReceiptID);
         }
+
+        [Fact]
+        public async Task ATableTicketPaidElsewhereLeavesTheOpenSalePageEmpty()
+        {
+            await using var server = await AppFixture.InstallAndSignInAsync("2222", keepSignedIn: true);
+            AppFixture.WaitFor(() => AppSettings.IsConnectedTransferMessage, connected => connected, "the hub connection");
+            Host.Run("tap FullService");
+            AppFixture.WaitForPage<FullServiceView>();
+            Host.Run("wait 1");
+            Host.Run("tap 1");
+            AppFixture.WaitForPage<SalesView>();
+            Host.Run("tap Hamburger");
+            Host.Run("wait 1");
+            Host.Run("tap btnSend");
+            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("Successfully"), "the sent notice");
+            Host.Run("answer OK");
+            AppFixture.WaitForPage<FullServiceView>();
+            Host.Run("wait 1");
+            Host.Run("tap 1");
+            AppFixture.WaitForPage<SalesView>();
+            var sale = (SolroNia.ViewModels.SalesViewModel)Host.CurrentPage.BindingContext;
+            AppFixture.WaitFor(() => sale.ListSaleReceiptDetails.Count, count => count == 1, "the ticket's line");
+
+            var store = server.Services.GetRequiredService<PosStore>();
+            var ticket = store.Tickets.Single();
+            ticket.Set("TransactionStatusID", "FIN");
+            store.RaiseReceiptChanged(ticket.TableID, ticket.Id);
+
+            AppFixture.WaitFor(() => sale.findReceiptFromRecall, recall => recall == null, "the emptied ticket");
+            Host.Run("wait 1");
+            Assert.Null(sale.findReceiptFromRecall);
+            Assert.Empty(sale.ListSaleReceiptDetails);
+        }
     }
 }

@@ -95,10 +95,14 @@ namespace SolroNia.ViewModels
                 if (resultReceipt.SaleReceipts[0].TransactionStatusID == eTransactionStatus.FIN || resultReceipt.SaleReceipts[0].TransactionStatusID == eTransactionStatus.CANR)
                 {
                     if (TableCurrent != null && !string.IsNullOrEmpty(TableCurrent.TableID))
+                    {
                         Device.BeginInvokeOnMainThread(() =>
                         {
                             GetAgainTableID(TableCurrent.TableID);
+                            this.IsBusy = false;
                         });
+                        return;
+                    }
                     else
                         _error = true;
                 }
@@ -109,7 +113,9 @@ namespace SolroNia.ViewModels
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         GetSaleReceiptByRefSaleReceiptID(resultReceipt.SaleReceipts[0].SaleReceiptID);
+                        this.IsBusy = false;
                     });
+                    return;
                 }
                 else
                 {
@@ -150,9 +156,9 @@ namespace SolroNia.ViewModels
                 await _dialogService.ShowDialog("Refresh ticket faild", "Warning", "OK", eMessage.Warning);
                 _error = true;
             }
-            // Runs after every path that did not return early, including the finished and split
-            // branches, so those also reach SetAgainSaleReceipt with the found receipt unless
-            // _error was set.
+            // Runs after every path that did not return early; the finished branch with a table
+            // and the split branch return early, so only the other paths reach
+            // SetAgainSaleReceipt with the found receipt unless _error was set.
             Device.BeginInvokeOnMainThread(() =>
             {
                 if (_error)
