@@ -120,6 +120,7 @@ namespace SolroNia.Tests
             Host.Run("tap Back");
             AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("cancel this change"), "the question");
             Host.Run("answer Cancel");
+            Assert.NotNull(AppSettings.Employee);
             Host.Run("wait 1");
             Host.Run("tap Remove all");
             AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("Delete just added Items?"), "the question");

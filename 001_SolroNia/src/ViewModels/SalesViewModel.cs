@@ -149,8 +149,8 @@ namespace SolroNia.ViewModels
                             VisibleQuantity = true,
                             ChangePrice = itemViewModelDB == null ? false : !sale.IsSplitItems ? itemViewModelDB.ChangePrice : false,
                             Status = sale.Status,
-                            ItemHoldDateTime = sale.HoldDateTime.Value,
-                            ItemHoldMinutes = sale.HoldMinutes.Value,
+                            ItemHoldDateTime = sale.HoldDateTime.GetValueOrDefault(),
+                            ItemHoldMinutes = sale.HoldMinutes.GetValueOrDefault(),
                             IsCompItem = sale.IsCompItem,
                             ReturnCode = sale.ReturnCode,
                             EmployeeIDComp = sale.EmployeeIDComp,
@@ -318,8 +318,8 @@ namespace SolroNia.ViewModels
 
         private async Task BackToHomeAsync()
         {
-            // With RememberMe off, the token and employee are cleared and OnDispose runs before
-            // any confirmation is shown. They stay cleared even if the user then cancels.
+            // With RememberMe off, the token and employee are cleared and OnDispose runs only
+            // when the page is actually left, after any confirmation has been accepted.
             if (AppSettings.RememberMe)
             {
                 if (findReceiptFromRecall == null || findReceiptFromRecall.SaleReceipts == null)
@@ -377,15 +377,15 @@ namespace SolroNia.ViewModels
             }
             else
             {
-                AppSettings.OAuth_Token = null;
-                AppSettings.Employee = null;
-
-                OnDispose();
-
                 if (findReceiptFromRecall == null || findReceiptFromRecall.SaleReceipts == null)
                 {
                     if (ListSaleReceiptDetails == null || ListSaleReceiptDetails.Count == 0)
                     {
+                        AppSettings.OAuth_Token = null;
+                        AppSettings.Employee = null;
+
+                        OnDispose();
+
                         if (IsCallFromToGo || IsCallFromOtherSaleType)
                         {
                             await _navigationService.PopToRootAsync();
@@ -399,6 +399,11 @@ namespace SolroNia.ViewModels
                     {
                         if (await _dialogService.ShowConfirmAsync("Do you want to cancel this change?", "Warning", "OK", "Cancel", eMessage.Information))
                         {
+                            AppSettings.OAuth_Token = null;
+                            AppSettings.Employee = null;
+
+                            OnDispose();
+
                             if (IsCallFromToGo || IsCallFromOtherSaleType)
                             {
                                 await _navigationService.PopToRootAsync();
@@ -415,6 +420,11 @@ namespace SolroNia.ViewModels
                 {
                     if (await _dialogService.ShowConfirmAsync("Do you want to cancel this change?", "Warning", "OK", "Cancel", eMessage.Information))
                     {
+                        AppSettings.OAuth_Token = null;
+                        AppSettings.Employee = null;
+
+                        OnDispose();
+
                         if (IsCallFromToGo || IsCallFromOtherSaleType)
                         {
                             await _navigationService.PopToRootAsync();
@@ -428,6 +438,11 @@ namespace SolroNia.ViewModels
                 }
                 else
                 {
+                    AppSettings.OAuth_Token = null;
+                    AppSettings.Employee = null;
+
+                    OnDispose();
+
                     await _navigationService.NavigateBackAsync();
 
                 }
@@ -716,9 +731,8 @@ namespace SolroNia.ViewModels
             {
                 ServiceChargeMoney = a + b;
                 // Money mode derives the percent from the base of subtotal less total discount.
-                // When that base is zero, decimal division throws DivideByZeroException, and
-                // nothing in this method catches it.
-                ServiceChargePercent = ServiceChargeMoney / (SubTotal - TotalDiscount) * 100;
+                // When that base is zero, the percent is set to zero.
+                ServiceChargePercent = (SubTotal - TotalDiscount) == 0 ? 0 : ServiceChargeMoney / (SubTotal - TotalDiscount) * 100;
             }
 
             // Unlike ExpandMenu_ServiceCharge, this total does not add ExtraFeeAmount, so the fee
