@@ -60,12 +60,12 @@ namespace SolroNia.ViewModels
                 // negative lines never lower service, area or gratuity fees. SubTotal above counts
                 // them, each rounded to cents.
                 TotalAmountForServiceCharge = ListSaleReceiptDetails.Where(o => o.IsCompItem == false && o.TotalAmount > decimal.Zero).Sum(o => o.TotalAmount);
-                if (ServiceFeePercent == decimal.Zero && ServiceFee > decimal.Zero)
+                if (ServiceFeePercent == decimal.Zero && ServiceFee > decimal.Zero && TotalAmountForServiceCharge > decimal.Zero)
                 {
                     // Turns a fixed ServiceFee into a percent once, only while the percent is
                     // still zero. After that, ServiceFee is worked from the percent on each run,
-                    // so it scales with the cart. If every item is comp or nonpositive the divisor
-                    // is zero and this throws.
+                    // so it scales with the cart. If every item is comp or nonpositive there is no
+                    // base, so no percent is worked out.
                     ServiceFeePercent = (ServiceFee / TotalAmountForServiceCharge) * 100;
                 }
 
@@ -516,7 +516,7 @@ namespace SolroNia.ViewModels
                     localFinal.TotalAmount = localFinal.RegularPriceModify * localFinal.Quantity - localFinal.SumDiscountAmount;
 
                     //Calculator TaxCodeID
-                    localFinal.TaxCodeID = SaleReceiptSelectedItem.TaxCodeID;
+                    localFinal.TaxCodeID = SaleReceiptSelectedItem?.TaxCodeID ?? localFinal.TaxCodeID;
                     localFinal.TotalTax = Calculator_TotalTaxForItem(localFinal);
                 }
             }
