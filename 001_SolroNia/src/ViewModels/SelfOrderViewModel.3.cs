@@ -415,7 +415,7 @@ namespace SolroNia.ViewModels
                 MessagingCenter.Subscribe(this, "ChangeLocation", delegate (TableModel value)
                 {
                     // The table's name becomes the ticket name before the area fee is looked up.
-                    TicketName = value.TableName;
+                    TicketName = value?.TableName;
                     TableCurrent = value;
                     if (TableCurrent == null)
                     {
