@@ -44,6 +44,8 @@ namespace SolroNia.ViewModels
                 // failures inside it.
                 Thread th = new Thread(async () =>
                 {
+                    try
+                    {
 
                     string result = receiptService.GetSalesByRefSaleReceiptID(RefSaleReceiptID);
 
@@ -110,6 +112,16 @@ namespace SolroNia.ViewModels
                        IsBusy = false;
                    });
 
+                    }
+                    catch (Exception ex)
+                    {
+                        Device.BeginInvokeOnMainThread(() =>
+                        {
+                            IsBusy = false;
+                        });
+
+                        MireTraOderLogger.Error("GetSaleReceiptByRefSaleReceiptID on SelfOrderViewModel", ex);
+                    }
                 });
 
                 th.Start();
