@@ -18,11 +18,12 @@ namespace SolroNia.ViewModels
         /// <summary>
         /// Reloads one receipt by ID from the server and chooses one outcome: warn on a connection
         /// failure, reload the split or finished receipt, warn on a lock or discount, or reopen the
-        /// ticket. IsBusy is cleared on every path except the discount warning.
+        /// ticket. IsBusy is cleared on every path.
         /// </summary>
         private async void RefreshInBackground(string SaleReceiptID)
         {
             bool _error = false;
+            bool _skipReopen = false;
             var resultReceipt = new Model.RootObject.RootFindReceipt();
             var tmpstr = receiptService.FindReceiptById(SaleReceiptID);
             // The service returns the eConnection.ERROR name as text instead of JSON, so it is
@@ -52,6 +53,7 @@ namespace SolroNia.ViewModels
                         {
                             GetSaleReceiptByRefSaleReceiptID(SaleReceiptID);
                         });
+                        _skipReopen = true;
                     }
                     else
                     {
@@ -66,6 +68,7 @@ namespace SolroNia.ViewModels
                     {
                         GetSaleReceiptByRefSaleReceiptID(resultReceipt.SaleReceipts[0].SaleReceiptID);
                     });
+                    _skipReopen = true;
                 }
                 else if (sl.IsOpen && !string.IsNullOrEmpty(sl.WorkstationID)
                                    && sl.WorkstationID != Utility.AppSettings.WorkStation?.WorkstationID)
@@ -78,9 +81,9 @@ namespace SolroNia.ViewModels
                     var msg =
                         $"Discount is applied to this ticket. SOrder can't open a discounted ticket.\n Please use the main POS terminal to open this ticket.\n Useful tip: Only apply discount at the time customer want to pay";
                     await _dialogService.ShowDialog(msg, "Warning", "OK", Utility.Enum.eMessage.Warning);
-                    // This is the only path that returns without clearing IsBusy or reopening the
+                    // This is the only path that returns without reopening the
                     // ticket.
-                    Device.BeginInvokeOnMainThread(() => { IsTicket = false; });
+                    Device.BeginInvokeOnMainThread(() => { IsTicket = false; IsBusy = false; });
                     return;
                 }
             }
@@ -90,15 +93,15 @@ namespace SolroNia.ViewModels
                 _error = true;
             }
 
-            // Runs after the lock warning and after the FIN, CANR or SLIPT reload calls, so a
-            // reopen can be queued alongside them.
+            // Runs after the lock warning and after the FIN, CANR or SLIPT reload calls; the
+            // reopen is skipped after the reload calls.
             Device.BeginInvokeOnMainThread(async () =>
             {
                 if (_error)
                 {
                     InitDataEmtry();
                 }
-                else
+                else if (!_skipReopen)
                 {
                     findReceiptFromRecall = resultReceipt;
                     if (IsCallFromSelfOrder)
