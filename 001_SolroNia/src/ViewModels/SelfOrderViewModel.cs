@@ -154,10 +154,10 @@ namespace SolroNia.ViewModels
                         itemView.VisibleQuantity = true;
                         itemView.ChangePrice = itemCurrent != null ? itemCurrent.ChangePrice : false;
                         itemView.Status = details.Status;
-                        // HoldDateTime and HoldMinutes are read with .Value, so a detail without
-                        // them throws and the load stops in the catch below.
-                        itemView.ItemHoldDateTime = details.HoldDateTime.Value;
-                        itemView.ItemHoldMinutes = details.HoldMinutes.Value;
+                        // HoldDateTime and HoldMinutes fall back to their default values when a
+                        // detail has none set.
+                        itemView.ItemHoldDateTime = details.HoldDateTime.GetValueOrDefault();
+                        itemView.ItemHoldMinutes = details.HoldMinutes.GetValueOrDefault();
                         itemView.IsCompItem = details.IsCompItem;
                         itemView.ReturnCode = details.ReturnCode;
                         itemView.EmployeeIDComp = details.EmployeeIDComp;
@@ -586,8 +586,8 @@ namespace SolroNia.ViewModels
                 {
                     ServiceChargeMoney = _integerNumber + _decimalNumber;
                     // A fixed charge is turned back into a percent of the net amount; a zero net
-                    // amount leads to a division by zero.
-                    ServiceChargePercent = ServiceChargeMoney / (TotalAmount - TotalDiscount) * 100;
+                    // amount gives a zero percent.
+                    ServiceChargePercent = (TotalAmount - TotalDiscount) == decimal.Zero ? decimal.Zero : ServiceChargeMoney / (TotalAmount - TotalDiscount) * 100;
                 }
                 SaleOrderFee = ServiceChargeMoney + AreaFee + Party_Gratuity;
                 CaculatorServiceCharge();
