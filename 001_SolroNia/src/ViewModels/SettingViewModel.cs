@@ -488,17 +488,20 @@ namespace SolroNia.ViewModels
                 var appName = DependencyService.Get<IAppService>().GetNameOfApp();
                 var Version = DependencyService.Get<IAppService>().GetVersionNumber();
                 // Loading runs on a background thread because LoadingListTerminal and
-                // GetListPrinter are synchronous server calls. Properties set here raise change
-                // notifications off the main thread, apart from the final IsBusy reset.
+                // GetListPrinter are synchronous server calls. Properties that the screen binds to
+                // are set through the main thread.
                 new System.Threading.Thread(() =>
                 {
                     try
                     {
-                        IsBusy = true;
-                        // Setting OpenListTerminal to false does not load terminals. The load is
-                        // done once, explicitly, on the next line.
-                        Modify_IPAddress_Terminal_Visible = false;
-                        OpenListTerminal = false;
+                        Device.BeginInvokeOnMainThread(() =>
+                        {
+                            IsBusy = true;
+                            // Setting OpenListTerminal to false does not load terminals. The load is
+                            // done once, explicitly, on the next line.
+                            Modify_IPAddress_Terminal_Visible = false;
+                            OpenListTerminal = false;
+                        });
                         // ListTerminal must be loaded before row 14 is built, because the row's
                         // title is taken from the terminal that matches the workstation's
                         // TerminalDetailID.
@@ -540,8 +543,8 @@ namespace SolroNia.ViewModels
                         // separate from qOrderSettings. The same JSON is also kept as the locally
                         // saved settings.
                         AppSettings.QOrderSettings = JsonConvert.SerializeObject(qOrderSettings);
-                        Settings = JsonConvert.DeserializeObject<List<SettingModel>>(AppSettings.QOrderSettings);
-                        Settings.ForEach(el =>
+                        var settings = JsonConvert.DeserializeObject<List<SettingModel>>(AppSettings.QOrderSettings);
+                        settings.ForEach(el =>
                         {
                             if (el.Type == ElementType.DROPDOWN || el.Type == ElementType.POPUP)
                             {
@@ -566,7 +569,11 @@ namespace SolroNia.ViewModels
                             }
                         });
 
-                        ShowPrinterReceipt = AppSettings.ShowPrinterReceipt;
+                        Device.BeginInvokeOnMainThread(() =>
+                        {
+                            Settings = settings;
+                            ShowPrinterReceipt = AppSettings.ShowPrinterReceipt;
+                        });
 
                         #region get printer
 
@@ -577,11 +584,14 @@ namespace SolroNia.ViewModels
                         var result = securityService.GetListPrinter(Workstation?.WorkstationID);
                         // On a connection error the method returns before the real printer list is
                         // put in, so row 11 keeps the fixed entries added above. IsBusy is set
-                        // false on the worker thread here, not through the main thread.
+                        // false through the main thread here.
                         if (result == eConnection.ERROR.ToString())
                         {
-                            IsBusy = false;
-                            _dialogService.ShowDialog(constConnection.CheckServer, "Warning", "OK", eMessage.Warning);
+                            Device.BeginInvokeOnMainThread(() =>
+                            {
+                                IsBusy = false;
+                                _dialogService.ShowDialog(constConnection.CheckServer, "Warning", "OK", eMessage.Warning);
+                            });
                             return;
                         }
                         var datasetList =JsonConvert.DeserializeObject<PrinterDatasetModel>(result);
@@ -598,7 +608,7 @@ namespace SolroNia.ViewModels
                             ForEach(el =>
                             {
                                 // The printer names are compared without regard to case.
-                                // bool.ToString() gives "True" or "False", and line 571 lowercases
+                                // bool.ToString() gives "True" or "False", and the check below lowercases
                                 // that before comparing.
                                 var dp = new DropdownModel(el.printerName, el.printerName.ToUpper().Equals(Workstation?.Printer1Name?.ToUpper()).ToString());
                                 dropdownPriter.Add(dp);
@@ -608,11 +618,14 @@ namespace SolroNia.ViewModels
                         // Settings is indexed by position, not by ID. This works only because the
                         // rows are added with IDs 0 to 14 in order, so position 11 is the receipt
                         // printer row. Inserting or reordering rows above it moves this target.
-                        Settings[11].TypeValue = dropdownPriter;
-                        // The shown value is the label of the first entry marked true. If nothing
-                        // matches, for example a saved printer that is no longer listed and so not
-                        // "N/A", the value becomes null.
-                        Settings[11].Value = dropdownPriter.FirstOrDefault(o => o.Value.ToLower() == "true")?.Label;
+                        Device.BeginInvokeOnMainThread(() =>
+                        {
+                            Settings[11].TypeValue = dropdownPriter;
+                            // The shown value is the label of the first entry marked true. If nothing
+                            // matches, for example a saved printer that is no longer listed and so not
+                            // "N/A", the value becomes null.
+                            Settings[11].Value = dropdownPriter.FirstOrDefault(o => o.Value.ToLower() == "true")?.Label;
+                        });
 
                         #endregion
                         Device.BeginInvokeOnMainThread(() =>
@@ -622,7 +635,10 @@ namespace SolroNia.ViewModels
                     }
                     catch (Exception ex)
                     {
-                        IsBusy = false;
+                        Device.BeginInvokeOnMainThread(() =>
+                        {
+                            IsBusy = false;
+                        });
                         MireTraOderLogger.Error("InitSettings on SettingViewModel", ex);
                     }
                 }) { IsBackground = true }.Start();
@@ -651,7 +667,7 @@ namespace SolroNia.ViewModels
                         {
                             if (result.TerminalDetails != null)
                             {
-                                this.ListTerminal = new ObservableCollection<CCTerminalModel>(result.TerminalDetails
+                                var terminals = new ObservableCollection<CCTerminalModel>(result.TerminalDetails
                                                                                           .Select(
                                                                                           o => new CCTerminalModel
                                                                                           {
@@ -665,6 +681,7 @@ namespace SolroNia.ViewModels
                                                                                           WorkstationName = o.WorkstationName,
                                                                                           }
                                                                                           ).ToList()); ;
+                                MainThread.InvokeOnMainThreadAsync(() => { this.ListTerminal = terminals; }).Wait();
                                 // The static cache holds the raw server records, not the
                                 // CCTerminalModel copies. SaveModifyTerminal updates this cache
                                 // separately.
@@ -684,7 +701,7 @@ namespace SolroNia.ViewModels
                     var terminalInfo = ListTerminal?.FirstOrDefault(o => o.TerminalDetailID?.ToUpper() == Workstation.TerminalDetailID?.ToUpper()
                     && o.WorkstationID?.ToUpper() == Workstation.WorkstationID?.ToUpper());
                     if (terminalInfo != null)
-                        terminalInfo.IsSelected = true;
+                        MainThread.InvokeOnMainThreadAsync(() => { terminalInfo.IsSelected = true; }).Wait();
                 }
             }
             catch (Exception ex)
