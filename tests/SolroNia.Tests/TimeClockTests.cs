@@ -65,6 +65,8 @@ namespace SolroNia.Tests
 
             OpenTimeClock("1111", "Clock In");
             Tap("Clock In");
+            Tap("OK");
+            Assert.Empty(store.TimeClocks);
             Tap("Server");
             Tap("OK");
             AppFixture.WaitForPage<MainView>();

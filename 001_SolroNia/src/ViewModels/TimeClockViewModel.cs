@@ -602,7 +602,8 @@ namespace SolroNia.ViewModels
             if (text.Equals("Clock In"))
             {
                 // With more than one role, the role picker opens and the clock-in waits for
-                // ConfirmSelectRole. IsBusy stays true until that call or a dialog clears it.
+                // ConfirmSelectRole. IsBusy stays true until that call, a dialog or closing the
+                // picker clears it.
                 if (rootResultTimeClock.EmployeeRoleModels.Count > 1)
                 {
                     SelectedEmployeeRole = new EmployeeRoleModel();
@@ -617,8 +618,8 @@ namespace SolroNia.ViewModels
                         SelectedEmployeeRole = ListEmployeeRoles[0];
                     }
                     result = timeClockService.ClockIn(InitDataTimeClock());
-                    // The error dialogs are posted without a return, so execution still reaches
-                    // DeserializeObject below with the error or empty result.
+                    // The error dialogs are posted and the method returns, so DeserializeObject
+                    // below sees only a non-error result.
                     if (result == eConnection.ERROR.ToString())
                     {
                         Device.BeginInvokeOnMainThread(async () =>
@@ -626,6 +627,7 @@ namespace SolroNia.ViewModels
                             await _dialogService.ShowDialog(constMessage.UnknowErrorProcessing, "Technical Problem", "Diagnose and fix problems", eMessage.Error);
                             IsBusy = false;
                         });
+                        return;
                     }
                     else if (string.IsNullOrEmpty(result))
                     {
@@ -634,6 +636,7 @@ namespace SolroNia.ViewModels
                             await _dialogService.ShowDialog(constMessage.CheckServer, "Error", "OK", eMessage.Error);
                             IsBusy = false;
                         });
+                        return;
                     }
                     timeClockDatasetModel = JsonConvert.DeserializeObject<TimeClockDatasetModel>(result);
                     if (timeClockDatasetModel.Error_Tables != null && timeClockDatasetModel.Error_Tables.Count > 0)
@@ -687,6 +690,7 @@ namespace SolroNia.ViewModels
                             await _dialogService.ShowDialog(constMessage.UnknowErrorProcessing, "Technical Problem", "Diagnose and fix problems", eMessage.Error);
                             IsBusy = false;
                         });
+                        return;
                     }
                     SaleReceiptDatasetModel receiptModelSale = JsonConvert.DeserializeObject<SaleReceiptDatasetModel>(res);
                     List<SaleReceiptModel> receipts = receiptModelSale.SaleReceipts;
@@ -741,6 +745,7 @@ namespace SolroNia.ViewModels
                             await _dialogService.ShowDialog(constMessage.UnknowErrorProcessing, "Technical Problem", "Diagnose and fix problems", eMessage.Error);
                             IsBusy = false;
                         });
+                        return;
                     }
                     else if (string.IsNullOrEmpty(result))
                     {
@@ -749,6 +754,7 @@ namespace SolroNia.ViewModels
                             await _dialogService.ShowDialog(constMessage.CheckServer, "Error", "OK", eMessage.Error);
                             IsBusy = false;
                         });
+                        return;
                     }
                     timeClockDatasetModel = JsonConvert.DeserializeObject<TimeClockDatasetModel>(result);
                     if (timeClockDatasetModel.Error_Tables != null && timeClockDatasetModel.Error_Tables.Count > 0)
@@ -1021,8 +1027,8 @@ namespace SolroNia.ViewModels
         }
 
         /// <summary>
-        /// Loads open receipts on a background thread. IsBusy and the dialog are touched from that
-        /// thread, and the parsed receipts are not kept.
+        /// Loads open receipts on a background thread. IsBusy and the dialog are updated on the
+        /// main thread, and the parsed receipts are not kept.
         /// </summary>
         public void GetReceiptTicket()
         {
@@ -1030,15 +1036,18 @@ namespace SolroNia.ViewModels
             new Thread(() =>
             {
                 string result = receiptService.FindOpenReceiptAll();
-                if (result == eConnection.ERROR.ToString())
+                if (result == eConnection.ERROR.ToString() || string.IsNullOrEmpty(result))
                 {
-                    IsBusy = false;
-                    _dialogService.ShowDialog(constMessage.CheckServer, "Warning", "OK", eMessage.Warning);
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        IsBusy = false;
+                        _dialogService.ShowDialog(constMessage.CheckServer, "Warning", "OK", eMessage.Warning);
+                    });
                     return;
                 }
                 SaleReceiptDatasetModel receiptModelSale = JsonConvert.DeserializeObject<SaleReceiptDatasetModel>(result);
                 List<SaleReceiptModel> receipts = receiptModelSale.SaleReceipts;
-                IsBusy = false;
+                Device.BeginInvokeOnMainThread(() => { IsBusy = false; });
             })
             { IsBackground = true }.Start();
         }
@@ -1210,7 +1219,7 @@ namespace SolroNia.ViewModels
                 }
 
             }
-            catch (Exception ex) { MireTraOderLogger.Error("AuthenticateEmployee On TimeClockViewModel", ex); }
+            catch (Exception ex) { MireTraOderLogger.Error("AuthenticateEmployee On TimeClockViewModel", ex); IsBusy = false; }
         }
 
         /// <summary>
@@ -1255,11 +1264,12 @@ namespace SolroNia.ViewModels
                 }
             }
             SelectRoleView_Visible = false;
+            IsBusy = false;
         }
 
         /// <summary>
         /// Clocks in with the role chosen in the picker. This is the same flow as the single-role
-        /// clock-in, and exceptions are swallowed.
+        /// clock-in, and exceptions are logged and reported.
         /// </summary>
         public void ConfirmSelectRole()
         {
@@ -1268,8 +1278,8 @@ namespace SolroNia.ViewModels
                 string result = string.Empty;
                 TimeClockDatasetModel timeClockDatasetModel = null;
                 // SelectedEmployeeRole may still be the blank EmployeeRoleModel set when the
-                // picker opened, if no role was tapped. InitDataTimeClock then builds the row from
-                // that blank role.
+                // picker opened, if no role was tapped. Nothing is sent until a role is picked.
+                if (SelectedEmployeeRole == null || !SelectedEmployeeRole.Selected) return;
                 result = timeClockService.ClockIn(InitDataTimeClock());
                 if (result == eConnection.ERROR.ToString())
                 {
@@ -1278,6 +1288,7 @@ namespace SolroNia.ViewModels
                         await _dialogService.ShowDialog(constMessage.UnknowErrorProcessing, "Technical Problem", "Diagnose and fix problems", eMessage.Error);
                         IsBusy = false;
                     });
+                    return;
                 }
                 else if (string.IsNullOrEmpty(result))
                 {
@@ -1286,6 +1297,7 @@ namespace SolroNia.ViewModels
                         await _dialogService.ShowDialog(constMessage.CheckServer, "Error", "OK", eMessage.Error);
                         IsBusy = false;
                     });
+                    return;
                 }
                 timeClockDatasetModel = JsonConvert.DeserializeObject<TimeClockDatasetModel>(result);
                 if (timeClockDatasetModel.Error_Tables != null && timeClockDatasetModel.Error_Tables.Count > 0)
@@ -1322,7 +1334,12 @@ namespace SolroNia.ViewModels
             }
             catch (Exception ex)
             {
-
+                MireTraOderLogger.Error("ConfirmSelectRole() On TimeClockViewModel", ex);
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    await _dialogService.ShowDialog(constMessage.UnknowErrorProcessing, "Technical Problem", "Diagnose and fix problems", eMessage.Error);
+                    IsBusy = false;
+                });
             }
         }
 
