@@ -74,9 +74,11 @@ namespace SolroNia.Views
                 Padding = new Thickness(0)
             };
 
-            var rootLayout = new StackLayout();
+            var rootLayout = new AbsoluteLayout();
 
             LoginView = new StackLayout { StyleId = "LoginView" };
+            AbsoluteLayout.SetLayoutBounds(LoginView, new Rectangle(0, 0, 1, 1));
+            AbsoluteLayout.SetLayoutFlags(LoginView, AbsoluteLayoutFlags.All);
             LoginView.SetBinding(VisualElement.IsVisibleProperty, "VisibleLoginView");
 
             LoginView.Children.Add(CreateInputView());
