@@ -318,10 +318,10 @@ namespace SolroNia.Views
                 col = 0;
                 row = 0;
 
-                Syncfusion.XForms.Border.SfBorder border = new Syncfusion.XForms.Border.SfBorder();
-
                 foreach (var table in outletAreaModels)
                 {
+                    Syncfusion.XForms.Border.SfBorder border = new Syncfusion.XForms.Border.SfBorder();
+
                     // The cell is recomputed with the same division as the first pass, so both
                     // passes agree on where each table sits.
                     var newCol = (int)table.PositionX / 68;
@@ -331,8 +331,8 @@ namespace SolroNia.Views
                     double width = table.Width;
                     double height = table.Height;
 
-                    // Only a table whose cell works out to column 0, row 0 is styled here.
-                    if (newCol == col && newRow == row)
+                    // Every table whose cell lies at or beyond the origin cell is styled here.
+                    if (newCol >= col && newRow >= row)
                     {
                         border.IsVisible = true;
 
@@ -506,9 +506,38 @@ namespace SolroNia.Views
                         tap.Command = (this.BindingContext as FullServiceViewModel).TableTappedCommand;
                         tap.CommandParameter = table.TableID;
                         border.GestureRecognizers.Add(tap);
+
+                        this.gridListTables.Children.Add(border, handleColumnIndex(newCol), handleRowIndex(newRow));
                     }
                 }
 
+                int handleColumnIndex(int cell)
+                {
+                    // A column can span several 68-unit cells, so the cell maps to the column covering it.
+                    double end = 0;
+                    for (int i = 0; i < gridListTables.ColumnDefinitions.Count; i++)
+                    {
+                        end += gridListTables.ColumnDefinitions[i].Width.Value;
+                        if (cell * 68 < end)
+                        {
+                            return i;
+                        }
+                    }
+                    return gridListTables.ColumnDefinitions.Count - 1;
+                }
+                int handleRowIndex(int cell)
+                {
+                    double end = 0;
+                    for (int i = 0; i < gridListTables.RowDefinitions.Count; i++)
+                    {
+                        end += gridListTables.RowDefinitions[i].Height.Value;
+                        if (cell * 68 < end)
+                        {
+                            return i;
+                        }
+                    }
+                    return gridListTables.RowDefinitions.Count - 1;
+                }
                 void handleCreateColumn(int span = 1, bool isFirst = false)
                 {
                     // A span of 0 is raised to 1, so every call adds at least one 68-unit track.
