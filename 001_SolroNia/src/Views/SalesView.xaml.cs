@@ -496,7 +496,7 @@ namespace SolroNia.Views
             catch (Exception ex)
             {
                 // On an error, the busy flags are cleared so later scrolls are not blocked.
-                // IsEnabled is not reset here.
+                // The item list is enabled again as well.
                 if (pullToRefresh != null)
                 {
                     pullToRefresh.IsRefreshing = false;
@@ -504,6 +504,7 @@ namespace SolroNia.Views
                 if (ListViewItem != null)
                 {
                     ListViewItem.IsBusy = false;
+                    ListViewItem.IsEnabled = true;
                 }
                 MireTraOderLogger.Error("SetSrollChangeCategory on SalesView", ex);
             }
