@@ -76,10 +76,10 @@ namespace SolroNia.Droid.ControlUI
                 }
                 if (e.OldElement != null)
                 {
-                    entryCustomNumericKeyboard = (EntryWithCustomNumericKeyboard)e.OldElement;
-                    entryCustomNumericKeyboard.PropertyChanging -= OnPropertyChanging;
-                    entryCustomNumericKeyboard.Focused -= OnFocused;
-                    entryCustomNumericKeyboard.Unfocused -= OnUnfocused;
+                    var oldEntry = (EntryWithCustomNumericKeyboard)e.OldElement;
+                    oldEntry.PropertyChanging -= OnPropertyChanging;
+                    oldEntry.Focused -= OnFocused;
+                    oldEntry.Unfocused -= OnUnfocused;
                 }
 
                 // Stops Android from opening the system keyboard when the control gains focus.
