@@ -58,7 +58,7 @@ namespace SolroNia.Droid.ControlUI
         {
             var iinm = Control.Context.GetSystemService(Android.Content.Context.InputMethodService) as InputMethodManager;
             (Control as TextView).InputType = Android.Text.InputTypes.Null;
-            iinm.HideSoftInputFromWindow(Control.WindowToken, HideSoftInputFlags.ImplicitOnly);
+            iinm.HideSoftInputFromWindow(Control.WindowToken, HideSoftInputFlags.None);
 
         }
     }
