@@ -46,7 +46,7 @@ namespace SolroNia.Views
 
                 InitializeComponent();
                 Init_Image();
-                // The feature tiles are built by the template in MainView.2.
+                // The feature tiles are built by the template in MainView.FeatureTiles.
                 BindableLayout.SetItemTemplate(FeatureTiles, CreateMenuItemTemplate());
             }
             catch(Exception ex)
