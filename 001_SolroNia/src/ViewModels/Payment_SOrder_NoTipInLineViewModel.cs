@@ -3911,9 +3911,9 @@ namespace SolroNia.ViewModels
                 tipstring = tipstring.Replace("%", "").Replace("$", "").Replace(".", "");
                 tipstring = tipstring + key;
                 // key must be a digit. Any other text makes decimal.Parse throw.
-                decimal val0 = decimal.Parse(tipstring.Substring(0, tipstring.Length - 2));
-                decimal val1 = decimal.Parse(tipstring.Substring(tipstring.Length - 2, 2)) / 100;
-                TipMoney = val0 + val1;
+                decimal wholePart = decimal.Parse(tipstring.Substring(0, tipstring.Length - 2));
+                decimal fraction = decimal.Parse(tipstring.Substring(tipstring.Length - 2, 2)) / 100;
+                TipMoney = wholePart + fraction;
                 TipString = Math.Round(TipMoney, 2, MidpointRounding.AwayFromZero).ToString("C", System.Globalization.CultureInfo.CurrentCulture);
             }
             TotalFinalAmount = BlanceDueByCredit + TipMoney;

@@ -573,8 +573,8 @@ namespace SolroNia.ViewModels
                     // A shallow copy with quantity zero is passed so UpdateSaleReceiptDetails
                     // takes its removal path, while the original item keeps its state for
                     // UpdateListItemAll.
-                    ItemViewModel item2 = item.ShallowCopy();
-                    UpdateSaleReceiptDetails(item2, false);
+                    ItemViewModel itemCopy = item.ShallowCopy();
+                    UpdateSaleReceiptDetails(itemCopy, false);
                     UpdateListItemAll(item);
                 }
                 else

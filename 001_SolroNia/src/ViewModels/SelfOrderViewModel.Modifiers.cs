@@ -372,10 +372,10 @@ namespace SolroNia.ViewModels
                 {
                     // Attribute stays empty for these sub-items, while forced modifiers are marked
                     // "F".
-                    List<ItemViewModel> list2 = ListItemAll.Where((ItemViewModel o) => o.DeptDeptID == itemDepartment.DepartmentID).ToList();
-                    if (list2 != null && list2.Count > 0)
+                    List<ItemViewModel> lstItemByDepartment = ListItemAll.Where((ItemViewModel o) => o.DeptDeptID == itemDepartment.DepartmentID).ToList();
+                    if (lstItemByDepartment != null && lstItemByDepartment.Count > 0)
                     {
-                        list.AddRange(list2);
+                        list.AddRange(lstItemByDepartment);
                     }
                 }
             }

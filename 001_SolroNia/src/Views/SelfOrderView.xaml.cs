@@ -203,8 +203,8 @@ namespace SolroNia.Views
                                 {
                                     // On Replace, a member of a group scrolls only when it is the
                                     // last line of its group; a group header always scrolls.
-                                    var item2 = model.ListSaleReceiptDetails.LastOrDefault(o => o.GroupItemID == item.GroupItemID);
-                                    if (item.IsItemGroup || item == item2)
+                                    var lastOfGroup = model.ListSaleReceiptDetails.LastOrDefault(o => o.GroupItemID == item.GroupItemID);
+                                    if (item.IsItemGroup || item == lastOfGroup)
                                     {
                                         Device.BeginInvokeOnMainThread(async () =>
                                         {

@@ -232,7 +232,7 @@ namespace SolroNia.Views
             listView.IsStickyHeader = true;
             listView.ItemSize = 70;
             listView.HeaderTemplate = CreateServerHeaderTemplate();
-            listView.ItemTemplate = new DataTemplate(new dn { parentValues = new object[] { this } }.LoadDataTemplate);
+            listView.ItemTemplate = new DataTemplate(new ServerRowTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
             mainGrid.Children.Add(listView, 0, 2);
 
             // Network status and actions

@@ -7,7 +7,7 @@ namespace SolroNia.Views
 {
   public partial class ServerAddressView : ContentPage, IAnimationPage
   {
-    private sealed partial class dn
+    private sealed partial class ServerRowTemplate
     {
       internal object[] parentValues;
 
