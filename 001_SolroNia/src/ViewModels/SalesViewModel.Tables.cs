@@ -47,7 +47,7 @@ namespace SolroNia.ViewModels
             // department, so the result is the union of all linked departments.
             if (QOrderDBStatic.ListAllItemDepartmentModifiers == null)
                 return new List<SubItemViewModel>();
-            foreach (var itemDepartment in QOrderDBStatic.ListAllItemDepartmentModifiers?.FindAll(o => o.ItemID == ItemParent.ItemID))
+            foreach (var itemDepartment in QOrderDBStatic.ListAllItemDepartmentModifiers.FindAll(o => o.ItemID == ItemParent.ItemID))
             {
                 if (itemDepartment != null)
                 {

@@ -420,8 +420,7 @@ namespace SolroNia.ViewModels
                     if (TableCurrent == null)
                     {
                         // With no table the area fee and its percent both reset to zero.
-                        decimal num = (decimal)(AreaFee = 0);
-                        AreaFeePercent = num;
+                        AreaFeePercent = AreaFee = 0;
                     } else
                     {
                         // Fee percent comes from the table's area; an unknown area gives 0.

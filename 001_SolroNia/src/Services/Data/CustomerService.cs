@@ -13,11 +13,6 @@ namespace SolroNia.Services.Data
     public class CustomerService
     {
         /// <summary>
-        /// The fields are static; each call uses its own local action and payload instead.
-        /// </summary>
-        static string sTargetAction = string.Empty;
-        static string dsParamsNew = string.Empty;
-        /// <summary>
         /// The payload is JSON of the form {"CustomerId": ...}. It is sent through the phone
         /// request path, which takes no facade.
         /// </summary>
