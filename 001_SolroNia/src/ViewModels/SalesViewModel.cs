@@ -381,10 +381,7 @@ namespace SolroNia.ViewModels
                 {
                     if (ListSaleReceiptDetails == null || ListSaleReceiptDetails.Count == 0)
                     {
-                        AppSettings.OAuth_Token = null;
-                        AppSettings.Employee = null;
-
-                        OnDispose();
+                        SignOutAndDispose();
 
                         if (IsCallFromToGo || IsCallFromOtherSaleType)
                         {
@@ -399,10 +396,7 @@ namespace SolroNia.ViewModels
                     {
                         if (await _dialogService.ShowConfirmAsync("Do you want to cancel this change?", "Warning", "OK", "Cancel", eMessage.Information))
                         {
-                            AppSettings.OAuth_Token = null;
-                            AppSettings.Employee = null;
-
-                            OnDispose();
+                            SignOutAndDispose();
 
                             if (IsCallFromToGo || IsCallFromOtherSaleType)
                             {
@@ -420,10 +414,7 @@ namespace SolroNia.ViewModels
                 {
                     if (await _dialogService.ShowConfirmAsync("Do you want to cancel this change?", "Warning", "OK", "Cancel", eMessage.Information))
                     {
-                        AppSettings.OAuth_Token = null;
-                        AppSettings.Employee = null;
-
-                        OnDispose();
+                        SignOutAndDispose();
 
                         if (IsCallFromToGo || IsCallFromOtherSaleType)
                         {
@@ -438,15 +429,23 @@ namespace SolroNia.ViewModels
                 }
                 else
                 {
-                    AppSettings.OAuth_Token = null;
-                    AppSettings.Employee = null;
-
-                    OnDispose();
+                    SignOutAndDispose();
 
                     await _navigationService.NavigateBackAsync();
 
                 }
             }
+        }
+
+        /// <summary>
+        /// Without RememberMe, leaving the page signs the user out and releases the page.
+        /// </summary>
+        private void SignOutAndDispose()
+        {
+            AppSettings.OAuth_Token = null;
+            AppSettings.Employee = null;
+
+            OnDispose();
         }
 
         private async Task ShowInfoBackToHome()
