@@ -6,6 +6,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using FormsHost;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging;
 using SolroNia.Utility;
 using Xamarin.Forms;
 using Xunit;
@@ -77,6 +80,21 @@ namespace SolroNia.Tests
         public static async Task<WebApplication> StartServerAsync()
         {
             WebApplication server = await PosServer.Server.StartAsync();
+            return server;
+        }
+
+        /// <summary>
+        /// A web server that answers every call with a page that is not JSON, as a failing
+        /// server's error page would.
+        /// </summary>
+        public static async Task<WebApplication> StartErrorPageServerAsync()
+        {
+            var builder = WebApplication.CreateBuilder();
+            builder.WebHost.UseUrls("http://127.0.0.1:0");
+            builder.Logging.ClearProviders();
+            WebApplication server = builder.Build();
+            ((IApplicationBuilder)server).Run(context => context.Response.WriteAsync("<html>Service Unavailable</html>"));
+            await server.StartAsync();
             return server;
         }
 

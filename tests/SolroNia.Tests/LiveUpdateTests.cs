@@ -82,10 +82,9 @@ namespace SolroNia.Tests
             Assert.Equal("6C1E2D3F-AAAA-4BBB-8CCC-000000000123", received.SaleReceiptID);
         }
 
-        [Fact]
-        public async Task ATableTicketPaidElsewhereLeavesTheOpenSalePageEmpty()
+        /// <summary>Table 1's ticket, sent and opened again on the sale page; returns the page's model.</summary>
+        private static SolroNia.ViewModels.SalesViewModel OpenTheSentTableTicket()
         {
-            await using var server = await AppFixture.InstallAndSignInAsync("2222", keepSignedIn: true);
             AppFixture.WaitFor(() => AppSettings.IsConnectedTransferMessage, connected => connected, "the hub connection");
             Host.Run("tap FullService");
             AppFixture.WaitForPage<FullServiceView>();
@@ -103,7 +102,14 @@ namespace SolroNia.Tests
             AppFixture.WaitForPage<SalesView>();
             var sale = (SolroNia.ViewModels.SalesViewModel)Host.CurrentPage.BindingContext;
             AppFixture.WaitFor(() => sale.ListSaleReceiptDetails.Count, count => count == 1, "the ticket's line");
+            return sale;
+        }
 
+        [Fact]
+        public async Task ATableTicketPaidElsewhereLeavesTheOpenSalePageEmpty()
+        {
+            await using var server = await AppFixture.InstallAndSignInAsync("2222", keepSignedIn: true);
+            var sale = OpenTheSentTableTicket();
             var store = server.Services.GetRequiredService<PosStore>();
             var ticket = store.Tickets.Single();
             ticket.Set("TransactionStatusID", "FIN");
@@ -113,6 +119,23 @@ namespace SolroNia.Tests
             Host.Run("wait 1");
             Assert.Null(sale.findReceiptFromRecall);
             Assert.Empty(sale.ListSaleReceiptDetails);
+        }
+
+        [Fact]
+        public async Task ATableTicketLockedByAnotherStationClosesTheOpenSalePage()
+        {
+            await using var server = await AppFixture.InstallAndSignInAsync("2222", keepSignedIn: true);
+            OpenTheSentTableTicket();
+            var store = server.Services.GetRequiredService<PosStore>();
+            var ticket = store.Tickets.Single();
+            ticket.Set("IsOpen", true);
+            ticket.Set("WorkstationID", "00000000-0000-4000-8000-0000000000B2");
+            ticket.Set("WorkstationName", "Bar");
+            store.RaiseReceiptChanged(ticket.TableID, ticket.Id);
+
+            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("is locked by station Bar"), "the warning");
+            Host.Run("answer OK");
+            AppFixture.WaitForPage<FullServiceView>();
         }
     }
 }

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using FormsHost;
 using PosServer.Data;
+using SolroNia.Utility;
 using SolroNia.ViewModels;
 using SolroNia.Views;
 using Xunit;
@@ -98,6 +99,17 @@ namespace SolroNia.Tests
             Assert.Equal(10m, TheTicket(store).PaidAmount);
             Assert.True(TheTicket(store).TotalAmount - TheTicket(store).PaidAmount > 12m);
 
+            // A second card's partial approval is added to what the first one paid.
+            lock (store.Sync)
+            {
+                store.Cards[0].AvailableAmount = 5m;
+            }
+            Host.Run("wait 1");
+            Host.Run("tap Credit Card");
+            WaitForScreen("APPROVED PARTIAL AMOUNT");
+            Assert.Equal(15m, TheTicket(store).PaidAmount);
+            Host.Run("tap Done");
+
             // The rest in cash closes the ticket.
             Host.Run("wait 1");
             Host.Run("tap Cash");
@@ -125,6 +137,77 @@ namespace SolroNia.Tests
             AppFixture.WaitFor(() => sale.ListSaleReceiptDetails.Count, count => count == 0, "an empty ticket");
             Assert.Equal(0m, sale.Total);
             Assert.Equal("FIN", TheTicket(store).Status);
+        }
+
+        [Fact]
+        public async Task DoneAfterCashForADeclinedCardReturnsToANewTicket()
+        {
+            var (server, store) = await PayTwoBurgersAsync(cardFunds: 0m, keepSignedIn: true);
+            await using var _ = server;
+            WaitForScreen("DECLINE");
+            Host.Run("wait 1");
+            Host.Run("tap Cash");
+            WaitForScreen("\"PAID\"");
+            Assert.Equal("FIN", TheTicket(store).Status);
+            Host.Run("wait 1");
+            Host.Run("tap Done");
+
+            AppFixture.WaitForPage<SalesView>();
+            var sale = (SalesViewModel)Host.CurrentPage.BindingContext;
+            AppFixture.WaitFor(() => sale.ListSaleReceiptDetails.Count, count => count == 0, "an empty ticket");
+        }
+
+        [Fact]
+        public async Task ACloseWithoutTipAfterAFailedAdjustSettlesOnlyWhenTheReceiptUpdateIsTaken()
+        {
+            var (server, store) = await PayTwoBurgersAsync();
+            await using var _ = server;
+            WaitForScreen("\"15%\"");
+            Ticket ticket = TheTicket(store);
+            lock (store.Sync)
+            {
+                store.TerminalApprovals.Single().Voided = true;
+            }
+            Host.Run("tap 15%");
+            Host.Run("sign signatureView");
+            Host.Run("wait 1");
+            Host.Run("tap Print Receipt");
+            WaitForScreen("ORIGINAL TRANS NOT FOUND");
+
+            // The store no longer knows the ticket, so the update is refused and the tip error stays.
+            lock (store.Sync)
+            {
+                store.Tickets.Clear();
+            }
+            Host.Run("wait 1");
+            Host.Run("tap Close");
+            AppFixture.WaitFor(() => Host.Dialog, dialog => dialog != null && dialog.Contains("Update Sale Receipt Failed"), "the refusal");
+            Host.Run("answer OK");
+            Assert.DoesNotContain("\"APPROVED\"", Host.Screen());
+
+            lock (store.Sync)
+            {
+                store.Tickets.Add(ticket);
+            }
+            Host.Run("wait 1");
+            Host.Run("tap Close");
+            WaitForScreen("\"APPROVED\"");
+            Assert.Equal("FIN", TheTicket(store).Status);
+        }
+
+        [Fact]
+        public async Task ACardSaleAnsweredByAnErrorPageLeavesThePaymentPageReady()
+        {
+            var (server, store) = await PayTwoBurgersAsync();
+            await using var _ = server;
+            await using var errorPage = await AppFixture.StartErrorPageServerAsync();
+            AppSettings.QOrderServiceAddress = AppFixture.AddressOf(errorPage);
+            var payment = (Payment_SOrderViewModel)Host.CurrentPage.BindingContext;
+
+            // The card sale starts by itself 1.5 s after the page opens.
+            Host.Run("wait 3");
+            AppFixture.WaitFor(() => payment.IsBusy || payment.popupShowCreditCardVisible, busy => !busy, "the payment page");
+            Assert.Empty(store.Tickets);
         }
 
         [Fact]

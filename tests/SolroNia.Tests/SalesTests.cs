@@ -141,6 +141,20 @@ namespace SolroNia.Tests
         }
 
         [Fact]
+        public async Task ASendAnsweredByAnErrorPageGivesTheSendButtonBack()
+        {
+            await using var server = await StartAtSalesAsync("2222");
+            await using var errorPage = await AppFixture.StartErrorPageServerAsync();
+            Host.Run("tap Hamburger");
+            Host.Run("wait 1");
+            AppSettings.QOrderServiceAddress = AppFixture.AddressOf(errorPage);
+
+            Host.Run("tap btnSend");
+            AppFixture.WaitFor(() => Model.ButtonSendVisible && !Model.IsBusy, ready => ready, "the send button");
+            Assert.Single(Model.ListSaleReceiptDetails);
+        }
+
+        [Fact]
         public async Task ARenameWithoutTheRightAndWithoutAnOverrideKeepsTheName()
         {
             await using var server = await StartAtSalesAsync("2222");

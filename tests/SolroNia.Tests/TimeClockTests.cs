@@ -89,9 +89,13 @@ namespace SolroNia.Tests
             Assert.Equal(now, record.Out);
             Assert.Equal(TimeSpan.FromHours(7.5), record.Worked(now));
 
+            var clock = Host.CurrentPage.BindingContext;
             Tap("Print Time Clock Report");
             AppFixture.WaitForPage<MainView>();
             Assert.Contains("TOTAL WORKED 07:30:00", Assert.Single(store.PrintedTexts));
+            // The left screen's header clock no longer asks the server for the time.
+            var timer = (System.Timers.Timer)clock.GetType().GetField("Timer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(clock);
+            Assert.False(timer.Enabled);
         }
 
         [Fact]

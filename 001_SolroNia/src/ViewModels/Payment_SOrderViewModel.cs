@@ -579,10 +579,10 @@ namespace SolroNia.ViewModels
                 {
                     if (paymentMethodID == 2 && transactionDetail != null)
                         rootCurrent.saleReceipts.CurrentCustomerName = transactionDetail.CustomerName;
-                    // On a partial approval, the paid amount is what the card approved less the
-                    // merchant fee, and that fee is booked as the SVC fee paid. Example: 53.00
-                    // approved with a 1.50 fee records 51.50 paid.
-                    rootCurrent.saleReceipts.PaidAmount = _amountFromPay - _merchantFeeTemp;
+                    // On a partial approval, what the card approved less the merchant fee is added
+                    // to the paid amount, and that fee is booked as the SVC fee paid. Example: 53.00
+                    // approved with a 1.50 fee adds 51.50 paid.
+                    rootCurrent.saleReceipts.PaidAmount += _amountFromPay - _merchantFeeTemp;
                     rootCurrent.saleReceipts.SVCFeePaidAmount = _merchantFeeTemp;
                 }
 
@@ -766,48 +766,56 @@ namespace SolroNia.ViewModels
                 IsBusy = true;
                 new Thread(() =>
                   {
-                      // A ticket that was never submitted has no receipt number. It must be
-                      // created as CLO before any payment can update it.
-                      if (string.IsNullOrEmpty(rootCurrent.saleReceipts.SaleReceiptNumber))
+                      try
                       {
-                          rootCurrent.saleReceipts.TransactionStatusID = eTransactionStatus.CLO;
-                          var _dataSet = new DataSet();
-                          InitDatasetForSumit(_dataSet);
-                          // .Result blocks this worker thread, never the UI thread, until the
-                          // service replies.
-                          var _resultSubmit = JsonConvert.DeserializeObject<RootResultReceipt>(ResultSubmit(_dataSet).Result);
-                          if (_resultSubmit == null || (_resultSubmit.ERROR_TABLE != null && _resultSubmit.ERROR_TABLE.Count > 0))
+                          // A ticket that was never submitted has no receipt number. It must be
+                          // created as CLO before any payment can update it.
+                          if (string.IsNullOrEmpty(rootCurrent.saleReceipts.SaleReceiptNumber))
                           {
-                              _dialogService.ShowDialog("Submit Failed", "Warning", "OK", eMessage.Warning);
+                              rootCurrent.saleReceipts.TransactionStatusID = eTransactionStatus.CLO;
+                              var _dataSet = new DataSet();
+                              InitDatasetForSumit(_dataSet);
+                              // .Result blocks this worker thread, never the UI thread, until the
+                              // service replies.
+                              var _resultSubmit = JsonConvert.DeserializeObject<RootResultReceipt>(ResultSubmit(_dataSet).Result);
+                              if (_resultSubmit == null || (_resultSubmit.ERROR_TABLE != null && _resultSubmit.ERROR_TABLE.Count > 0))
+                              {
+                                  _dialogService.ShowDialog("Submit Failed", "Warning", "OK", eMessage.Warning);
+                                  IsBusy = false;
+                                  return;
+                              }
+                              // The new receipt id and number are copied back into rootCurrent,
+                              // because the payment update that follows needs them.
+                              if (_resultSubmit.ID != null && _resultSubmit.ID.Count > 0)
+                              {
+                                  SaleReceiptID = _resultSubmit.ID[0].saleID;
+                                  SaleReceiptNumber = _resultSubmit.ID[0].ReceiptNum;
+                                  rootCurrent.saleReceipts.SaleReceiptID = SaleReceiptID;
+                                  rootCurrent.saleReceipts.SaleReceiptNumber = SaleReceiptNumber;
+                              }
+                          }
+                          var dataSet = new DataSet();
+                          InitDatasetForPayment(rootCurrent, dataSet, 1);
+                          var resultTransactionCashUpdate = JsonConvert.DeserializeObject<RootResultReceipt>(ResultPaymentUpdateReceipt(dataSet).Result);
+
+                          if (resultTransactionCashUpdate == null ||
+                              (resultTransactionCashUpdate != null
+                              && resultTransactionCashUpdate.ERROR_TABLE != null
+                              && resultTransactionCashUpdate.ERROR_TABLE.Count > 0))
+                          {
                               IsBusy = false;
+                              _dialogService.ShowDialog("Cash Failed", "Warning", "OK", eMessage.Warning);
                               return;
                           }
-                          // The new receipt id and number are copied back into rootCurrent,
-                          // because the payment update that follows needs them.
-                          if (_resultSubmit.ID != null && _resultSubmit.ID.Count > 0)
+                          else
                           {
-                              SaleReceiptID = _resultSubmit.ID[0].saleID;
-                              SaleReceiptNumber = _resultSubmit.ID[0].ReceiptNum;
-                              rootCurrent.saleReceipts.SaleReceiptID = SaleReceiptID;
-                              rootCurrent.saleReceipts.SaleReceiptNumber = SaleReceiptNumber;
+                              _paySuccess = true;
+                              popupShowInforCash_CCMobileVisible = true;
                           }
                       }
-                      var dataSet = new DataSet();
-                      InitDatasetForPayment(rootCurrent, dataSet, 1);
-                      var resultTransactionCashUpdate = JsonConvert.DeserializeObject<RootResultReceipt>(ResultPaymentUpdateReceipt(dataSet).Result);
-
-                      if (resultTransactionCashUpdate == null ||
-                          (resultTransactionCashUpdate != null
-                          && resultTransactionCashUpdate.ERROR_TABLE != null
-                          && resultTransactionCashUpdate.ERROR_TABLE.Count > 0))
+                      catch (Exception ex)
                       {
-                          IsBusy = false;
-                          _dialogService.ShowDialog("Cash Failed", "Warning", "OK", eMessage.Warning);
-                          return;
-                      }
-                      else
-                      {
-                          popupShowInforCash_CCMobileVisible = true;
+                          MireTraOderLogger.Error("Cash on PaymentViewModel", ex);
                       }
 
                       Device.BeginInvokeOnMainThread(async () =>
@@ -854,197 +862,85 @@ namespace SolroNia.ViewModels
                 IsBusy = true;
                 new Thread(() =>
                 {
-                    // The payment service is probed with short timeouts before anything is
-                    // written, so an unreachable service stops the charge before a receipt is
-                    // created.
-                    if (!AppSettings.ServiceExists(string.Format(AppSettings.UrlPaymentService, AppSettings.QOrderPaymentServiceAddress), 4000, 2000, 2000))
+                    try
                     {
-                        popupShowCreditCardVisible = false;
-                        _dialogService.ShowDialog("Can not process payment service.", "Warning", "OK", eMessage.Warning);
-                        IsBusy = false;
-                        return;
-                    }
-
-                    if (string.IsNullOrEmpty(rootCurrent.saleReceipts.SaleReceiptNumber))
-                    {
-                        rootCurrent.saleReceipts.TransactionStatusID = eTransactionStatus.CLO;
-                        var _dataSet = new DataSet();
-                        InitDatasetForSumit(_dataSet);
-                        var _resultSubmit = JsonConvert.DeserializeObject<RootResultReceipt>(ResultSubmit(_dataSet).Result);
-                        if (_resultSubmit == null || (_resultSubmit.ERROR_TABLE != null && _resultSubmit.ERROR_TABLE.Count > 0))
+                        // The payment service is probed with short timeouts before anything is
+                        // written, so an unreachable service stops the charge before a receipt is
+                        // created.
+                        if (!AppSettings.ServiceExists(string.Format(AppSettings.UrlPaymentService, AppSettings.QOrderPaymentServiceAddress), 4000, 2000, 2000))
                         {
                             popupShowCreditCardVisible = false;
-                            _dialogService.ShowDialog("Submit Failed", "Warning", "OK", eMessage.Warning);
+                            _dialogService.ShowDialog("Can not process payment service.", "Warning", "OK", eMessage.Warning);
                             IsBusy = false;
                             return;
                         }
-                        if (_resultSubmit.ID != null && _resultSubmit.ID.Count > 0)
-                        {
-                            SaleReceiptID = _resultSubmit.ID[0].saleID;
-                            SaleReceiptNumber = _resultSubmit.ID[0].ReceiptNum;
-                            IsCreateReceiptOnPayment = true;
-                            rootCurrent.saleReceipts.SaleReceiptID = SaleReceiptID;
-                            rootCurrent.saleReceipts.SaleReceiptNumber = SaleReceiptNumber;
-                        }
-                    }
 
-                    var dataSet = new System.Data.DataSet();
-                    var resultPaymentCreditCard = new RootResultPaymentCreditCard();
-                    if (string.IsNullOrEmpty(SaleReceiptID))
-                    {
-                        SaleReceiptID = rootCurrent.saleReceipts.SaleReceiptID;
-                    }
-                    // An existing RefNo is reused, so every retry for this ticket sends the same
-                    // reference. A duplicate reply can then be matched to this ticket below.
-                    if (!string.IsNullOrEmpty(rootCurrent.saleReceipts.RefNo))
-                    {
-                        RefNo = rootCurrent.saleReceipts.RefNo;
-                    }
-                    else
-                    {
-                        // The first card try creates the RefNo and saves it to the receipt right
-                        // away, so it is still there after a retry or a reload.
-                        RefNo = System.DateTime.Now.ToString("HHmmssff");
-                        receiptService.UpdateRefNoSaleReceipt(SaleReceiptID, RefNo);
-                    }
-                    dataSet = new System.Data.DataSet();
-                    InitDatasetForCreditCard(dataSet);
-                    resultPaymentCreditCard = JsonConvert.DeserializeObject<RootResultPaymentCreditCard>(Task_PaymentCreditCard(dataSet).Result);
-
-                    if (resultPaymentCreditCard != null && resultPaymentCreditCard.TransactionDetail != null && resultPaymentCreditCard.TransactionDetail.Count > 0)
-                    {
-                        var _transactionDetail = resultPaymentCreditCard.TransactionDetail[0];
-                        CustomerName = _transactionDetail.CustomerName;
-                        rootCurrent.AuthorCode = _transactionDetail.AuthCode;
-                        // "4444" is the communication failure code from the terminal service. The
-                        // alert offers a retry, which calls back into SaveCreditCard.
-                        if (_transactionDetail.ReturnCode == "4444")
+                        if (string.IsNullOrEmpty(rootCurrent.saleReceipts.SaleReceiptNumber))
                         {
-                            IsBusy = false;
-                            TitleInforError = "Communication Error";
-                            SubTitleInforError = "";
-                            DescriptionInforError = "Please turn on or check ethernet cable / wifi on the credit card terminal";
-                            CancelBtnAlert = "Cancel";
-                            OKBtnAlert = "Retry";
-                            ShowAndHideFullScreenAlert(true, eMessage.Error);
-                        }
-                        else if (_transactionDetail.ReturnCode == "000000")
-                        {
-                            dataSet = new System.Data.DataSet();
-                            InitDataset_CreditCard_ForMerchant_TransactionDetail(dataSet, _transactionDetail);
-                            var _resultAddTransactionDetail = JsonConvert.DeserializeObject<RootResultMerchant>(Task_Save_TransactionDetail(dataSet).Result);
-                            if (_resultAddTransactionDetail != null && _resultAddTransactionDetail.TransactionDetails != null && _resultAddTransactionDetail.TransactionDetails.Count > 0)
+                            rootCurrent.saleReceipts.TransactionStatusID = eTransactionStatus.CLO;
+                            var _dataSet = new DataSet();
+                            InitDatasetForSumit(_dataSet);
+                            var _resultSubmit = JsonConvert.DeserializeObject<RootResultReceipt>(ResultSubmit(_dataSet).Result);
+                            if (_resultSubmit == null || (_resultSubmit.ERROR_TABLE != null && _resultSubmit.ERROR_TABLE.Count > 0))
                             {
-                                _transactionDetail = _resultAddTransactionDetail.TransactionDetails[0];
-                                if (transactionDetailCurrent != null)
-                                    transactionDetailCurrent.Number = _transactionDetail.Number;
-                                transactionCurrent = _transactionDetail;
-                                // An approval below the card balance is a partial approval. The
-                                // ticket is saved as OPER with the approved amount and the partial
-                                // amount dialog is shown; the tip screen is not.
-                                if (Math.Round(BlanceDueByCredit - (_transactionDetail.AuthorizeAmount ?? 0), 2, MidpointRounding.AwayFromZero) > 0)
-                                {
-                                    dataSet = new System.Data.DataSet();
-                                    InitDatasetForPayment(rootCurrent, dataSet, 2, eTransactionStatus.OPER, _transactionDetail);
-                                    var resultTransactionCardUpdate = JsonConvert.DeserializeObject<RootResultReceipt>(ResultPaymentUpdateReceipt(dataSet).Result);
-                                    if (resultTransactionCardUpdate != null &&
-                                    (resultTransactionCardUpdate.ERROR_TABLE == null || resultTransactionCardUpdate.ERROR_TABLE.Count == 0))
-                                    {
-                                        TotalFinalAmount = Math.Round(_transactionDetail.AuthorizeAmount ?? 0, 2, MidpointRounding.AwayFromZero);
-                                        popupShowTipPerCentVisible = false;
-                                        popupShowTipVisible = false;
-                                        popupShowSignaturePadVisible = false;
-                                        TitleInforError = "APPROVED PARTIAL AMOUNT";
-                                        DescriptionInforError = $"Total is {TotalFinalTotal.ToString("n2")} but the card don't have enough fund. Only approved for {(_transactionDetail.AuthorizeAmount ?? 0).ToString("n2")}";
-                                        popupShowApprovedPartialAmountVisible = true;
-                                        _paySuccess = true;
-                                        PrintSale_Customer_Store();
-                                    }
-                                    else
-                                    {
-                                        // If the update fails, this signs in again, reloads the
-                                        // receipt from the store and tries the same OPER update
-                                        // once more. Only a second failure shows the error.
-                                        AppSettings.AutoLoginAgain(AppSettings.Employee?.EmployeeCode.ToString());
-                                        dataSet = new System.Data.DataSet();
-                                        InitAgainReceipt();
-                                        InitDatasetForPayment(rootCurrent, dataSet, 2, eTransactionStatus.OPER, _transactionDetail);
-                                        resultTransactionCardUpdate = JsonConvert.DeserializeObject<RootResultReceipt>(ResultPaymentUpdateReceipt(dataSet).Result);
-                                        if (resultTransactionCardUpdate != null &&
-                                        (resultTransactionCardUpdate.ERROR_TABLE == null || resultTransactionCardUpdate.ERROR_TABLE.Count == 0))
-                                        {
-                                            TotalFinalAmount = Math.Round(_transactionDetail.Amount ?? 0, 2, MidpointRounding.AwayFromZero);
-                                            popupShowTipPerCentVisible = false;
-                                            popupShowTipVisible = false;
-                                            popupShowSignaturePadVisible = false;
-                                            TitleInforError = "APPROVED PARTIAL AMOUNT";
-                                            DescriptionInforError = $"Total is {TotalFinalTotal} but the card don't have enough fund. Only approved for {_transactionDetail.Amount}";
-                                            popupShowApprovedPartialAmountVisible = true;
-                                            _paySuccess = true;
-                                            PrintSale_Customer_Store();
-                                        }
-                                        else
-                                        {
-                                            TitleInforError = "Update Sale Receipt Failed #: " + (string.IsNullOrEmpty(SaleReceiptNumber) ? "xxxxxx" : SaleReceiptNumber.PadLeft(6, '0'));
-                                            DescriptionInforError = $"{_transactionDetail.TenderType} - {_transactionDetail.CardNumber} - {_transactionDetail.Description} - {_transactionDetail.Total}";
-                                            popupShowCreditWaitingVisible = false;
-                                            popupShowInforErrorVisible = true;
-                                            IsBusy = false;
-                                            return;
-                                        }
-                                    }
-                                }
-                                else
-                                {
-                                    // A full approval goes on to the tip choice. The receipt is
-                                    // settled later, in SaveTipAsync or CloseTip.
-                                    popupShowTipPerCentVisible = true;
-                                }
+                                popupShowCreditCardVisible = false;
+                                _dialogService.ShowDialog("Submit Failed", "Warning", "OK", eMessage.Warning);
+                                IsBusy = false;
+                                return;
                             }
-                            else
+                            if (_resultSubmit.ID != null && _resultSubmit.ID.Count > 0)
+                            {
+                                SaleReceiptID = _resultSubmit.ID[0].saleID;
+                                SaleReceiptNumber = _resultSubmit.ID[0].ReceiptNum;
+                                IsCreateReceiptOnPayment = true;
+                                rootCurrent.saleReceipts.SaleReceiptID = SaleReceiptID;
+                                rootCurrent.saleReceipts.SaleReceiptNumber = SaleReceiptNumber;
+                            }
+                        }
+
+                        var dataSet = new System.Data.DataSet();
+                        var resultPaymentCreditCard = new RootResultPaymentCreditCard();
+                        if (string.IsNullOrEmpty(SaleReceiptID))
+                        {
+                            SaleReceiptID = rootCurrent.saleReceipts.SaleReceiptID;
+                        }
+                        // An existing RefNo is reused, so every retry for this ticket sends the same
+                        // reference. A duplicate reply can then be matched to this ticket below.
+                        if (!string.IsNullOrEmpty(rootCurrent.saleReceipts.RefNo))
+                        {
+                            RefNo = rootCurrent.saleReceipts.RefNo;
+                        }
+                        else
+                        {
+                            // The first card try creates the RefNo and saves it to the receipt right
+                            // away, so it is still there after a retry or a reload.
+                            RefNo = System.DateTime.Now.ToString("HHmmssff");
+                            receiptService.UpdateRefNoSaleReceipt(SaleReceiptID, RefNo);
+                        }
+                        dataSet = new System.Data.DataSet();
+                        InitDatasetForCreditCard(dataSet);
+                        resultPaymentCreditCard = JsonConvert.DeserializeObject<RootResultPaymentCreditCard>(Task_PaymentCreditCard(dataSet).Result);
+
+                        if (resultPaymentCreditCard != null && resultPaymentCreditCard.TransactionDetail != null && resultPaymentCreditCard.TransactionDetail.Count > 0)
+                        {
+                            var _transactionDetail = resultPaymentCreditCard.TransactionDetail[0];
+                            CustomerName = _transactionDetail.CustomerName;
+                            rootCurrent.AuthorCode = _transactionDetail.AuthCode;
+                            // "4444" is the communication failure code from the terminal service. The
+                            // alert offers a retry, which calls back into SaveCreditCard.
+                            if (_transactionDetail.ReturnCode == "4444")
                             {
                                 IsBusy = false;
-                                TitleInforError = "Can not to save transaction detail on database";
-                                popupShowInforErrorVisible = true;
-                            }
-                        }
-                        else if (_transactionDetail.ReturnCode.ToUpper() == "ERROR")
-                        {
-                            TitleInforError = "Error";
-                            SubTitleInforError = "";
-                            // The exact POSLINK connect message gets the cable and wifi hint. A
-                            // plain "CONNECT ERROR" only reloads the workstation and shows no
-                            // alert.
-                            if (_transactionDetail.TextResponse.Equals("POSLINK COMMUNICATION ERROR: CONNECT ERROR"))
-                            {
+                                TitleInforError = "Communication Error";
+                                SubTitleInforError = "";
                                 DescriptionInforError = "Please turn on or check ethernet cable / wifi on the credit card terminal";
                                 CancelBtnAlert = "Cancel";
                                 OKBtnAlert = "Retry";
                                 ShowAndHideFullScreenAlert(true, eMessage.Error);
                             }
-                            else if (_transactionDetail.TextResponse == "CONNECT ERROR")
-                            {
-                                AppSettings.InitAgainWorkstaion();
-                            }
-                            else
-                            {
-                                DescriptionInforError = _transactionDetail.TextResponse;
-                                CancelBtnAlert = "Cancel";
-                                OKBtnAlert = "Retry";
-                                ShowAndHideFullScreenAlert(true, eMessage.Error);
-                            }
-                        }
-                        else if (_transactionDetail.ReturnCode.ToUpper() == "100011")// Duplicate transaction from previous attempt
-                        {
-                            //process payment from previous attempt
-                            if (RefNo == _transactionDetail.InvNum)
+                            else if (_transactionDetail.ReturnCode == "000000")
                             {
                                 dataSet = new System.Data.DataSet();
-                                _transactionDetail.ReturnCode = "000000";
-                                _transactionDetail.TextResponse = "OK";
-                                _transactionDetail.Result = "Approved";
-                                _transactionDetail.Description = "Success";
-                                _transactionDetail.TranStatus = "ACTIVE";
                                 InitDataset_CreditCard_ForMerchant_TransactionDetail(dataSet, _transactionDetail);
                                 var _resultAddTransactionDetail = JsonConvert.DeserializeObject<RootResultMerchant>(Task_Save_TransactionDetail(dataSet).Result);
                                 if (_resultAddTransactionDetail != null && _resultAddTransactionDetail.TransactionDetails != null && _resultAddTransactionDetail.TransactionDetails.Count > 0)
@@ -1053,9 +949,67 @@ namespace SolroNia.ViewModels
                                     if (transactionDetailCurrent != null)
                                         transactionDetailCurrent.Number = _transactionDetail.Number;
                                     transactionCurrent = _transactionDetail;
-                                    ApprovedPrevious = "*Transaction was approved from previous attempt";
-
-                                    popupShowTipPerCentVisible = true;
+                                    // An approval below the card balance is a partial approval. The
+                                    // ticket is saved as OPER with the approved amount and the partial
+                                    // amount dialog is shown; the tip screen is not.
+                                    if (Math.Round(BlanceDueByCredit - (_transactionDetail.AuthorizeAmount ?? 0), 2, MidpointRounding.AwayFromZero) > 0)
+                                    {
+                                        dataSet = new System.Data.DataSet();
+                                        InitDatasetForPayment(rootCurrent, dataSet, 2, eTransactionStatus.OPER, _transactionDetail);
+                                        var resultTransactionCardUpdate = JsonConvert.DeserializeObject<RootResultReceipt>(ResultPaymentUpdateReceipt(dataSet).Result);
+                                        if (resultTransactionCardUpdate != null &&
+                                        (resultTransactionCardUpdate.ERROR_TABLE == null || resultTransactionCardUpdate.ERROR_TABLE.Count == 0))
+                                        {
+                                            TotalFinalAmount = Math.Round(_transactionDetail.AuthorizeAmount ?? 0, 2, MidpointRounding.AwayFromZero);
+                                            popupShowTipPerCentVisible = false;
+                                            popupShowTipVisible = false;
+                                            popupShowSignaturePadVisible = false;
+                                            TitleInforError = "APPROVED PARTIAL AMOUNT";
+                                            DescriptionInforError = $"Total is {TotalFinalTotal.ToString("n2")} but the card don't have enough fund. Only approved for {(_transactionDetail.AuthorizeAmount ?? 0).ToString("n2")}";
+                                            popupShowApprovedPartialAmountVisible = true;
+                                            _paySuccess = true;
+                                            PrintSale_Customer_Store();
+                                        }
+                                        else
+                                        {
+                                            // If the update fails, this signs in again, reloads the
+                                            // receipt from the store and tries the same OPER update
+                                            // once more. Only a second failure shows the error.
+                                            AppSettings.AutoLoginAgain(AppSettings.Employee?.EmployeeCode.ToString());
+                                            dataSet = new System.Data.DataSet();
+                                            InitAgainReceipt();
+                                            InitDatasetForPayment(rootCurrent, dataSet, 2, eTransactionStatus.OPER, _transactionDetail);
+                                            resultTransactionCardUpdate = JsonConvert.DeserializeObject<RootResultReceipt>(ResultPaymentUpdateReceipt(dataSet).Result);
+                                            if (resultTransactionCardUpdate != null &&
+                                            (resultTransactionCardUpdate.ERROR_TABLE == null || resultTransactionCardUpdate.ERROR_TABLE.Count == 0))
+                                            {
+                                                TotalFinalAmount = Math.Round(_transactionDetail.Amount ?? 0, 2, MidpointRounding.AwayFromZero);
+                                                popupShowTipPerCentVisible = false;
+                                                popupShowTipVisible = false;
+                                                popupShowSignaturePadVisible = false;
+                                                TitleInforError = "APPROVED PARTIAL AMOUNT";
+                                                DescriptionInforError = $"Total is {TotalFinalTotal} but the card don't have enough fund. Only approved for {_transactionDetail.Amount}";
+                                                popupShowApprovedPartialAmountVisible = true;
+                                                _paySuccess = true;
+                                                PrintSale_Customer_Store();
+                                            }
+                                            else
+                                            {
+                                                TitleInforError = "Update Sale Receipt Failed #: " + (string.IsNullOrEmpty(SaleReceiptNumber) ? "xxxxxx" : SaleReceiptNumber.PadLeft(6, '0'));
+                                                DescriptionInforError = $"{_transactionDetail.TenderType} - {_transactionDetail.CardNumber} - {_transactionDetail.Description} - {_transactionDetail.Total}";
+                                                popupShowCreditWaitingVisible = false;
+                                                popupShowInforErrorVisible = true;
+                                                IsBusy = false;
+                                                return;
+                                            }
+                                        }
+                                    }
+                                    else
+                                    {
+                                        // A full approval goes on to the tip choice. The receipt is
+                                        // settled later, in SaveTipAsync or CloseTip.
+                                        popupShowTipPerCentVisible = true;
+                                    }
                                 }
                                 else
                                 {
@@ -1064,70 +1018,133 @@ namespace SolroNia.ViewModels
                                     popupShowInforErrorVisible = true;
                                 }
                             }
-                            else//process duplicate
+                            else if (_transactionDetail.ReturnCode.ToUpper() == "ERROR")
                             {
-                                IsBusy = false;
-                                // An unrelated duplicate asks the user first, unless the ticket is
-                                // already forced or the duplicate check is off. In those cases it
-                                // is resent as forced right away.
-                                if (!ForcedDuplicate && AppSettings.CheckDuplicateTransactions)
+                                TitleInforError = "Error";
+                                SubTitleInforError = "";
+                                // The exact POSLINK connect message gets the cable and wifi hint. A
+                                // plain "CONNECT ERROR" only reloads the workstation and shows no
+                                // alert.
+                                if (_transactionDetail.TextResponse.Equals("POSLINK COMMUNICATION ERROR: CONNECT ERROR"))
                                 {
-                                    TitleInforError = "Duplicate?";
-                                    SubTitleInforError = "";
-                                    DescriptionInforError = $"This card was previously charged for the same amount of {TotalFinalAmount:C}";
-                                    CancelBtnAlert = "Stop";
-                                    OKBtnAlert = $"Continue to charge {TotalFinalAmount.ToString("C", System.Globalization.CultureInfo.DefaultThreadCurrentCulture)}";
-                                    ShowAndHideFullScreenAlert(true, eMessage.Warning);
-                                }
-                                else
-                                {
-                                    Forced(null);
-                                }
-                            }
-
-                        }
-                        else
-                        {
-                            // "100002" closes the payment screen and sends no alert.
-                            if (_transactionDetail.ReturnCode == "100002")
-                            {
-                                Device.BeginInvokeOnMainThread(() =>
-                                {
-                                    Back(null);
-                                });
-                                return;
-                            }
-                            else
-                            {
-                                if (_transactionDetail.TextResponse.Equals("TIMEOUT"))
-                                {
-                                    TitleInforError = "Timeout Expire";
-                                    SubTitleInforError = "";
-                                    DescriptionInforError = $"This processing of credit card terminal is timeout.\n Do you want to continue with the amount {TotalFinalAmount:C}?";
+                                    DescriptionInforError = "Please turn on or check ethernet cable / wifi on the credit card terminal";
                                     CancelBtnAlert = "Cancel";
-                                    OKBtnAlert = "Continue";
-                                    ShowAndHideFullScreenAlert(true, eMessage.Warning);
+                                    OKBtnAlert = "Retry";
+                                    ShowAndHideFullScreenAlert(true, eMessage.Error);
+                                }
+                                else if (_transactionDetail.TextResponse == "CONNECT ERROR")
+                                {
+                                    AppSettings.InitAgainWorkstaion();
                                 }
                                 else
                                 {
-                                    TitleInforError = _transactionDetail.TextResponse;
-                                    SubTitleInforError = "";
-                                    DescriptionInforError = $"Unable to process credit card with the amount {TotalFinalAmount:C}.\n Do you want try again?";
-                                    CancelBtnAlert = "Stop";
-                                    OKBtnAlert = $"Continue to charge {TotalFinalAmount.ToString("C", System.Globalization.CultureInfo.DefaultThreadCurrentCulture)}";
+                                    DescriptionInforError = _transactionDetail.TextResponse;
+                                    CancelBtnAlert = "Cancel";
+                                    OKBtnAlert = "Retry";
                                     ShowAndHideFullScreenAlert(true, eMessage.Error);
                                 }
                             }
+                            else if (_transactionDetail.ReturnCode.ToUpper() == "100011")// Duplicate transaction from previous attempt
+                            {
+                                //process payment from previous attempt
+                                if (RefNo == _transactionDetail.InvNum)
+                                {
+                                    dataSet = new System.Data.DataSet();
+                                    _transactionDetail.ReturnCode = "000000";
+                                    _transactionDetail.TextResponse = "OK";
+                                    _transactionDetail.Result = "Approved";
+                                    _transactionDetail.Description = "Success";
+                                    _transactionDetail.TranStatus = "ACTIVE";
+                                    InitDataset_CreditCard_ForMerchant_TransactionDetail(dataSet, _transactionDetail);
+                                    var _resultAddTransactionDetail = JsonConvert.DeserializeObject<RootResultMerchant>(Task_Save_TransactionDetail(dataSet).Result);
+                                    if (_resultAddTransactionDetail != null && _resultAddTransactionDetail.TransactionDetails != null && _resultAddTransactionDetail.TransactionDetails.Count > 0)
+                                    {
+                                        _transactionDetail = _resultAddTransactionDetail.TransactionDetails[0];
+                                        if (transactionDetailCurrent != null)
+                                            transactionDetailCurrent.Number = _transactionDetail.Number;
+                                        transactionCurrent = _transactionDetail;
+                                        ApprovedPrevious = "*Transaction was approved from previous attempt";
+
+                                        popupShowTipPerCentVisible = true;
+                                    }
+                                    else
+                                    {
+                                        IsBusy = false;
+                                        TitleInforError = "Can not to save transaction detail on database";
+                                        popupShowInforErrorVisible = true;
+                                    }
+                                }
+                                else//process duplicate
+                                {
+                                    IsBusy = false;
+                                    // An unrelated duplicate asks the user first, unless the ticket is
+                                    // already forced or the duplicate check is off. In those cases it
+                                    // is resent as forced right away.
+                                    if (!ForcedDuplicate && AppSettings.CheckDuplicateTransactions)
+                                    {
+                                        TitleInforError = "Duplicate?";
+                                        SubTitleInforError = "";
+                                        DescriptionInforError = $"This card was previously charged for the same amount of {TotalFinalAmount:C}";
+                                        CancelBtnAlert = "Stop";
+                                        OKBtnAlert = $"Continue to charge {TotalFinalAmount.ToString("C", System.Globalization.CultureInfo.DefaultThreadCurrentCulture)}";
+                                        ShowAndHideFullScreenAlert(true, eMessage.Warning);
+                                    }
+                                    else
+                                    {
+                                        Forced(null);
+                                        // The forced charge clears the busy flag and popups itself.
+                                        return;
+                                    }
+                                }
+
+                            }
+                            else
+                            {
+                                // "100002" closes the payment screen and sends no alert.
+                                if (_transactionDetail.ReturnCode == "100002")
+                                {
+                                    Device.BeginInvokeOnMainThread(() =>
+                                    {
+                                        Back(null);
+                                    });
+                                    return;
+                                }
+                                else
+                                {
+                                    if (_transactionDetail.TextResponse.Equals("TIMEOUT"))
+                                    {
+                                        TitleInforError = "Timeout Expire";
+                                        SubTitleInforError = "";
+                                        DescriptionInforError = $"This processing of credit card terminal is timeout.\n Do you want to continue with the amount {TotalFinalAmount:C}?";
+                                        CancelBtnAlert = "Cancel";
+                                        OKBtnAlert = "Continue";
+                                        ShowAndHideFullScreenAlert(true, eMessage.Warning);
+                                    }
+                                    else
+                                    {
+                                        TitleInforError = _transactionDetail.TextResponse;
+                                        SubTitleInforError = "";
+                                        DescriptionInforError = $"Unable to process credit card with the amount {TotalFinalAmount:C}.\n Do you want try again?";
+                                        CancelBtnAlert = "Stop";
+                                        OKBtnAlert = $"Continue to charge {TotalFinalAmount.ToString("C", System.Globalization.CultureInfo.DefaultThreadCurrentCulture)}";
+                                        ShowAndHideFullScreenAlert(true, eMessage.Error);
+                                    }
+                                }
+                            }
+                        }
+                        else
+                        {
+                            TitleInforError = "Technical Problem";
+                            SubTitleInforError = "";
+                            DescriptionInforError = $"Unable to process credit card with the amount {TotalFinalAmount:C} due to a technical problem.\n Please run diagnose and try again later";
+                            CancelBtnAlert = "Cancel";
+                            OKBtnAlert = "Diagnose and fix problems";
+                            ShowAndHideFullScreenAlert(true, eMessage.Error);
                         }
                     }
-                    else
+                    catch (Exception ex)
                     {
-                        TitleInforError = "Technical Problem";
-                        SubTitleInforError = "";
-                        DescriptionInforError = $"Unable to process credit card with the amount {TotalFinalAmount:C} due to a technical problem.\n Please run diagnose and try again later";
-                        CancelBtnAlert = "Cancel";
-                        OKBtnAlert = "Diagnose and fix problems";
-                        ShowAndHideFullScreenAlert(true, eMessage.Error);
+                        MireTraOderLogger.Error("Credit Card on PaymentViewModel", ex);
                     }
                     // Every path that does not return early ends here and clears the busy flag and
                     // the waiting popups on the main thread.
@@ -1356,41 +1373,49 @@ namespace SolroNia.ViewModels
                 IsBusy = true;
                 new Thread(() =>
                 {
-                    if (string.IsNullOrEmpty(rootCurrent.saleReceipts.SaleReceiptNumber))
+                    try
                     {
-                        rootCurrent.saleReceipts.TransactionStatusID = eTransactionStatus.CLO;
-                        var _dataSet = new DataSet();
-                        InitDatasetForSumit(_dataSet);
-                        var _resultSubmit = JsonConvert.DeserializeObject<RootResultReceipt>(ResultSubmit(_dataSet).Result);
-                        if (_resultSubmit == null || (_resultSubmit.ERROR_TABLE != null && _resultSubmit.ERROR_TABLE.Count > 0))
+                        if (string.IsNullOrEmpty(rootCurrent.saleReceipts.SaleReceiptNumber))
+                        {
+                            rootCurrent.saleReceipts.TransactionStatusID = eTransactionStatus.CLO;
+                            var _dataSet = new DataSet();
+                            InitDatasetForSumit(_dataSet);
+                            var _resultSubmit = JsonConvert.DeserializeObject<RootResultReceipt>(ResultSubmit(_dataSet).Result);
+                            if (_resultSubmit == null || (_resultSubmit.ERROR_TABLE != null && _resultSubmit.ERROR_TABLE.Count > 0))
+                            {
+                                IsBusy = false;
+                                _dialogService.ShowDialog("Submit Failed", "Warning", "OK", eMessage.Warning);
+                                return;
+                            }
+                            if (_resultSubmit.ID != null && _resultSubmit.ID.Count > 0)
+                            {
+                                SaleReceiptID = _resultSubmit.ID[0].saleID;
+                                SaleReceiptNumber = _resultSubmit.ID[0].ReceiptNum;
+                                rootCurrent.saleReceipts.SaleReceiptID = SaleReceiptID;
+                                rootCurrent.saleReceipts.SaleReceiptNumber = SaleReceiptNumber;
+                            }
+                        }
+                        var dataSet = new DataSet();
+                        InitDatasetForPayment(rootCurrent, dataSet, 4);
+                        var resultTransactionCashUpdate = JsonConvert.DeserializeObject<RootResultReceipt>(ResultPaymentUpdateReceipt(dataSet).Result);
+
+                        if (resultTransactionCashUpdate == null ||
+                            (resultTransactionCashUpdate != null
+                            && resultTransactionCashUpdate.ERROR_TABLE != null
+                            && resultTransactionCashUpdate.ERROR_TABLE.Count > 0))
                         {
                             IsBusy = false;
-                            _dialogService.ShowDialog("Submit Failed", "Warning", "OK", eMessage.Warning);
-                            return;
+                            _dialogService.ShowDialog("CCMobile Failed", "Warning", "OK", eMessage.Warning);
                         }
-                        if (_resultSubmit.ID != null && _resultSubmit.ID.Count > 0)
+                        else
                         {
-                            SaleReceiptID = _resultSubmit.ID[0].saleID;
-                            SaleReceiptNumber = _resultSubmit.ID[0].ReceiptNum;
-                            rootCurrent.saleReceipts.SaleReceiptID = SaleReceiptID;
-                            rootCurrent.saleReceipts.SaleReceiptNumber = SaleReceiptNumber;
+                            _paySuccess = true;
+                            popupShowInforCash_CCMobileVisible = true;
                         }
                     }
-                    var dataSet = new DataSet();
-                    InitDatasetForPayment(rootCurrent, dataSet, 4);
-                    var resultTransactionCashUpdate = JsonConvert.DeserializeObject<RootResultReceipt>(ResultPaymentUpdateReceipt(dataSet).Result);
-
-                    if (resultTransactionCashUpdate == null ||
-                        (resultTransactionCashUpdate != null
-                        && resultTransactionCashUpdate.ERROR_TABLE != null
-                        && resultTransactionCashUpdate.ERROR_TABLE.Count > 0))
+                    catch (Exception ex)
                     {
-                        IsBusy = false;
-                        _dialogService.ShowDialog("CCMobile Failed", "Warning", "OK", eMessage.Warning);
-                    }
-                    else
-                    {
-                        popupShowInforCash_CCMobileVisible = true;
+                        MireTraOderLogger.Error("CCMobile on PaymentViewModel", ex);
                     }
 
                     Device.BeginInvokeOnMainThread(async () =>
@@ -1536,10 +1561,10 @@ namespace SolroNia.ViewModels
         /// Save On From InforTIPError
         /// </summary>
         /// <param name="obj"></param>
-        private void CloseTip(object obj)
+        private async void CloseTip(object obj)
         {
             // Finishes the card payment with no tip after a tip adjust failed, settling the ticket
-            // as FIN on the sale already approved. The update reply is not checked.
+            // as FIN on the sale already approved. A refused update keeps the tip error open.
             if (AppSettings.CheckIsOpened_DoubleClick()) return;
             if (IsBusy) return;
             IsBusy = true;
@@ -1549,7 +1574,13 @@ namespace SolroNia.ViewModels
                 var dataSet = new System.Data.DataSet();
                 TotalFinalAmount = BlanceDueByCredit;
                 InitDatasetForPayment(rootCurrent, dataSet, 2, eTransactionStatus.FIN, transactionCurrent); //Add 26/09/2020
-                _ = ResultPaymentUpdateReceipt(dataSet).Result;
+                var resultTipUpdate = JsonConvert.DeserializeObject<RootResultReceipt>(await ResultPaymentUpdateReceipt(dataSet));
+                if (resultTipUpdate == null || (resultTipUpdate.ERROR_TABLE != null && resultTipUpdate.ERROR_TABLE.Count > 0))
+                {
+                    IsBusy = false;
+                    _dialogService.ShowDialog("Update Sale Receipt Failed", "Warning", "OK", eMessage.Warning);
+                    return;
+                }
 
                 _paySuccess = true;
                 IsBusy = false;
@@ -1558,14 +1589,14 @@ namespace SolroNia.ViewModels
                 {
                     PrintSale_Customer_Receipt();
                 }
+                popupShowInforCreditCardVisible = true;
             }
             catch (Exception ex)
             {
                 _paySuccess = false;
+                IsBusy = false;
                 MireTraOderLogger.Error("CloseTip On Payment_SOrderViewModel", ex);
             }
-            // The card info popup is shown even when the update throws.
-            popupShowInforCreditCardVisible = true;
         }
 
         /// <summary>

@@ -1436,9 +1436,9 @@ namespace SolroNia.ViewModels
                         rootCurrent.saleReceipts.CurrentCustomerName = transactionDetail.CustomerName;
                     }
                     // For a partial approval, the approved amount covers the fee as well. With
-                    // 50.00 approved and MerchantFee 3, the fee is 1.50 and PaidAmount becomes
+                    // 50.00 approved and MerchantFee 3, the fee is 1.50 and PaidAmount grows by
                     // 48.50.
-                    rootCurrent.saleReceipts.PaidAmount = amtSR - merchantQuantityFee;
+                    rootCurrent.saleReceipts.PaidAmount += amtSR - merchantQuantityFee;
                     rootCurrent.saleReceipts.SVCFeePaidAmount = merchantQuantityFee;
                 }
 
@@ -1872,7 +1872,7 @@ namespace SolroNia.ViewModels
         /// Closing the tip error settles the card payment with no tip, using the last saved
         /// transaction. The result of the update is not checked.
         /// </summary>
-        private void CloseTip(object obj)
+        private async void CloseTip(object obj)
         {
             if (AppSettings.CheckIsOpened_DoubleClick())
             {
@@ -1891,8 +1891,13 @@ namespace SolroNia.ViewModels
                 DataSet _dataSetTrans = new DataSet();
                 TotalFinalAmount = BlanceDueByCredit;
                 InitDatasetForPayment(rootCurrent, _dataSetTrans, 2, eTransactionStatus.FIN, transactionCurrent);
-                // .Result blocks the calling thread until the update finishes.
-                var resulRootResultReceipt = ResultPaymentUpdateReceipt(_dataSetTrans).Result;
+                var resulRootResultReceipt = JsonConvert.DeserializeObject<RootResultReceipt>(await ResultPaymentUpdateReceipt(_dataSetTrans));
+                if (resulRootResultReceipt == null || (resulRootResultReceipt.ERROR_TABLE != null && resulRootResultReceipt.ERROR_TABLE.Count > 0))
+                {
+                    IsBusy = false;
+                    _dialogService.ShowDialog("Update Sale Receipt Failed", "Warning", "OK", eMessage.Warning);
+                    return;
+                }
                 _paySuccess = true;
                 IsBusy = false;
                 popupShowInforTIPErrorVisible = false;
@@ -1900,14 +1905,15 @@ namespace SolroNia.ViewModels
                 {
                     PrintSale_Customer_Receipt();
                 }
+                // The completed panel shows only once the receipt is settled.
+                popupShowInforCreditCardVisible = true;
             }
             catch (Exception ex)
             {
                 _paySuccess = false;
+                IsBusy = false;
                 MireTraOderLogger.Error("CloseTip On Payment_SOrder_NoTipInline", ex);
             }
-            // The completed panel is shown even if the update threw an exception.
-            popupShowInforCreditCardVisible = true;
         }
 
         public void ShowAndHideFullScreenAlertWithOneButton(bool isVisible, eMessage type = eMessage.None)
@@ -2722,43 +2728,51 @@ namespace SolroNia.ViewModels
                 // is posted. Both calls block this background thread.
                 Thread thrSaveSignaturePad = new Thread(() =>
                 {
-                    #region Create Receipt
-                    if (string.IsNullOrEmpty(rootCurrent.saleReceipts.SaleReceiptNumber))
+                    try
                     {
-                        rootCurrent.saleReceipts.TransactionStatusID = eTransactionStatus.CLO;
-                        DataSet _dataSetReceipt = new DataSet();
-                        InitDatasetForSumit(_dataSetReceipt);
-
-                        var resultReceiptNumber = JsonConvert.DeserializeObject<RootResultReceipt>(ResultSubmit(_dataSetReceipt).Result);
-                        if (resultReceiptNumber == null || (resultReceiptNumber.ERROR_TABLE != null && resultReceiptNumber.ERROR_TABLE.Count > 0))
+                        #region Create Receipt
+                        if (string.IsNullOrEmpty(rootCurrent.saleReceipts.SaleReceiptNumber))
                         {
-                            _dialogService.ShowDialog("Submit Failed", "Warning", "OK", eMessage.Warning);
+                            rootCurrent.saleReceipts.TransactionStatusID = eTransactionStatus.CLO;
+                            DataSet _dataSetReceipt = new DataSet();
+                            InitDatasetForSumit(_dataSetReceipt);
+
+                            var resultReceiptNumber = JsonConvert.DeserializeObject<RootResultReceipt>(ResultSubmit(_dataSetReceipt).Result);
+                            if (resultReceiptNumber == null || (resultReceiptNumber.ERROR_TABLE != null && resultReceiptNumber.ERROR_TABLE.Count > 0))
+                            {
+                                _dialogService.ShowDialog("Submit Failed", "Warning", "OK", eMessage.Warning);
+                                IsBusy = false;
+                                return;
+                            }
+                            else if (resultReceiptNumber.ID != null && resultReceiptNumber.ID.Count > 0)
+                            {
+                                SaleReceiptID = resultReceiptNumber.ID[0].saleID;
+                                SaleReceiptNumber = resultReceiptNumber.ID[0].ReceiptNum;
+                                rootCurrent.saleReceipts.SaleReceiptID = SaleReceiptID;
+                                rootCurrent.saleReceipts.SaleReceiptNumber = SaleReceiptNumber;
+                            }
+                        }
+                        #endregion Create Receipt
+
+                        DataSet _dataSet  = new DataSet();
+
+                        InitDatasetForPayment(rootCurrent, _dataSet, 1);
+                        var resultRootResultReceipt = JsonConvert.DeserializeObject<RootResultReceipt>(ResultPaymentUpdateReceipt(_dataSet).Result);
+                        if (resultRootResultReceipt != null && (resultRootResultReceipt.ERROR_TABLE == null || resultRootResultReceipt.ERROR_TABLE.Count == 0))
+                        {
+                            _paySuccess = true;
+                            popupShowInforCash_CCMobileVisible = true;
+                        }
+                        else
+                        {
                             IsBusy = false;
+                            _dialogService.ShowDialog("Cash Failed", "Warning", "OK", eMessage.Warning);
                             return;
                         }
-                        else if (resultReceiptNumber.ID != null && resultReceiptNumber.ID.Count > 0)
-                        {
-                            SaleReceiptID = resultReceiptNumber.ID[0].saleID;
-                            SaleReceiptNumber = resultReceiptNumber.ID[0].ReceiptNum;
-                            rootCurrent.saleReceipts.SaleReceiptID = SaleReceiptID;
-                            rootCurrent.saleReceipts.SaleReceiptNumber = SaleReceiptNumber;
-                        }
                     }
-                    #endregion Create Receipt
-
-                    DataSet _dataSet  = new DataSet();
-
-                    InitDatasetForPayment(rootCurrent, _dataSet, 1);
-                    var resultRootResultReceipt = JsonConvert.DeserializeObject<RootResultReceipt>(ResultPaymentUpdateReceipt(_dataSet).Result);
-                    if (resultRootResultReceipt != null && (resultRootResultReceipt.ERROR_TABLE == null || resultRootResultReceipt.ERROR_TABLE.Count == 0))
+                    catch (Exception ex)
                     {
-                        popupShowInforCash_CCMobileVisible = true;
-                    }
-                    else
-                    {
-                        IsBusy = false;
-                        _dialogService.ShowDialog("Cash Failed", "Warning", "OK", eMessage.Warning);
-                        return;
+                        MireTraOderLogger.Error("Cash on Payment_SOrder_NoTipInLineViewModel", ex);
                     }
                     
                     Device.BeginInvokeOnMainThread(async () =>
@@ -2807,202 +2821,88 @@ namespace SolroNia.ViewModels
                 IsBusy = true;
                 Thread thrLogin = new Thread(async () =>
                 {
-                    // The payment service is checked for reachability before any receipt or charge
-                    // is made, so a dead service leaves no receipt behind.
-                    if (!AppSettings.ServiceExists(string.Format(AppSettings.UrlPaymentService, AppSettings.QOrderPaymentServiceAddress),4000,2000 ,2000))
+                    try
                     {
-                        popupShowCreditCardVisible = false;
-                        await _dialogService.ShowDialog("Can not process payment service.", "Warning", "OK", eMessage.None);
-                        IsBusy = false;
-                        return;
-                    }
-                    #region Create Receipt
-                    if (string.IsNullOrEmpty(rootCurrent.saleReceipts.SaleReceiptNumber))
-                    {
-                        rootCurrent.saleReceipts.TransactionStatusID = eTransactionStatus.CLO;
-                        DataSet _dataSetReceipt = new DataSet();
-                        InitDatasetForSumit(_dataSetReceipt);
-
-                        var resultReceiptNumber = JsonConvert.DeserializeObject<RootResultReceipt>(ResultSubmit(_dataSetReceipt).Result);
-                        if (resultReceiptNumber == null || (resultReceiptNumber.ERROR_TABLE != null && resultReceiptNumber.ERROR_TABLE.Count > 0))
+                        // The payment service is checked for reachability before any receipt or charge
+                        // is made, so a dead service leaves no receipt behind.
+                        if (!AppSettings.ServiceExists(string.Format(AppSettings.UrlPaymentService, AppSettings.QOrderPaymentServiceAddress),4000,2000 ,2000))
                         {
                             popupShowCreditCardVisible = false;
-                            await _dialogService.ShowDialog("Submit Failed", "Warning", "OK", eMessage.Warning);
+                            await _dialogService.ShowDialog("Can not process payment service.", "Warning", "OK", eMessage.None);
                             IsBusy = false;
                             return;
                         }
-                        else if (resultReceiptNumber.ID != null && resultReceiptNumber.ID.Count > 0)
+                        #region Create Receipt
+                        if (string.IsNullOrEmpty(rootCurrent.saleReceipts.SaleReceiptNumber))
                         {
-                            SaleReceiptID = resultReceiptNumber.ID[0].saleID;
-                            SaleReceiptNumber = resultReceiptNumber.ID[0].ReceiptNum;
-                            // A receipt created here is marked so that backing out can remove it
-                            // again.
-                            IsCreateReceiptOnPayment = true;
-                            rootCurrent.saleReceipts.SaleReceiptID = SaleReceiptID;
-                            rootCurrent.saleReceipts.SaleReceiptNumber = SaleReceiptNumber;
-                        }
-                    }
-                    #endregion Create Receipt
+                            rootCurrent.saleReceipts.TransactionStatusID = eTransactionStatus.CLO;
+                            DataSet _dataSetReceipt = new DataSet();
+                            InitDatasetForSumit(_dataSetReceipt);
 
-                    DataSet _dataset = new DataSet();
-                    RootResultPaymentCreditCard taskResult = new RootResultPaymentCreditCard();
-                    if (string.IsNullOrEmpty(SaleReceiptID))
-                    {
-                        SaleReceiptID = rootCurrent.saleReceipts.SaleReceiptID;
-                    }
-                    // The receipt's RefNo is reused when it has one, so a retry sends the same
-                    // reference to the terminal. A new RefNo is written to the receipt right away,
-                    // so later retries find it.
-                    if (!string.IsNullOrEmpty(rootCurrent.saleReceipts.RefNo))
-                    {
-                        RefNo = rootCurrent.saleReceipts.RefNo;
-                    }
-                    else
-                    {
-                        RefNo = DateTime.Now.ToString("HHmmssff");
-                        receiptService.UpdateRefNoSaleReceipt(SaleReceiptID, RefNo);
-                    }
-
-                    _dataset = new DataSet();
-                    InitDatasetForCreditCard(_dataset);
-                    taskResult = JsonConvert.DeserializeObject<RootResultPaymentCreditCard>(Task_PaymentCreditCard(_dataset).Result);
-                    if (taskResult != null && taskResult.TransactionDetail != null && taskResult.TransactionDetail.Count > 0)
-                    {
-                        TransactionDetail transactionDetail = taskResult.TransactionDetail[0];
-                        CustomerName = transactionDetail.CustomerName;
-                        rootCurrent.AuthorCode = transactionDetail.AuthCode;
-                        // "4444" means the terminal could not be reached. Retry runs this method
-                        // again through CallBackSaveCreditCard.
-                        if (transactionDetail.ReturnCode == "4444")
-                        {
-                            IsBusy = false;
-                            TitleInforError = "Communication Error";
-                            SubTitleInforError = "";
-                            DescriptionInforError = "Please turn on or check ethernet cable / wifi on the credit card terminal";
-                            CancelBtnAlert = "Cancel";
-                            OKBtnAlert = "Retry";
-                            ShowAndHideFullScreenAlert(true, eMessage.Error);
-                        }
-                        else if (transactionDetail.ReturnCode == "000000")
-                        {
-                            #region Insert TransactionDetail
-                            _dataset = new DataSet();
-                            InitDataset_CreditCard_ForMerchant_TransactionDetail(_dataset, transactionDetail);
-                            var result_anDetail = JsonConvert.DeserializeObject<RootResultMerchant>(Task_Save_TransactionDetail(_dataset, true).Result);
-                            if (result_anDetail != null && result_anDetail.TransactionDetails != null && result_anDetail.TransactionDetails.Count > 0)
+                            var resultReceiptNumber = JsonConvert.DeserializeObject<RootResultReceipt>(ResultSubmit(_dataSetReceipt).Result);
+                            if (resultReceiptNumber == null || (resultReceiptNumber.ERROR_TABLE != null && resultReceiptNumber.ERROR_TABLE.Count > 0))
                             {
-                                transactionDetail = result_anDetail.TransactionDetails[0];
-                                if (transactionDetailCurrent != null)
-                                {
-                                    transactionDetailCurrent.Number = transactionDetail.Number;
-                                }
-                                transactionCurrent = transactionDetail;
-                                // dsHien chi 1 loại payment tip inline
-                                if (Math.Round(BlanceDueByCredit - transactionDetail.AuthorizeAmount.GetValueOrDefault(), 2, MidpointRounding.AwayFromZero) > 0)
-                                {
-                                    _dataset = new DataSet();
-                                    InitDatasetForPayment(rootCurrent, _dataset, 2, eTransactionStatus.OPER, transactionDetail);
-                                    var updateReceipt = JsonConvert.DeserializeObject<RootResultReceipt>(ResultPaymentUpdateReceipt(_dataset).Result);
-                                    if (updateReceipt != null && (updateReceipt.ERROR_TABLE == null || updateReceipt.ERROR_TABLE.Count == 0))
-                                    {
-                                        TotalFinalAmount = Math.Round(transactionDetail.AuthorizeAmount.GetValueOrDefault(), 2, MidpointRounding.AwayFromZero);
-                                        popupShowTipPerCentVisible = false;
-                                        popupShowTipVisible = false;
-                                        popupShowSignaturePadVisible = false;
-                                        TitleInforError = "APPROVED PARTIAL AMOUNT";
-                                        DescriptionInforError = $"Total is {TotalFinalTotal.ToString("n2")} but the card don't have enough fund. Only approved for {transactionDetail.AuthorizeAmount.GetValueOrDefault().ToString("n2")}";
-                                        popupShowApprovedPartialAmountVisible = true;
-
-                                        _paySuccess = true;
-                                        PrintSale_Customer_Store();
-                                    }
-                                    else
-                                    {
-                                        // If the receipt update fails, one more attempt follows:
-                                        // log in again, reload the receipt from the server, then
-                                        // update.
-                                        AppSettings.AutoLoginAgain(AppSettings.Employee?.EmployeeCode.ToString());
-                                        _dataset = new DataSet();
-                                        InitAgainReceipt();
-                                        InitDatasetForPayment(rootCurrent, _dataset, 2, eTransactionStatus.OPER, transactionDetail);
-                                        var updateReceipt_autoLogin = JsonConvert.DeserializeObject<RootResultReceipt>(ResultPaymentUpdateReceipt(_dataset).Result);
-                                        if (updateReceipt_autoLogin != null && (updateReceipt_autoLogin.ERROR_TABLE == null || updateReceipt_autoLogin.ERROR_TABLE.Count == 0))
-                                        {
-                                            TotalFinalAmount = Math.Round(transactionDetail.Amount.GetValueOrDefault(), 2, MidpointRounding.AwayFromZero);
-                                            popupShowTipPerCentVisible = false;
-                                            popupShowTipVisible = false;
-                                            popupShowSignaturePadVisible = false;
-                                            TitleInforError = "APPROVED PARTIAL AMOUNT";
-                                            DescriptionInforError = $"Total is {TotalFinalTotal} but the card don't have enough fund. Only approved for {transactionDetail.Amount}";
-                                            popupShowApprovedPartialAmountVisible = true;
-
-                                            _paySuccess = true;
-                                            PrintSale_Customer_Store();
-                                        }
-                                        else
-                                        {
-                                            TitleInforError = "Update Sale Receipt Failed #: " + (string.IsNullOrEmpty(SaleReceiptNumber) ? "xxxxxx" : SaleReceiptNumber.PadLeft(6, '0'));
-                                            DescriptionInforError = $"{transactionDetail.TenderType} - {transactionDetail.CardNumber} - {transactionDetail.Description} - {transactionDetail.Total}";
-                                            popupShowCreditWaitingVisible = false;
-                                            popupShowInforErrorVisible = true;
-                                            IsBusy = false;
-                                            return;
-                                        }
-                                    }
-                                }
-                                else
-                                {
-
-                                    // A full approval moves on to tip selection.
-                                    popupShowTipPerCentVisible = true;
-                                }
+                                popupShowCreditCardVisible = false;
+                                await _dialogService.ShowDialog("Submit Failed", "Warning", "OK", eMessage.Warning);
+                                IsBusy = false;
+                                return;
                             }
-                            else
+                            else if (resultReceiptNumber.ID != null && resultReceiptNumber.ID.Count > 0)
+                            {
+                                SaleReceiptID = resultReceiptNumber.ID[0].saleID;
+                                SaleReceiptNumber = resultReceiptNumber.ID[0].ReceiptNum;
+                                // A receipt created here is marked so that backing out can remove it
+                                // again.
+                                IsCreateReceiptOnPayment = true;
+                                rootCurrent.saleReceipts.SaleReceiptID = SaleReceiptID;
+                                rootCurrent.saleReceipts.SaleReceiptNumber = SaleReceiptNumber;
+                            }
+                        }
+                        #endregion Create Receipt
+
+                        DataSet _dataset = new DataSet();
+                        RootResultPaymentCreditCard taskResult = new RootResultPaymentCreditCard();
+                        if (string.IsNullOrEmpty(SaleReceiptID))
+                        {
+                            SaleReceiptID = rootCurrent.saleReceipts.SaleReceiptID;
+                        }
+                        // The receipt's RefNo is reused when it has one, so a retry sends the same
+                        // reference to the terminal. A new RefNo is written to the receipt right away,
+                        // so later retries find it.
+                        if (!string.IsNullOrEmpty(rootCurrent.saleReceipts.RefNo))
+                        {
+                            RefNo = rootCurrent.saleReceipts.RefNo;
+                        }
+                        else
+                        {
+                            RefNo = DateTime.Now.ToString("HHmmssff");
+                            receiptService.UpdateRefNoSaleReceipt(SaleReceiptID, RefNo);
+                        }
+
+                        _dataset = new DataSet();
+                        InitDatasetForCreditCard(_dataset);
+                        taskResult = JsonConvert.DeserializeObject<RootResultPaymentCreditCard>(Task_PaymentCreditCard(_dataset).Result);
+                        if (taskResult != null && taskResult.TransactionDetail != null && taskResult.TransactionDetail.Count > 0)
+                        {
+                            TransactionDetail transactionDetail = taskResult.TransactionDetail[0];
+                            CustomerName = transactionDetail.CustomerName;
+                            rootCurrent.AuthorCode = transactionDetail.AuthCode;
+                            // "4444" means the terminal could not be reached. Retry runs this method
+                            // again through CallBackSaveCreditCard.
+                            if (transactionDetail.ReturnCode == "4444")
                             {
                                 IsBusy = false;
-                                TitleInforError = "Can not to save transaction detail on database";
-                                popupShowInforErrorVisible = true;
-                            }
-                            #endregion
-                        }
-                        else if (transactionDetail.ReturnCode.ToUpper() == "ERROR")
-                        {
-                            TitleInforError = "Error";
-                            SubTitleInforError = "";
-
-                            if (transactionDetail.TextResponse.Equals("POSLINK COMMUNICATION ERROR: CONNECT ERROR"))
-                            {
+                                TitleInforError = "Communication Error";
+                                SubTitleInforError = "";
                                 DescriptionInforError = "Please turn on or check ethernet cable / wifi on the credit card terminal";
                                 CancelBtnAlert = "Cancel";
                                 OKBtnAlert = "Retry";
                                 ShowAndHideFullScreenAlert(true, eMessage.Error);
                             }
-                            else if (transactionDetail.TextResponse == "CONNECT ERROR")
-                            {
-                                // A bare "CONNECT ERROR" only reloads the workstation settings. No
-                                // alert is raised.
-                                AppSettings.InitAgainWorkstaion();
-                            }
-                            else
-                            {
-                                DescriptionInforError = transactionDetail.TextResponse;
-                                CancelBtnAlert = "Cancel";
-                                OKBtnAlert = "Retry";
-                                ShowAndHideFullScreenAlert(true, eMessage.Error);
-                            }
-                        }
-                        else if (transactionDetail.ReturnCode.ToUpper() == "100011")
-                        {
-                            //RefNum is the same as previous attempt.Use InvNum for new RefNum.
-                            if (RefNo == transactionDetail.InvNum)
+                            else if (transactionDetail.ReturnCode == "000000")
                             {
                                 #region Insert TransactionDetail
                                 _dataset = new DataSet();
-                                transactionDetail.ReturnCode = "000000";
-                                transactionDetail.TextResponse = "OK";
-                                transactionDetail.Result = "Approved";
-                                transactionDetail.Description = "Success";
-                                transactionDetail.TranStatus = "ACTIVE";
                                 InitDataset_CreditCard_ForMerchant_TransactionDetail(_dataset, transactionDetail);
                                 var result_anDetail = JsonConvert.DeserializeObject<RootResultMerchant>(Task_Save_TransactionDetail(_dataset, true).Result);
                                 if (result_anDetail != null && result_anDetail.TransactionDetails != null && result_anDetail.TransactionDetails.Count > 0)
@@ -3013,8 +2913,65 @@ namespace SolroNia.ViewModels
                                         transactionDetailCurrent.Number = transactionDetail.Number;
                                     }
                                     transactionCurrent = transactionDetail;
-                                    ApprovedPrevious = "*Transaction was approved from previous attempt";
-                                    popupShowTipPerCentVisible = true;
+                                    // dsHien chi 1 loại payment tip inline
+                                    if (Math.Round(BlanceDueByCredit - transactionDetail.AuthorizeAmount.GetValueOrDefault(), 2, MidpointRounding.AwayFromZero) > 0)
+                                    {
+                                        _dataset = new DataSet();
+                                        InitDatasetForPayment(rootCurrent, _dataset, 2, eTransactionStatus.OPER, transactionDetail);
+                                        var updateReceipt = JsonConvert.DeserializeObject<RootResultReceipt>(ResultPaymentUpdateReceipt(_dataset).Result);
+                                        if (updateReceipt != null && (updateReceipt.ERROR_TABLE == null || updateReceipt.ERROR_TABLE.Count == 0))
+                                        {
+                                            TotalFinalAmount = Math.Round(transactionDetail.AuthorizeAmount.GetValueOrDefault(), 2, MidpointRounding.AwayFromZero);
+                                            popupShowTipPerCentVisible = false;
+                                            popupShowTipVisible = false;
+                                            popupShowSignaturePadVisible = false;
+                                            TitleInforError = "APPROVED PARTIAL AMOUNT";
+                                            DescriptionInforError = $"Total is {TotalFinalTotal.ToString("n2")} but the card don't have enough fund. Only approved for {transactionDetail.AuthorizeAmount.GetValueOrDefault().ToString("n2")}";
+                                            popupShowApprovedPartialAmountVisible = true;
+
+                                            _paySuccess = true;
+                                            PrintSale_Customer_Store();
+                                        }
+                                        else
+                                        {
+                                            // If the receipt update fails, one more attempt follows:
+                                            // log in again, reload the receipt from the server, then
+                                            // update.
+                                            AppSettings.AutoLoginAgain(AppSettings.Employee?.EmployeeCode.ToString());
+                                            _dataset = new DataSet();
+                                            InitAgainReceipt();
+                                            InitDatasetForPayment(rootCurrent, _dataset, 2, eTransactionStatus.OPER, transactionDetail);
+                                            var updateReceipt_autoLogin = JsonConvert.DeserializeObject<RootResultReceipt>(ResultPaymentUpdateReceipt(_dataset).Result);
+                                            if (updateReceipt_autoLogin != null && (updateReceipt_autoLogin.ERROR_TABLE == null || updateReceipt_autoLogin.ERROR_TABLE.Count == 0))
+                                            {
+                                                TotalFinalAmount = Math.Round(transactionDetail.Amount.GetValueOrDefault(), 2, MidpointRounding.AwayFromZero);
+                                                popupShowTipPerCentVisible = false;
+                                                popupShowTipVisible = false;
+                                                popupShowSignaturePadVisible = false;
+                                                TitleInforError = "APPROVED PARTIAL AMOUNT";
+                                                DescriptionInforError = $"Total is {TotalFinalTotal} but the card don't have enough fund. Only approved for {transactionDetail.Amount}";
+                                                popupShowApprovedPartialAmountVisible = true;
+
+                                                _paySuccess = true;
+                                                PrintSale_Customer_Store();
+                                            }
+                                            else
+                                            {
+                                                TitleInforError = "Update Sale Receipt Failed #: " + (string.IsNullOrEmpty(SaleReceiptNumber) ? "xxxxxx" : SaleReceiptNumber.PadLeft(6, '0'));
+                                                DescriptionInforError = $"{transactionDetail.TenderType} - {transactionDetail.CardNumber} - {transactionDetail.Description} - {transactionDetail.Total}";
+                                                popupShowCreditWaitingVisible = false;
+                                                popupShowInforErrorVisible = true;
+                                                IsBusy = false;
+                                                return;
+                                            }
+                                        }
+                                    }
+                                    else
+                                    {
+
+                                        // A full approval moves on to tip selection.
+                                        popupShowTipPerCentVisible = true;
+                                    }
                                 }
                                 else
                                 {
@@ -3024,67 +2981,133 @@ namespace SolroNia.ViewModels
                                 }
                                 #endregion
                             }
+                            else if (transactionDetail.ReturnCode.ToUpper() == "ERROR")
+                            {
+                                TitleInforError = "Error";
+                                SubTitleInforError = "";
+
+                                if (transactionDetail.TextResponse.Equals("POSLINK COMMUNICATION ERROR: CONNECT ERROR"))
+                                {
+                                    DescriptionInforError = "Please turn on or check ethernet cable / wifi on the credit card terminal";
+                                    CancelBtnAlert = "Cancel";
+                                    OKBtnAlert = "Retry";
+                                    ShowAndHideFullScreenAlert(true, eMessage.Error);
+                                }
+                                else if (transactionDetail.TextResponse == "CONNECT ERROR")
+                                {
+                                    // A bare "CONNECT ERROR" only reloads the workstation settings. No
+                                    // alert is raised.
+                                    AppSettings.InitAgainWorkstaion();
+                                }
+                                else
+                                {
+                                    DescriptionInforError = transactionDetail.TextResponse;
+                                    CancelBtnAlert = "Cancel";
+                                    OKBtnAlert = "Retry";
+                                    ShowAndHideFullScreenAlert(true, eMessage.Error);
+                                }
+                            }
+                            else if (transactionDetail.ReturnCode.ToUpper() == "100011")
+                            {
+                                //RefNum is the same as previous attempt.Use InvNum for new RefNum.
+                                if (RefNo == transactionDetail.InvNum)
+                                {
+                                    #region Insert TransactionDetail
+                                    _dataset = new DataSet();
+                                    transactionDetail.ReturnCode = "000000";
+                                    transactionDetail.TextResponse = "OK";
+                                    transactionDetail.Result = "Approved";
+                                    transactionDetail.Description = "Success";
+                                    transactionDetail.TranStatus = "ACTIVE";
+                                    InitDataset_CreditCard_ForMerchant_TransactionDetail(_dataset, transactionDetail);
+                                    var result_anDetail = JsonConvert.DeserializeObject<RootResultMerchant>(Task_Save_TransactionDetail(_dataset, true).Result);
+                                    if (result_anDetail != null && result_anDetail.TransactionDetails != null && result_anDetail.TransactionDetails.Count > 0)
+                                    {
+                                        transactionDetail = result_anDetail.TransactionDetails[0];
+                                        if (transactionDetailCurrent != null)
+                                        {
+                                            transactionDetailCurrent.Number = transactionDetail.Number;
+                                        }
+                                        transactionCurrent = transactionDetail;
+                                        ApprovedPrevious = "*Transaction was approved from previous attempt";
+                                        popupShowTipPerCentVisible = true;
+                                    }
+                                    else
+                                    {
+                                        IsBusy = false;
+                                        TitleInforError = "Can not to save transaction detail on database";
+                                        popupShowInforErrorVisible = true;
+                                    }
+                                    #endregion
+                                }
+                                else
+                                {
+                                    IsBusy = false;
+                                    // A real duplicate prompts for confirmation, unless the charge is
+                                    // already forced or duplicate checks are off. In those cases it is
+                                    // re-sent as forced.
+                                    if (!ForcedDuplicate && AppSettings.CheckDuplicateTransactions)
+                                    {
+                                        TitleInforError = "Duplicate?";
+                                        SubTitleInforError = "";
+                                        DescriptionInforError = $"This card was previously charged for the same amount of {TotalFinalAmount.ToString("C")}";
+                                        CancelBtnAlert = "Stop";
+                                        OKBtnAlert = $"Continue to charge {TotalFinalAmount.ToString("C", System.Globalization.CultureInfo.DefaultThreadCurrentCulture)}";
+                                        ShowAndHideFullScreenAlert(true, eMessage.Warning);
+                                    }
+                                    else
+                                    {
+                                        Forced(null);
+                                        // The forced charge clears the busy flag and popups itself.
+                                        return;
+                                    }
+                                }
+                            }
+                            else if (transactionDetail.ReturnCode == "100002")
+                            {
+                                Device.BeginInvokeOnMainThread(() =>
+                                {
+                                    this.Back(null);
+                                });
+                            
+                                return;
+                            }
                             else
                             {
-                                IsBusy = false;
-                                // A real duplicate prompts for confirmation, unless the charge is
-                                // already forced or duplicate checks are off. In those cases it is
-                                // re-sent as forced.
-                                if (!ForcedDuplicate && AppSettings.CheckDuplicateTransactions)
+                                if (transactionDetail.TextResponse.Equals("TIMEOUT"))
                                 {
-                                    TitleInforError = "Duplicate?";
+                                    TitleInforError = "Timeout Expire";
                                     SubTitleInforError = "";
-                                    DescriptionInforError = $"This card was previously charged for the same amount of {TotalFinalAmount.ToString("C")}";
-                                    CancelBtnAlert = "Stop";
-                                    OKBtnAlert = $"Continue to charge {TotalFinalAmount.ToString("C", System.Globalization.CultureInfo.DefaultThreadCurrentCulture)}";
+                                    DescriptionInforError = $"This processing of credit card terminal is timeout.\n Do you want to continue with the amount {TotalFinalAmount.ToString("C")}?";
+                                    CancelBtnAlert = "Cancel";
+                                    OKBtnAlert = "Continue";
                                     ShowAndHideFullScreenAlert(true, eMessage.Warning);
                                 }
                                 else
                                 {
-                                    Forced(null);
+                                    TitleInforError = transactionDetail.TextResponse;
+                                    SubTitleInforError = "";
+                                    DescriptionInforError = $"Unable to process credit card with the amount {TotalFinalAmount.ToString("C")}.\n Do you want try again?";
+                                    CancelBtnAlert = "Stop";
+                                    OKBtnAlert = $"Continue to charge {TotalFinalAmount.ToString("C", System.Globalization.CultureInfo.DefaultThreadCurrentCulture)}";
+                                    ShowAndHideFullScreenAlert(true, eMessage.Error);
                                 }
                             }
                         }
-                        else if (transactionDetail.ReturnCode == "100002")
-                        {
-                            Device.BeginInvokeOnMainThread(() =>
-                            {
-                                this.Back(null);
-                            });
-                            
-                            return;
-                        }
                         else
                         {
-                            if (transactionDetail.TextResponse.Equals("TIMEOUT"))
-                            {
-                                TitleInforError = "Timeout Expire";
-                                SubTitleInforError = "";
-                                DescriptionInforError = $"This processing of credit card terminal is timeout.\n Do you want to continue with the amount {TotalFinalAmount.ToString("C")}?";
-                                CancelBtnAlert = "Cancel";
-                                OKBtnAlert = "Continue";
-                                ShowAndHideFullScreenAlert(true, eMessage.Warning);
-                            }
-                            else
-                            {
-                                TitleInforError = transactionDetail.TextResponse;
-                                SubTitleInforError = "";
-                                DescriptionInforError = $"Unable to process credit card with the amount {TotalFinalAmount.ToString("C")}.\n Do you want try again?";
-                                CancelBtnAlert = "Stop";
-                                OKBtnAlert = $"Continue to charge {TotalFinalAmount.ToString("C", System.Globalization.CultureInfo.DefaultThreadCurrentCulture)}";
-                                ShowAndHideFullScreenAlert(true, eMessage.Error);
-                            }
+                            TitleInforError = "Technical Problem";
+                            SubTitleInforError = "";
+                            DescriptionInforError = $"Unable to process credit card with the amount {TotalFinalAmount.ToString("C")} due to a technical problem.\n Please run diagnose and try again later";
+                            CancelBtnAlert = "Cancel";
+                            OKBtnAlert = "Diagnose and fix problems";
+                            ShowAndHideFullScreenAlert(true, eMessage.Error);
+
                         }
                     }
-                    else
+                    catch (Exception ex)
                     {
-                        TitleInforError = "Technical Problem";
-                        SubTitleInforError = "";
-                        DescriptionInforError = $"Unable to process credit card with the amount {TotalFinalAmount.ToString("C")} due to a technical problem.\n Please run diagnose and try again later";
-                        CancelBtnAlert = "Cancel";
-                        OKBtnAlert = "Diagnose and fix problems";
-                        ShowAndHideFullScreenAlert(true, eMessage.Error);
-
+                        MireTraOderLogger.Error("Credit Card on Payment_SOrder_NoTipInLineViewModel", ex);
                     }
                     // Busy and waiting popups are cleared on the UI thread after every path that
                     // does not return early.
@@ -3559,42 +3582,50 @@ namespace SolroNia.ViewModels
 
                 Thread thrSaveSignaturePad = new Thread(() =>
                 {
-                    #region Create Receipt
-                    if (string.IsNullOrEmpty(rootCurrent.saleReceipts.SaleReceiptNumber))
+                    try
                     {
-                        rootCurrent.saleReceipts.TransactionStatusID = eTransactionStatus.CLO;
-                        DataSet _dataSetReceipt = new DataSet();
-                        InitDatasetForSumit(_dataSetReceipt);
+                        #region Create Receipt
+                        if (string.IsNullOrEmpty(rootCurrent.saleReceipts.SaleReceiptNumber))
+                        {
+                            rootCurrent.saleReceipts.TransactionStatusID = eTransactionStatus.CLO;
+                            DataSet _dataSetReceipt = new DataSet();
+                            InitDatasetForSumit(_dataSetReceipt);
 
-                        var resultReceiptNumber = JsonConvert.DeserializeObject<RootResultReceipt>(ResultSubmit(_dataSetReceipt).Result);
-                        if (resultReceiptNumber == null || (resultReceiptNumber.ERROR_TABLE != null && resultReceiptNumber.ERROR_TABLE.Count > 0))
+                            var resultReceiptNumber = JsonConvert.DeserializeObject<RootResultReceipt>(ResultSubmit(_dataSetReceipt).Result);
+                            if (resultReceiptNumber == null || (resultReceiptNumber.ERROR_TABLE != null && resultReceiptNumber.ERROR_TABLE.Count > 0))
+                            {
+                                IsBusy = false;
+                                _dialogService.ShowDialog("Submit Failed", "Warning", "OK", eMessage.Warning);
+                                return;
+                            }
+                            else if (resultReceiptNumber.ID != null && resultReceiptNumber.ID.Count > 0)
+                            {
+                                SaleReceiptID = resultReceiptNumber.ID[0].saleID;
+                                SaleReceiptNumber = resultReceiptNumber.ID[0].ReceiptNum;
+                                rootCurrent.saleReceipts.SaleReceiptID = SaleReceiptID;
+                                rootCurrent.saleReceipts.SaleReceiptNumber = SaleReceiptNumber;
+                            }
+                        }
+                        #endregion Create Receipt
+
+                        DataSet _dataSet = new DataSet();
+
+                        InitDatasetForPayment(rootCurrent, _dataSet, 4);
+                        var resultRootResultReceipt = JsonConvert.DeserializeObject<RootResultReceipt>(ResultPaymentUpdateReceipt(_dataSet).Result);
+                        if (resultRootResultReceipt != null && (resultRootResultReceipt.ERROR_TABLE == null || resultRootResultReceipt.ERROR_TABLE.Count == 0))
+                        {
+                            _paySuccess = true;
+                            popupShowInforCash_CCMobileVisible = true;
+                        }
+                        else
                         {
                             IsBusy = false;
-                            _dialogService.ShowDialog("Submit Failed", "Warning", "OK", eMessage.Warning);
-                            return;
-                        }
-                        else if (resultReceiptNumber.ID != null && resultReceiptNumber.ID.Count > 0)
-                        {
-                            SaleReceiptID = resultReceiptNumber.ID[0].saleID;
-                            SaleReceiptNumber = resultReceiptNumber.ID[0].ReceiptNum;
-                            rootCurrent.saleReceipts.SaleReceiptID = SaleReceiptID;
-                            rootCurrent.saleReceipts.SaleReceiptNumber = SaleReceiptNumber;
+                            _dialogService.ShowDialog("CCMobile Failed", "Warning", "OK", eMessage.Warning);
                         }
                     }
-                    #endregion Create Receipt
-
-                    DataSet _dataSet = new DataSet();
-
-                    InitDatasetForPayment(rootCurrent, _dataSet, 4);
-                    var resultRootResultReceipt = JsonConvert.DeserializeObject<RootResultReceipt>(ResultPaymentUpdateReceipt(_dataSet).Result);
-                    if (resultRootResultReceipt != null && (resultRootResultReceipt.ERROR_TABLE == null || resultRootResultReceipt.ERROR_TABLE.Count == 0))
+                    catch (Exception ex)
                     {
-                        popupShowInforCash_CCMobileVisible = true;
-                    }
-                    else
-                    {
-                        IsBusy = false;
-                        _dialogService.ShowDialog("CCMobile Failed", "Warning", "OK", eMessage.Warning);
+                        MireTraOderLogger.Error("CCMobile on Payment_SOrder_NoTipInLineViewModel", ex);
                     }
                     
                     Device.BeginInvokeOnMainThread(async () =>

@@ -330,103 +330,111 @@ namespace SolroNia.ViewModels
                 // dispatched back with BeginInvokeOnMainThread.
                 new Thread(new ThreadStart(() =>
                 {
-
-                    // When the menu scheduler check fails, the send stops and the button stays
-                    // hidden.
-                    if (CheckMenuScheduler() == false)
+                    try
                     {
-                        IsBusy = false;
-                        return;
+                        // When the menu scheduler check fails, the send stops and the button stays
+                        // hidden.
+                        if (CheckMenuScheduler() == false)
+                        {
+                            IsBusy = false;
+                            return;
+                        }
+                        CheckLicenseDataTable();
+
+                        //neu la ticket full mode, thi cap nhat  sale_receipt_id thanh O
+                        if (_IsTicketCLO == true)
+                        {
+                            receiptService.UpdateSaleReceiptToOPER(findReceiptFromRecall.SaleReceipts[0].SaleReceiptID);
+                        }
+                        DataSet data = new DataSet();
+                        InitDatasetForSubmit(data);
+
+
+                        // Blocking on Result here stalls only this background thread, not the UI.
+                        string result_data = ResultSubmit(data).Result;
+
+
+                        // The connection helper reports failure with this marker string instead of
+                        // JSON, so it must be checked before deserializing.
+                        if (result_data == eConnection.ERROR.ToString())
+                        {
+                            IsBusy = false;
+                            ButtonSendVisible = true;
+                            _dialogService.ShowDialog(Const.constConnection.CheckServer, "Warning", "OK", eMessage.Warning);
+                            return;
+                        }
+
+                        var dataResult = JsonConvert.DeserializeObject<RootResultReceipt>(result_data);
+                        // The server reports the table was changed elsewhere. The table is reloaded
+                        // from the server and the user is asked to check the items again.
+                        if (dataResult != null && dataResult.TableExists != null && dataResult.TableExists.Count > 0 && dataResult.TableExists[0].Result == "TableExists" && TableCurrent != null)
+                        {
+                            Device.BeginInvokeOnMainThread(async () =>
+                            {
+                                await _dialogService.ShowDialog("This ticket has been changed from other workstation. It will be refreshed now. Please check all the items and try again.", "Warning", "OK", eMessage.Warning);
+                                GetAgainTableID(TableCurrent.TableID);
+                                IsBusy = false;
+                                return;
+                            });
+                            return;
+                        }
+
+                        // The same response text is read a second time, as a receipt shape.
+                        var ojbRecept = JsonConvert.DeserializeObject<RootFindReceipt>(result_data);
+
+                        Device.BeginInvokeOnMainThread(async () =>
+                        {
+                            // A null result or any row in ERROR_TABLE counts as a failed send, and the
+                            // location-change flag is cleared.
+                            if (dataResult == null || (dataResult.ERROR_TABLE != null && dataResult.ERROR_TABLE.Count > 0))
+                            {
+                                _AutoSubmit_ChangeLocation = false;
+
+                                // SER0008 with Retry means the ticket changed on another workstation.
+                                // The screen is disposed and left instead of allowing another send.
+                                if (dataResult != null && dataResult.ERROR_TABLE[0].ErrorCode == "SER0008" && dataResult.ERROR_TABLE[0].Retry == true)
+                                {
+                                    await _dialogService.ShowDialog("This ticket has been changed from other workstation. It will be refreshed now. Please check all the items and try again.", "Warning", "OK", eMessage.Warning);
+
+                                    //Dispose
+                                    OnDispose();
+
+                                    // Nếu là DINING, quay trở về mà chưa cần login lại
+                                    if (AppSettings.RememberMe == true)
+                                    {
+                                        await _navigationService.NavigateBackAsync();
+                                    }
+                                    else
+                                    {
+                                        //Quay về trang login
+                                        await _navigationService.PopToRootAsync();
+                                    }
+                                    IsBusy = false;
+                                    return;
+                                }
+
+                                ButtonSendVisible = true;
+                                IsBusy = false;
+                                await _dialogService.ShowDialog("An error occurred when sending the order to the store. Please run diagnose and try again later", "Technical Problem", "Continue", eMessage.Error);
+                                return;
+                            }
+                            // The double-click guard is cleared only after a successful send.
+                            AppSettings._IsOpened_DoubleClick = false;
+
+                            // Send & Print: the guest check of the ticket just sent.
+                            if (obj is bool print && print)
+                            {
+                                PrintSentReceipt(ojbRecept?.SaleReceipts?.FirstOrDefault()?.SaleReceiptID);
+                            }
+                            FinishReceipt();
+                        });
                     }
-                    CheckLicenseDataTable();
-
-                    //neu la ticket full mode, thi cap nhat  sale_receipt_id thanh O
-                    if (_IsTicketCLO == true)
-                    {
-                        receiptService.UpdateSaleReceiptToOPER(findReceiptFromRecall.SaleReceipts[0].SaleReceiptID);
-                    }
-                    DataSet data = new DataSet();
-                    InitDatasetForSubmit(data);
-
-
-                    // Blocking on Result here stalls only this background thread, not the UI.
-                    string result_data = ResultSubmit(data).Result;
-
-
-                    // The connection helper reports failure with this marker string instead of
-                    // JSON, so it must be checked before deserializing.
-                    if (result_data == eConnection.ERROR.ToString())
+                    catch (Exception ex)
                     {
                         IsBusy = false;
                         ButtonSendVisible = true;
-                        _dialogService.ShowDialog(Const.constConnection.CheckServer, "Warning", "OK", eMessage.Warning);
-                        return;
+                        MireTraOderLogger.Error("SubmitSaleReceipt on SalesViewModel", ex);
                     }
-
-                    var dataResult = JsonConvert.DeserializeObject<RootResultReceipt>(result_data);
-                    // The server reports the table was changed elsewhere. The table is reloaded
-                    // from the server and the user is asked to check the items again.
-                    if (dataResult != null && dataResult.TableExists != null && dataResult.TableExists.Count > 0 && dataResult.TableExists[0].Result == "TableExists" && TableCurrent != null)
-                    {
-                        Device.BeginInvokeOnMainThread(async () =>
-                        {
-                            await _dialogService.ShowDialog("This ticket has been changed from other workstation. It will be refreshed now. Please check all the items and try again.", "Warning", "OK", eMessage.Warning);
-                            GetAgainTableID(TableCurrent.TableID);
-                            IsBusy = false;
-                            return;
-                        });
-                        return;
-                    }
-
-                    // The same response text is read a second time, as a receipt shape.
-                    var ojbRecept = JsonConvert.DeserializeObject<RootFindReceipt>(result_data);
-
-                    Device.BeginInvokeOnMainThread(async () =>
-                    {
-                        // A null result or any row in ERROR_TABLE counts as a failed send, and the
-                        // location-change flag is cleared.
-                        if (dataResult == null || (dataResult.ERROR_TABLE != null && dataResult.ERROR_TABLE.Count > 0))
-                        {
-                            _AutoSubmit_ChangeLocation = false;
-
-                            // SER0008 with Retry means the ticket changed on another workstation.
-                            // The screen is disposed and left instead of allowing another send.
-                            if (dataResult != null && dataResult.ERROR_TABLE[0].ErrorCode == "SER0008" && dataResult.ERROR_TABLE[0].Retry == true)
-                            {
-                                await _dialogService.ShowDialog("This ticket has been changed from other workstation. It will be refreshed now. Please check all the items and try again.", "Warning", "OK", eMessage.Warning);
-
-                                //Dispose
-                                OnDispose();
-
-                                // Nếu là DINING, quay trở về mà chưa cần login lại
-                                if (AppSettings.RememberMe == true)
-                                {
-                                    await _navigationService.NavigateBackAsync();
-                                }
-                                else
-                                {
-                                    //Quay về trang login
-                                    await _navigationService.PopToRootAsync();
-                                }
-                                IsBusy = false;
-                                return;
-                            }
-
-                            ButtonSendVisible = true;
-                            IsBusy = false;
-                            await _dialogService.ShowDialog("An error occurred when sending the order to the store. Please run diagnose and try again later", "Technical Problem", "Continue", eMessage.Error);
-                            return;
-                        }
-                        // The double-click guard is cleared only after a successful send.
-                        AppSettings._IsOpened_DoubleClick = false;
-
-                        // Send & Print: the guest check of the ticket just sent.
-                        if (obj is bool print && print)
-                        {
-                            PrintSentReceipt(ojbRecept?.SaleReceipts?.FirstOrDefault()?.SaleReceiptID);
-                        }
-                        FinishReceipt();
-                    });
                 }))
                 { IsBackground = true }.Start();
             }

@@ -122,12 +122,18 @@ namespace SolroNia.ViewModels
                     //Check Vertify
                     if (receiptFind.IsOpen == true && !string.IsNullOrEmpty(receiptFind.WorkstationID) && receiptFind.WorkstationID != AppSettings.WorkStation?.WorkstationID)
                     {
-                        // A ticket held open by another workstation is shown but not blocked from
-                        // binding; only the warning is raised. A blank WorkstationID, or a match
-                        // with this station, skips the warning.
+                        // A ticket held open by another workstation is not bound: after the warning
+                        // the page is left, as for a discounted ticket. A blank WorkstationID, or a
+                        // match with this station, skips the warning.
                         string notify = "Ticket " + receiptFind.SaleReceiptNumber + " is locked by station " + receiptFind.WorkstationName + ".\nEdit is not allowed for this ticket.";
                         this.IsBusy = false;
                         await _dialogService.ShowDialog(notify, "Warning", "OK", eMessage.Warning);
+                        Device.BeginInvokeOnMainThread(async () =>
+                        {
+                            OnDispose();
+                            await _navigationService.NavigateBackAsync();
+                        });
+                        return;
                     }
                     else
                     {

@@ -305,132 +305,141 @@ namespace SolroNia.ViewModels
                 // Blocking the UI thread that way would freeze the screen.
                 var thread = new Thread(() =>
                 {
-                    #region Constructor checkMenuScheduler and Check licenses data table
-                    //1.Check if work schedule changed -> check exists cache data then switch work schedule(work menu)
-                    //2.Check configuration licenses refill 
-                    if (!CheckMenuScheduler())
+                    try
                     {
-                        IsBusy = false;
-                        ButtonSendVisible = true;
-                        return;
-                    }
-                    CheckLicenseDataTable();
-                    #endregion
-                    DataSet dataSet = new DataSet();
-                    InitDatasetForSubmit(dataSet);
-                    // The returned string is either the ERROR marker or JSON from the server.
-                    string result = ResultSubmit(dataSet).Result;
-                    if (result == eConnection.ERROR.ToString())
-                    {
-                        IsBusy = false;
-                        ButtonSendVisible = true;
-                        _dialogService.ShowDialog(constConnection.CheckServer, "Warning", "OK", eMessage.Warning);
-                        return;
-                    }
-                    RootResultReceipt dataResult = JsonConvert.DeserializeObject<RootResultReceipt>(result);
-
-                    // TableExists means the table's order was changed at another workstation, so
-                    // the table is loaded again instead of being overwritten.
-                    if (dataResult != null && dataResult.TableExists != null && dataResult.TableExists.Count > 0 && dataResult.TableExists[0].Result == "TableExists" && TableCurrent != null)
-                    {
-                        Device.BeginInvokeOnMainThread(async () =>
+                        #region Constructor checkMenuScheduler and Check licenses data table
+                        //1.Check if work schedule changed -> check exists cache data then switch work schedule(work menu)
+                        //2.Check configuration licenses refill 
+                        if (!CheckMenuScheduler())
                         {
-                            await _dialogService.ShowDialog("The order has been changed from other workstation. It will be refreshed now. Please contact the staff to diagnose and fix the problem", "Warning", "OK", eMessage.Warning);
-                            GetAgainTableID(TableCurrent.TableID);
+                            IsBusy = false;
+                            ButtonSendVisible = true;
                             return;
-                        });
-                        IsBusy = false;
-                        return;
-                    }
-                    // The same reply is also read as a receipt, which later sends are recalled
-                    // from.
-                    var dataFindReceipt = JsonConvert.DeserializeObject<RootFindReceipt>(result);
-                    Device.BeginInvokeOnMainThread(async () =>
-                    {
-                        IsBusy = false;
-                        //Kiem tra khong co data
-                        if (dataResult == null || (dataResult.ERROR_TABLE != null && dataResult.ERROR_TABLE.Count > 0))
+                        }
+                        CheckLicenseDataTable();
+                        #endregion
+                        DataSet dataSet = new DataSet();
+                        InitDatasetForSubmit(dataSet);
+                        // The returned string is either the ERROR marker or JSON from the server.
+                        string result = ResultSubmit(dataSet).Result;
+                        if (result == eConnection.ERROR.ToString())
                         {
-                            _AutoSubmit_ChangeLocation = false;
-                            // SER0008 with Retry set means the receipt changed elsewhere. A
-                            // recalled receipt is loaded again, and otherwise the screen is
-                            // closed.
-                            if (dataResult.ERROR_TABLE[0].ErrorCode == "SER0008" && dataResult.ERROR_TABLE[0].Retry == true)
+                            IsBusy = false;
+                            ButtonSendVisible = true;
+                            _dialogService.ShowDialog(constConnection.CheckServer, "Warning", "OK", eMessage.Warning);
+                            return;
+                        }
+                        RootResultReceipt dataResult = JsonConvert.DeserializeObject<RootResultReceipt>(result);
+
+                        // TableExists means the table's order was changed at another workstation, so
+                        // the table is loaded again instead of being overwritten.
+                        if (dataResult != null && dataResult.TableExists != null && dataResult.TableExists.Count > 0 && dataResult.TableExists[0].Result == "TableExists" && TableCurrent != null)
+                        {
+                            Device.BeginInvokeOnMainThread(async () =>
                             {
                                 await _dialogService.ShowDialog("The order has been changed from other workstation. It will be refreshed now. Please contact the staff to diagnose and fix the problem", "Warning", "OK", eMessage.Warning);
-                                if (findReceiptFromRecall != null && findReceiptFromRecall.SaleReceipts != null && findReceiptFromRecall.SaleReceipts.Count > 0)
-                                {
-                                    Device.BeginInvokeOnMainThread(() =>
-                                    {
-                                        if (!popupShowSaleReceiptVisible)
-                                        {
-                                            GetAgainSaleReceipt(findReceiptFromRecall.SaleReceipts[0].SaleReceiptID);
-                                        }
-                                    });
-                                    ;
-                                    return;
-                                }
-                                else
-                                {
-                                    OnDispose();
-                                    //Set lại Employee đăng nhập
-                                    if (IsCallFromSelfOrder)
-                                    {
-                                        // A self order clears the signed-in employee when it
-                                        // leaves, so the next guest does not inherit it.
-                                        AppSettings.Employee = null;
-                                    }
-                                    await _navigationService.NavigateBackAsync();
-                                }
-                            }
-                            else
-                            {
-                                ButtonSendVisible = true;
-                                await _dialogService.ShowDialog("An error occurred when sending the order to the store. Please contact the staff to diagnose and fix the problem", "Technical Problem", "Diagnose and fix problems", eMessage.Error);
+                                GetAgainTableID(TableCurrent.TableID);
                                 return;
-                            }
+                            });
+                            IsBusy = false;
+                            return;
                         }
-                        else
+                        // The same reply is also read as a receipt, which later sends are recalled
+                        // from.
+                        var dataFindReceipt = JsonConvert.DeserializeObject<RootFindReceipt>(result);
+                        Device.BeginInvokeOnMainThread(async () =>
                         {
-                            //Kiểm tra nếu resõtore lại thì không thay đổi dữ liệu
-                            AppSettings._IsOpened_DoubleClick = false;
-                            if (IsCallFromSelfOrder)
+                            IsBusy = false;
+                            //Kiem tra khong co data
+                            if (dataResult == null || (dataResult.ERROR_TABLE != null && dataResult.ERROR_TABLE.Count > 0))
                             {
-                                // The reply is kept as the recalled receipt, so the next send from
-                                // this screen goes out as updateReceipt.
-                                findReceiptFromRecall = dataFindReceipt;
-                                this.findReceiptFromRecall.CallFromSelfOrder = true;
-                                SetAgainSaleReceipt();
-                                await _dialogService.ShowDialog(constMessage.SalesOrder_Message_Send_Success, "Success", "Continue", eMessage.Success);
-                            }
-                            else if (_AutoSubmit_ChangeLocation)
-                            {
-                                string message = constMessage.SalesOrder_Message_Send_Success;
-                                try
+                                _AutoSubmit_ChangeLocation = false;
+                                // SER0008 with Retry set means the receipt changed elsewhere. A
+                                // recalled receipt is loaded again, and otherwise the screen is
+                                // closed.
+                                if (dataResult.ERROR_TABLE[0].ErrorCode == "SER0008" && dataResult.ERROR_TABLE[0].Retry == true)
                                 {
-                                    if (_CallFromFullService == true)
+                                    await _dialogService.ShowDialog("The order has been changed from other workstation. It will be refreshed now. Please contact the staff to diagnose and fix the problem", "Warning", "OK", eMessage.Warning);
+                                    if (findReceiptFromRecall != null && findReceiptFromRecall.SaleReceipts != null && findReceiptFromRecall.SaleReceipts.Count > 0)
                                     {
-                                        // Only a move from full service can name the old table.
-                                        message = String.Format("Successfully Change Location - Ticket #{0} from “{1}” was changed to “{2}”.", findReceiptFromRecall.SaleReceipts[0].SaleReceiptNumber, TableOld.TableName, TableCurrent.TableName);
+                                        Device.BeginInvokeOnMainThread(() =>
+                                        {
+                                            if (!popupShowSaleReceiptVisible)
+                                            {
+                                                GetAgainSaleReceipt(findReceiptFromRecall.SaleReceipts[0].SaleReceiptID);
+                                            }
+                                        });
+                                        ;
+                                        return;
                                     }
                                     else
                                     {
-                                        message = String.Format("Successfully Change Location - Ticket #{0} was changed to “{1}”.", findReceiptFromRecall.SaleReceipts[0].SaleReceiptNumber, TableCurrent.TableName);
+                                        OnDispose();
+                                        //Set lại Employee đăng nhập
+                                        if (IsCallFromSelfOrder)
+                                        {
+                                            // A self order clears the signed-in employee when it
+                                            // leaves, so the next guest does not inherit it.
+                                            AppSettings.Employee = null;
+                                        }
+                                        await _navigationService.NavigateBackAsync();
                                     }
                                 }
-                                catch { }
-                                await _dialogService.ShowDialog(message, "Success", "Continue", eMessage.Success);
-                                OnDispose();
-                                await _navigationService.NavigateBackAsync();
+                                else
+                                {
+                                    ButtonSendVisible = true;
+                                    await _dialogService.ShowDialog("An error occurred when sending the order to the store. Please contact the staff to diagnose and fix the problem", "Technical Problem", "Diagnose and fix problems", eMessage.Error);
+                                    return;
+                                }
                             }
                             else
                             {
-                                _dialogService.ShowToast("Successfully");
-                                OnDispose();
-                                await _navigationService.NavigateBackAsync();
+                                //Kiểm tra nếu resõtore lại thì không thay đổi dữ liệu
+                                AppSettings._IsOpened_DoubleClick = false;
+                                if (IsCallFromSelfOrder)
+                                {
+                                    // The reply is kept as the recalled receipt, so the next send from
+                                    // this screen goes out as updateReceipt.
+                                    findReceiptFromRecall = dataFindReceipt;
+                                    this.findReceiptFromRecall.CallFromSelfOrder = true;
+                                    SetAgainSaleReceipt();
+                                    await _dialogService.ShowDialog(constMessage.SalesOrder_Message_Send_Success, "Success", "Continue", eMessage.Success);
+                                }
+                                else if (_AutoSubmit_ChangeLocation)
+                                {
+                                    string message = constMessage.SalesOrder_Message_Send_Success;
+                                    try
+                                    {
+                                        if (_CallFromFullService == true)
+                                        {
+                                            // Only a move from full service can name the old table.
+                                            message = String.Format("Successfully Change Location - Ticket #{0} from “{1}” was changed to “{2}”.", findReceiptFromRecall.SaleReceipts[0].SaleReceiptNumber, TableOld.TableName, TableCurrent.TableName);
+                                        }
+                                        else
+                                        {
+                                            message = String.Format("Successfully Change Location - Ticket #{0} was changed to “{1}”.", findReceiptFromRecall.SaleReceipts[0].SaleReceiptNumber, TableCurrent.TableName);
+                                        }
+                                    }
+                                    catch { }
+                                    await _dialogService.ShowDialog(message, "Success", "Continue", eMessage.Success);
+                                    OnDispose();
+                                    await _navigationService.NavigateBackAsync();
+                                }
+                                else
+                                {
+                                    _dialogService.ShowToast("Successfully");
+                                    OnDispose();
+                                    await _navigationService.NavigateBackAsync();
+                                }
                             }
-                        }
-                    });
+                        });
+                    }
+                    catch (Exception ex)
+                    {
+                        IsBusy = false;
+                        ButtonSendVisible = true;
+                        MireTraOderLogger.Error("SubmitSaleReceipt on SalesViewModel", ex);
+                    }
                 })
                 { IsBackground = true };
                 thread.Start();

@@ -420,7 +420,7 @@ namespace SolroNia.ViewModels
         /// <summary>
         /// Refreshes the header clock every 60000 ms, that is once a minute, so the shown minute
         /// can lag the server by up to a minute. AutoReset keeps the timer firing until it is
-        /// disabled. The timer is never stopped or unsubscribed here.
+        /// disabled; the page disables it while hidden.
         /// </summary>
         private void CallbackDateTimeFromServer()
         {
@@ -433,6 +433,13 @@ namespace SolroNia.ViewModels
         private void OnTimedEvent(Object sender, ElapsedEventArgs e)
         {
             Task.Run(() => { GetDateTimeServer(); });
+        }
+        /// <summary>
+        /// The page stops the header clock while it is hidden and starts it again when it shows.
+        /// </summary>
+        public void EnableDateTimeFromServer(bool enabled)
+        {
+            this.Timer.Enabled = enabled;
         }
         /// <summary>
         /// Only the "Close" and "Done" captions navigate back. Any other caption passed in does

@@ -53,7 +53,8 @@ namespace SolroNia.Views
 
         /// <summary>
         /// Returning false hands the back press to the platform's default handling; true consumes
-        /// it. While the retry popup exists, or any popup is open, the press is not swallowed here.
+        /// it. While the retry popup exists the press is not swallowed here; while any popup is
+        /// open it goes to the popups only.
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
@@ -67,7 +68,7 @@ namespace SolroNia.Views
                     // Open popups get the back press as a message so they can close themselves;
                     // this page does not pop them directly.
                     MessagingCenter.Send(Application.Current, "BackButtonPressed");
-                    return false;
+                    return true;
                 }
             }
 

@@ -28,6 +28,18 @@ namespace SolroNia.Views
 			InitializeComponent ();
 		}
 
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            (BindingContext as ViewModels.TimeClockViewModel)?.EnableDateTimeFromServer(true);
+        }
+
+        protected override void OnDisappearing()
+        {
+            (BindingContext as ViewModels.TimeClockViewModel)?.EnableDateTimeFromServer(false);
+            base.OnDisappearing();
+        }
+
         private DataTemplate button_DataTemplate()
         {
             // The factory runs once per cell, so each role gets its own button and label.
